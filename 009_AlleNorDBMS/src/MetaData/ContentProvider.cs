@@ -1,0 +1,98 @@
+#region Using Directives
+
+using System;
+using AlleNor.Collections;
+using AlleNor.DBMS.Configuration;
+using AlleNor.DBMS.Linq;
+using AlleNor.DBMS.MetaData;
+using AlleNor.MetaDataOperations;
+using AlleNor.Modelling;
+using AlleNor.Threading;
+
+#endregion //Using Directives
+
+namespace AlleNor.DBMS.MetaData
+{
+	public enum InstanceClassifications
+	{
+		Unknown,
+		Model,
+		System,
+		PagingInfrastructure,
+		Messaging,
+		UI
+	}
+}
+
+namespace AlleNor.DBMS
+{
+	/// <summary>
+	/// Specifies the criteria used to include or exclude objects by their names
+	/// </summary>
+	public enum SelectionCriteria
+	{
+		/// <summary>
+		/// None is 0, the default when no criteria is set.
+		/// </summary>
+		None,
+		IncludeByPrefix,
+		IncludeBySuffix,
+		IncludeByRegEx,
+		ExcludeByPrefix,
+		ExcludeBySuffix,
+		ExcludeByRegEx
+	}
+}
+
+namespace AlleNor.DBMS.MetaData
+{
+	/// <summary>
+	/// Specifies what type of role a member of a comparative set is in
+	/// </summary>
+	public enum RangeRoles
+	{
+		None,
+		Start,
+		Middle,
+		End
+	}
+
+	/// <summary>
+	/// Specifies the type of table relationship; used to work out the relationships on views
+	/// </summary>
+	public enum TableRelationshipTypes
+	{
+		Unknown,
+		Many,
+		One,
+		Zero
+	}
+
+	/// <summary>
+	/// Specifies the searchability of a Table or View
+	/// </summary>
+	public enum SimpleSearchabilityTypes
+	{
+		None,
+		Range,
+		Like,
+		Contains,
+		ContainsLike,
+		Equals
+	}
+
+	/// <summary>
+	/// Specifies how comparative sets should work against each other; union = OR conditions, Intersection = AND conditions.
+	/// </summary>
+	public enum SearchAlgorithms
+	{
+		/// <summary>
+		/// None is 0 and marks that no operation was parsed. GetSearchProcessingRequests drops
+		/// entries left at None. Union and Intersection are parsed by exact name, so renaming them
+		/// breaks stored search requests.
+		/// </summary>
+		None = 0,
+		Union,
+		Intersection
+	}
+}

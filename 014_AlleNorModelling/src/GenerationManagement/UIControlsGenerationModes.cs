@@ -1,0 +1,12 @@
+namespace AlleNor.Modelling.GenerationManagement
+{
+	/// <summary>
+	/// Unknown is the zero default, so a generation mode must be set explicitly.
+	/// </summary>
+	public enum UIControlsGenerationModes
+	{
+		Unknown,
+		Portlets,
+		GenericDataEntry
+	}
+}
