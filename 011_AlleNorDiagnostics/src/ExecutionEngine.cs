@@ -297,8 +297,8 @@ namespace AlleNor.Diagnostics
 			{
 				mres[i] = new ManualResetEvent(false);
 				// The state array layout is [threadID, mode, event, unused]; Execute reads it by
-				// index, so the order must stay the same. The thread ID is always 0.
-				ThreadPool.QueueUserWorkItem(wcb, new object[4] { 0, modeSignature[i], mres[i], null });
+				// index, so the order must stay the same. The thread ID is the mode's index.
+				ThreadPool.QueueUserWorkItem(wcb, new object[4] { i, modeSignature[i], mres[i], null });
 			}
 			// WaitAll accepts at most 64 handles and throws on an STA thread, so ExecutionModes
 			// must stay at 64 or fewer.
@@ -391,7 +391,7 @@ namespace AlleNor.Diagnostics
 				{
 					Exception ex = d.LastSerializationException;
 					string value = ((d.Value != null) ? d.Value.OuterXml : string.Empty);
-					throw new Exception("Invalid ExecutionEngineInfo configuration. the string data is: " + d, ex);
+					throw new Exception("Invalid ExecutionEngineInfo configuration. the string data is: " + value, ex);
 				}
 			}
 			catch (Exception ex2)

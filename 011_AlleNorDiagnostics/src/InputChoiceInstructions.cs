@@ -78,6 +78,7 @@ namespace AlleNor.Diagnostics
 			});
 			foreach (InputChoiceInstruction choice in icLocal)
 			{
+				choice.ParentCollection = icLocal;
 				choice.Execute();
 			}
 			return icLocal;
