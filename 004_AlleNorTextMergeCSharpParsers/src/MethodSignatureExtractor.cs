@@ -1,9 +1,7 @@
 namespace AlleNor.TextMerge.CSharpParsers {
     using AlleNor.Collections;
-    using AlleNor.Collections.Generic;
     using AlleNor.Modelling;
     using AlleNor.Modelling.MetaData;
-    using AlleNor.Modelling.MetaData.Collections;
     using AlleNor.TextMerge.MSILLanguages;
     using System;
     using System.Collections.Generic;
@@ -65,7 +63,7 @@ namespace AlleNor.TextMerge.CSharpParsers {
                         cFields.Add(cField);
                     }
                 }
-                methodSignature = new MethodSignature(returnType, text, cFields);
+                methodSignature = new MethodSignature(returnType, text, cFields, DataCentricOperationTypes.None, ModelUsageTypes.Unknown);
                 methodSignatures.Add(methodSignature);
             }
             return methodSignatures;
@@ -187,8 +185,8 @@ namespace AlleNor.TextMerge.CSharpParsers {
                 // The last part is the name, so any '|'-separated parts in between are ignored.
                 var fieldName = classFieldArr[classFieldArr.Length - 1];
                 typeName = MetaType.GetCTSName(typeName);
-                classField = new ClassField(fieldName, typeName, isNullable, isOut);
-                // The constructor takes only isOut, so ref is set afterwards.
+                classField = new ClassField(fieldName, typeName, isNullable, isOut, false, null, false, false, false, null, false, 0, false, false, false, false, false, false, false);
+                // Ref is set afterwards.
                 classField.IsRef = isRef;
             }
             return classField;

@@ -1,6 +1,6 @@
 using System;
 using AlleNor.Configuration.ConfigurationSectionHandlers;
-using AlleNor.Configuration.Sections;
+using static AlleNor.Configuration.Sections;
 
 namespace AlleNor.XMove.ActivityService
 {

@@ -20,6 +20,7 @@ namespace AlleNor.XMove.ActivityService
         Provider = 1,
         Server = 2
     }
+#if DUPLICATE_NOTIFICATIONEVENTARGS // duplicate of NotificationEventArgs.cs, which is the one built
     public class NotificationEventArgs : EventArgs
     {
         public string ActivityName
@@ -30,6 +31,7 @@ namespace AlleNor.XMove.ActivityService
             }
         }
     }
+#endif
 
     public delegate void NotificationEventHandler(object source, NotificationEventArgs e);
 }

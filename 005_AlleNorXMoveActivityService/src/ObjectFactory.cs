@@ -3,8 +3,7 @@ namespace AlleNor.XMove.ActivityService
 	using System;
 	using System.Reflection;
 	using AlleNor.Configuration;
-	using AlleNor.Configuration.Sections;
-	using AlleNor.Configuration.Serialization;
+	using static AlleNor.Configuration.Sections;
 	using AlleNor.Configuration.ConfigurationSectionHandlers;
 
 

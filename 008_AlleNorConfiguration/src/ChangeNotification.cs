@@ -96,8 +96,18 @@ namespace AlleNor.Configuration
 		private void StartClock()
 		{
 			// Set before queueing, so events arriving in the same window join this batch instead
-			// of starting another timer.
-			IsTriggered = true;
+			// of starting another timer. Handlers on other threads may have seen the flag unset
+			// at the same time, so it is tested again under the lock.
+			_TriggerStateGuard.AcquireWriterLock(_NotificationDelay);
+			try
+			{
+				if (_IsTriggered) return;
+				_IsTriggered = true;
+			}
+			finally
+			{
+				_TriggerStateGuard.ReleaseWriterLock();
+			}
 
 			WaitCallback waitCallback = new WaitCallback(SendExternalEvent);
 			ThreadPool.QueueUserWorkItem(waitCallback);

@@ -17,7 +17,7 @@ namespace AlleNor.Configuration
 		public class Section
 		{
 			[Serializable()]
-			[XmlInclude(typeof(Data))]
+			[XmlInclude(typeof(Serialization.XML.Data))]
 			public class Info
 			{
 				[XmlAttribute]
@@ -25,7 +25,7 @@ namespace AlleNor.Configuration
 				[XmlAttribute]
 				public string Value;
 				[XmlElement()]
-				public Data SerializedObject;
+				public Serialization.XML.Data SerializedObject;
 				[XmlElement()]
 				public string Text;
 			}

@@ -20,6 +20,25 @@ namespace AlleNor.DBMS
 		ExecuteSingleRow, //"ExecuteSingleRow"
 		ExecuteNonQuery, //"ExecuteNonQuery
 		ExecuteNonQueryWithRowsAffected,
-		ExecuteNonQueryWithRowCount
+		ExecuteNonQueryWithRowCount,
+		None,
+		Undefined,
+		ReturnNothing,
+		RunStoredProcedure,
+		StoredProc,
+		ResultlessNonQuery,
+		ReadOnlyXml,
+		DBRead,
+		DBScalar,
+		BinaryDBRead,
+		ExecuteDataReader,
+		ExecuteDataReaderSingleRow,
+		ExecuteDataReaderWithOutputParameters,
+		ExecuteDataSet,
+		ExecuteDataTable,
+		ExecuteNonQueryWithReturnValue,
+		ExecuteNonQueryWithSystemReturnValue,
+		ExecuteXmlDocument,
+		ExecuteXmlReaderCommand
 	}
 }

@@ -18,6 +18,13 @@ namespace AlleNor.DBMS
 		Update,
 		Delete,
 		Insert,
-		DDL
+		DDL,
+		None,
+		All,
+		Retrieval,
+		Setup,
+		PostGeneration,
+		PostGenerationRoleSetup,
+		PostGenerationRoleRevocation
 	}
 }

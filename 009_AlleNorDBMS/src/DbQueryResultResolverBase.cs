@@ -91,11 +91,11 @@ namespace AlleNor.DBMS
 				switch (providerFactoryNameOrType)
 				{
 					case "System.Data.SqlClient":
-						t = Type.GetType("AlleNor.DBMS.SqlServer, DbQueryResultResolver");
+						t = Type.GetType("AlleNor.DBMS.SqlServer.DBQueryResultResolver, AlleNor.Modelling");
 						break;
 
 					case "Oracle.DataAccess.Client":
-						t = Type.GetType("AlleNor.DBMS.Oracle, DbQueryResultResolver");
+						t = Type.GetType("AlleNor.DBMS.Oracle.DBQueryResultResolver, AlleNor.Modelling");
 						break;
 					default:
 						t = Type.GetType(providerFactoryNameOrType);

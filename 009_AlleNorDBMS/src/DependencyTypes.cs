@@ -21,6 +21,9 @@ namespace AlleNor.DBMS
 		None = 0,
 		Parent,
 		Child,
-		All
+		All,
+		Required,
+		Dependents,
+		Both
 	}
 }

@@ -18,6 +18,9 @@ namespace AlleNor.DBMS
 		RowNumberBased, //Uses the USP_GET_RECORDPAGING_WITH_ROWNUMBERS (i.e. ROW_NUMBER() calls)
 		SelfContainedRowNumberBased, //Uses the USP_GET_RECORDPAGING_SELFCONTAINED_WITH_ROWNUMBERS (i.e. MIN(SELECT n) calls)
 		PrimaryKeyBased, //Uses the USP_GET_RECORDPAGING (i.e BETWEEN calls)
-		SelfContainedPrimaryKeyBased //Uses the USP_GET_RECORDPAGING_SELFCONTAINED (i.e IN calls)
+		SelfContainedPrimaryKeyBased, //Uses the USP_GET_RECORDPAGING_SELFCONTAINED (i.e IN calls)
+		Linear,
+		NotSupported,
+		ReturnByReference
 	}
 }

@@ -11,7 +11,7 @@ using AlleNor.MetaDataOperations;
 
 #endregion //Using Directives
 
-namespace AlleNor.DBMS
+namespace AlleNor.DBMS.MetaData
 {
 	[Serializable]
 	public class ViewInfo : SchemaObjectInfo

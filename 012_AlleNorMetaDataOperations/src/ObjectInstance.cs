@@ -53,7 +53,7 @@ namespace AlleNor.MetaDataOperations
 		{
 			return _InstanceType.InvokeMember(
 				MethodName,
-				BindingFlags.Static | BindingFlags.InvokeMethod,
+				BindingFlags.Static | BindingFlags.Public | BindingFlags.InvokeMethod,
 				null,
 				_Instance,
 				parameters

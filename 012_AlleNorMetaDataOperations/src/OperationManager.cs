@@ -45,7 +45,7 @@ namespace AlleNor.MetaDataOperations
 					var obj=new ObjectInstance(t, args, false);
 
 					if(!string.IsNullOrEmpty(operation.ReturnValueStoreKey)) {
-						_Registry.Add(operation.ReturnValueStoreKey, obj);
+						_Registry[operation.ReturnValueStoreKey]=obj;
 					}
 					var end=DateTime.UtcNow;
 					result=new OperationResult(OperationResult.StatusType.Success, start, end, operation, null);
@@ -607,12 +607,9 @@ namespace AlleNor.MetaDataOperations
 			} else {
 				result=new List<Operation>();
 
-				foreach(var exclude in excludedCategoryHierarchies) {
-					foreach(var op in masterSet) {
-						//exclude is not null
-						if(!BelongsToHierarchy(op.CategoryHierarchy, exclude)) {
-							result.Add(op);
-						}
+				foreach(var op in masterSet) {
+					if(!excludedCategoryHierarchies.Any(exclude => BelongsToHierarchy(op.CategoryHierarchy, exclude))) {
+						result.Add(op);
 					}
 				}
 			}

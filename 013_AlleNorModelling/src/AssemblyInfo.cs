@@ -11,3 +11,6 @@ using System.Runtime.CompilerServices;
 [assembly: AssemblyCulture("")]
 
 [assembly: AssemblyVersion("3.7.0.0")]
+
+// The tests reach the internal template processing (TemplateProcessor) the page generators use.
+[assembly: InternalsVisibleTo("BackEnd.Tests")]

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Text;
 using AlleNor.Modelling;
 using AlleNor.Serialization;
+using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Modelling.Generators;
 using AlleNor.Diagnostics;
 

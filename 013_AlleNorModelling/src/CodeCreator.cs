@@ -20,6 +20,18 @@ namespace AlleNor.Modelling
         //top level constants
         protected internal const string TEXT_LIST = "List";
         protected internal const string TEXT_MULTIRESULTSET = "MultiResultset";
+        protected internal const string SYMBOL_STATEMENT_END = ";";
+        protected internal const string STATEMENT_END = ";";
+        protected internal const string STATEMENT_ASSIGNMENT = " = ";
+        protected internal const string SYMBOL_DOT = ".";
+        protected internal const char CHAR_DOT = '.';
+        protected internal const string STATEMENT_BLOCK_OPEN = "{";
+        protected internal const string STATEMENT_BLOCK_CLOSE = "}";
+        protected internal const string STATEMENT_ELSE = "else";
+        protected internal const string TEXT_SPACE = " ";
+        protected internal const string TEXT_COMMA_SPACE = ", ";
+        protected internal const string NAME_ACCESSIBILITYLEVEL_PUBLIC = "public";
+        protected internal const string NAME_ACCESSIBILITYLEVEL_INTERNAL = "internal";
 
         protected internal const string TEXT_PLACEHOLDER_FILEHEADER_COMMENT = "//Fileheader Comments " + "00";
         protected internal const string TEXT_PLACEHOLDER_TYPE_DEFINITIONS = "//Type declarations";

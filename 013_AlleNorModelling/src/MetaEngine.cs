@@ -10,6 +10,7 @@ using AlleNor.Data;
 using AlleNor.DBMS;
 using AlleNor.DBMS.MetaData;
 using AlleNor.Serialization;
+using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling
 {
@@ -132,7 +133,7 @@ namespace AlleNor.Modelling
                 {
                     _EntityModel = new EntityModel();
                     _CurrentAssemblyVersion = GetCurrentAssemblyVersion();
-                    _EntityModel.Attributes.Add(ModelAttribute.Create(WellKnownAttributes.EngineAssemblyVersion, _CurrentAssemblyVersion));
+                    _EntityModel.SetAttributeValue(WellKnownAttributes.EngineVersion, _CurrentAssemblyVersion);
                 }
             }
             else
@@ -155,9 +156,9 @@ namespace AlleNor.Modelling
             // Defaults to true when the model attribute is absent or not a valid bool.
             if (!bool.TryParse(_EntityModel.GetAttributeValue(WellKnownAttributes.DbmsSupportsMultipleStatementsPerCall), out _DbmsSupportsMultipleStatementsPerCall))
                 _DbmsSupportsMultipleStatementsPerCall = true;
-            _ParameterPrefix = _EntityModel.GetAttributeValue(WellKnownAttributes.ParameterPrefix);
-            _DbIdentifierQuoteCloseChar = _EntityModel.GetAttributeValue(WellKnownAttributes.DbIdentifierQuoteCloseChar);
-            _DbIdentifierQuoteOpenChar = _EntityModel.GetAttributeValue(WellKnownAttributes.DbIdentifierQuoteOpenChar);
+            _ParameterPrefix = _EntityModel.GetAttributeValue(WellKnownAttributes.DbStatementParameterPrefix);
+            _DbIdentifierQuoteCloseChar = _EntityModel.GetAttributeValue(WellKnownAttributes.DbIdentifierQuoteClose);
+            _DbIdentifierQuoteOpenChar = _EntityModel.GetAttributeValue(WellKnownAttributes.DbIdentifierQuoteOpen);
             _OperationsThatRequireRefCursor = _EntityModel.OperationsThatRequireRefCursor;
         }
 
@@ -169,10 +170,10 @@ namespace AlleNor.Modelling
         private string DeriveShortName(string fullName)
         {
             string shortName = fullName;
-            // Names longer than the limit get a unique short signature. Shorter names are
-            // registered so a generated short name cannot collide with them.
+            // Names longer than the limit are cut to it and made unique by a number. Shorter names
+            // are registered so a generated short name cannot collide with them.
             if (fullName.Length > _ShortEntityNameMaxLength)
-                shortName = _ShortEntityNameManager.GetUniqueSignature(fullName).ToString();
+                shortName = _ShortEntityNameManager.GetUniqueSignature(fullName.Substring(0, _ShortEntityNameMaxLength)).ToString();
             else
                 _ShortEntityNameManager.SetExistingName(fullName);
             return shortName;
@@ -203,14 +204,12 @@ namespace AlleNor.Modelling
                 _DbIdentifierQuoteOpenChar = new string(dbProvider.IdentifierQuoteOpen, 1);
                 _DbmsSupportsMultipleStatementsPerCall = dbProvider.DbmsSupportsMultipleStatementsPerCall;
 
-                // These attributes are appended, not replaced, so calling this more than once adds
-                // repeated entries.
-                _EntityModel.Attributes.Add(ModelAttribute.Create(WellKnownAttributes.ParameterPrefix, _ParameterPrefix));
-                _EntityModel.Attributes.Add(ModelAttribute.Create(WellKnownAttributes.DbIdentifierQuoteCloseChar, _DbIdentifierQuoteCloseChar));
-                _EntityModel.Attributes.Add(ModelAttribute.Create(WellKnownAttributes.DbIdentifierQuoteOpenChar, _DbIdentifierQuoteOpenChar));
-                _EntityModel.Attributes.Add(ModelAttribute.Create(WellKnownAttributes.DbmsSupportsMultipleStatementsPerCall, _DbmsSupportsMultipleStatementsPerCall.ToString()));
-                _EntityModel.Attributes.Add(ModelAttribute.Create(WellKnownAttributes.Server, dbProvider.ActiveServerName));
-                _EntityModel.Attributes.Add(ModelAttribute.Create(WellKnownAttributes.Database, dbProvider.ActiveDBName));
+                _EntityModel.SetAttributeValue(WellKnownAttributes.DbStatementParameterPrefix, _ParameterPrefix);
+                _EntityModel.SetAttributeValue(WellKnownAttributes.DbIdentifierQuoteClose, _DbIdentifierQuoteCloseChar);
+                _EntityModel.SetAttributeValue(WellKnownAttributes.DbIdentifierQuoteOpen, _DbIdentifierQuoteOpenChar);
+                _EntityModel.SetAttributeValue(WellKnownAttributes.DbmsSupportsMultipleStatementsPerCall, _DbmsSupportsMultipleStatementsPerCall.ToString());
+                _EntityModel.SetAttributeValue(WellKnownAttributes.TargetServerName, dbProvider.ActiveServerName);
+                _EntityModel.SetAttributeValue(WellKnownAttributes.TargetDatabaseName, dbProvider.ActiveDBName);
             }
         }
 

@@ -39,7 +39,8 @@ namespace AlleNor.Modelling
 		Unknown,
 		CS,
 		CSC,
-		NotKeyword
+		NotKeyword,
+		IllegalasIdentifier
 	}
 
 	public enum IdentifierCapitalizationStyles

@@ -46,6 +46,24 @@ namespace AlleNor.Modelling
 		OracleVirtualDbSPGenerator,
 		SqlSrvVirtualDbSPGenerator,
 		WCFGenerator,
-		WSFilesGenerator
+		WSFilesGenerator,
+		// Names the generators use: their EngineName values and attribute groups.
+		SqlEntityModelGenerator,
+		OracleTableGroupsDesigner,
+		Stored_Procedures,
+		DBSelectAgent,
+		ClassInterface,
+		GenASMX,
+		WCFPublicationEngine,
+		ASPUI,
+		ASPSiteMap,
+		AspCodeBehind,
+		AspNetUI40,
+		CachingProvider,
+		SpecificDataProviderEngine,
+		BLL,
+		EntityClassGenerator,
+		DataLayer,
+		BusinessLayer
 	}
 }

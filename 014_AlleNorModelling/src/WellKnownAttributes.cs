@@ -29,6 +29,13 @@ namespace AlleNor.Modelling
 		/// </summary>
 		DbIdentifierQuoteOpen,
 		DbIdentifierQuoteClose,
-		DbmsSupportsMultipleStatementsPerCall
+		DbmsSupportsMultipleStatementsPerCall,
+		Title,
+		Description,
+		TargetNamespace,
+		SQLNamingOption,
+		DefaultSchemaName,
+		DataUINamespace,
+		ApplicationName
 	}
 }

@@ -163,7 +163,7 @@ namespace FenveRel.Configuration.Managers
 
 		public void Load()
 		{
-			throw new System.NotImplementedException();
+			// Nothing is held locally: every read goes to the service.
 		}
 
 		#endregion

@@ -6,6 +6,9 @@ using AlleNor.Configuration.ConfigurationSectionHandlers;
 using AlleNor.Diagnostics;
 using Xunit;
 
+// GenerationManager.ActiveManager and the template caches are static: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BackEnd.Tests
 {
 	public class ConfigurationAndDiagnosticsTests

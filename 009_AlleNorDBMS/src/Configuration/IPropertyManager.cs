@@ -15,7 +15,8 @@ namespace AlleNor.DBMS.Configuration
 	{
 		Unknown,
 		Save,
-		Remove
+		Remove,
+		Final
 	}
 
 	/// <summary>

@@ -1,7 +1,6 @@
 #region Using Directives
 
 using System.Xml.Serialization;
-using AlleNor.Serializers;
 using AlleNor.Collections;
 using AlleNor.Modelling;
 
@@ -20,6 +19,10 @@ namespace AlleNor.DBMS.Configuration
 		Unknown,
 		CachedServer,
 		ServerOnly,
-		LocalOnly
+		LocalOnly,
+		none,
+		App,
+		Sibling,
+		SiblingCached
 	}
 }

@@ -3,7 +3,6 @@
 using System;
 using AlleNor.Collections;
 using AlleNor.DBMS.Configuration;
-using AlleNor.DBMS.Linq;
 using AlleNor.DBMS.MetaData;
 using AlleNor.MetaDataOperations;
 using AlleNor.Modelling;
@@ -20,7 +19,15 @@ namespace AlleNor.DBMS.MetaData
 		System,
 		PagingInfrastructure,
 		Messaging,
-		UI
+		UI,
+		None,
+		PagingAndSorting,
+		AutoGen,
+		Filter,
+		Selector,
+		CollectionSortOption,
+		PagingInfo,
+		BizEntityCollection
 	}
 }
 
@@ -54,7 +61,10 @@ namespace AlleNor.DBMS.MetaData
 		None,
 		Start,
 		Middle,
-		End
+		End,
+		RangeStart,
+		StartOfRange,
+		EndOfRange
 	}
 
 	/// <summary>
@@ -65,7 +75,13 @@ namespace AlleNor.DBMS.MetaData
 		Unknown,
 		Many,
 		One,
-		Zero
+		Zero,
+		OneToMany,
+		ManyToOne,
+		Parent,
+		Child,
+		ParentToChild,
+		ChildToParent
 	}
 
 	/// <summary>
@@ -78,7 +94,23 @@ namespace AlleNor.DBMS.MetaData
 		Like,
 		Contains,
 		ContainsLike,
-		Equals
+		Equals,
+		Default,
+		NotConstrained,
+		Numeric,
+		NumericBool,
+		NumericText,
+		Alphanumeric,
+		Text,
+		Custom,
+		AlwaysSearchable,
+		Unsearchable,
+		Indexable,
+		FreeTextSearch,
+		IndexableFreeTextSearch,
+		FullTextSearchDoesNotContain,
+		FullContent,
+		ContainingAlphaAndOrNumeralContent
 	}
 
 	/// <summary>
@@ -93,6 +125,8 @@ namespace AlleNor.DBMS.MetaData
 		/// </summary>
 		None = 0,
 		Union,
-		Intersection
+		Intersection,
+		MatchAny,
+		MatchAll
 	}
 }

@@ -25,7 +25,11 @@ namespace AlleNor.DBMS.MetaData
 			Column,
 			View,
 			StoredProcedure,
-			Database
+			Database,
+			ByTable,
+			ByField,
+			PassiveCode,
+			TableUsageCode
 		}
 
 		/// <summary>
@@ -55,7 +59,10 @@ namespace AlleNor.DBMS.MetaData
 			InsteadOfInsert,
 			InsteadOfSelect,
 			InsteadOfUpdate,
-			InsteadOfDelete
+			InsteadOfDelete,
+			CustomQuery,
+			ManyToManyResolution,
+			QueryDescriptors
 		}
 
 		#endregion

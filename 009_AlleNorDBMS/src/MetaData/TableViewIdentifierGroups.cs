@@ -2,6 +2,7 @@
 
 using System.Xml.Serialization;
 using AlleNor.Collections;
+using AlleNor.Modelling.MetaData;
 
 #endregion //Using Directives
 

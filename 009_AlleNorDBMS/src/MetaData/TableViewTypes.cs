@@ -11,6 +11,9 @@ namespace AlleNor.DBMS.MetaData
 		None,
 		DBTable,
 		DBView,
-		VirtualView
+		VirtualView,
+		UserDefinedType,
+		JsonString,
+		EnumCombo
 	}
 }

@@ -10,6 +10,7 @@ using System.IO;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Describes a text generation engine that can output a web service (ASMX) 
     /// given a .modelling collection of classes and stored procedures.
@@ -103,17 +104,17 @@ namespace AlleNor.Modelling.Generators
             serviceName = string.IsNullOrEmpty(serviceName) ? this.ServiceName : serviceName;
 
             if (!string.IsNullOrEmpty(serviceNamespace))
-                webServiceAttrib.AddParameter("Namespace", serviceNamespace, quoteParameterValue: true);
+                webServiceAttrib.AddParameter("Namespace", serviceNamespace, useQuotes: true);
             // The description comes only from this generator and never from the serviceDescription
             // argument.
             if (!string.IsNullOrEmpty(this.ServiceDescription))
-                webServiceAttrib.AddParameter("Description", this.ServiceDescription, quoteParameterValue: true);
+                webServiceAttrib.AddParameter("Description", this.ServiceDescription, useQuotes: true);
             if (!string.IsNullOrEmpty(serviceName))
-                webServiceAttrib.AddParameter("Name", serviceName, quoteParameterValue: true);
+                webServiceAttrib.AddParameter("Name", serviceName, useQuotes: true);
 
             var webSoapAttrib = new CodeAttribute("WebServiceBinding");
             // BasicProfile1_1 is an enum member, so it is written unquoted.
-            webSoapAttrib.AddParameter("ConformsTo", "WsiProfiles.BasicProfile1_1", quoteParameterValue: false);
+            webSoapAttrib.AddParameter("ConformsTo", "WsiProfiles.BasicProfile1_1", useQuotes: false);
             output.Add(webServiceAttrib);
             output.Add(webSoapAttrib);
             return output;

@@ -10,6 +10,7 @@ using M = AlleNor.Modelling.Generators.AspNetLayerFiles;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Generates structured asp.net related files
     /// </summary>
@@ -113,7 +114,7 @@ namespace AlleNor.Modelling.Generators
 
             //------------------config files---------------------
             //asp.net app settings file and the web.config custom section
-            string txt = ProcessConfigAppSettingsFile(M.ResourceManager.GetString(GetConfigFileResxKey(AppConfigFileTypes.AspNetUI)));
+            string txt = ProcessConfigAppSettingsFile(M.ResourceManager.GetString(GetConfigFileResxKey(AppConfigFileTypes.WebConfig)));
 
             //if only model layer is selected skip generating the web.config
             if (generateBasicUISupport)

@@ -9,12 +9,12 @@ using System.Runtime.CompilerServices;
 
 using AlleNor;
 using AlleNor.DBMS;
-using AlleNor.Modelling.HandlerFramework;
 using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Modelling.MetaData;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Generates the web UI pages for each entity: a form page, a details page and one page per
     /// primary search or per distinct update-style operation, and registers a site node for each
@@ -110,7 +110,7 @@ namespace AlleNor.Modelling.Generators
             GenerationManager.ActiveManager.Context["65A54BE24B694ddd8A12B7C290F648BA"] = config;
 
             // Specific persistent Generator
-            GenerationManager.ActiveManager.Context[KnownGenerators.AdoNet.ToString()] = this;
+            GenerationManager.ActiveManager.Context[KnownGenerators.ASPContentPageGenerator.ToString()] = this;
 
             TemplateProcessor.InitializeContext("AspTemplatesInfo_Ctx", ActivityMessages);
 
@@ -147,7 +147,7 @@ namespace AlleNor.Modelling.Generators
 
         public override KnownGenerators EngineName
         {
-            get { return KnownGenerators.AdoNet; }
+            get { return KnownGenerators.ASPContentPageGenerator; }
         }
 
         public override List<OutputStatement> Execute()
@@ -321,7 +321,7 @@ namespace AlleNor.Modelling.Generators
                                     // A search counts only when it is the primary search. Searches
                                     // are added without the RootQueryId duplicate check that
                                     // update-style operations get.
-                                    if (ms.UsageType.Is(ModelUsageTypes.PrimarySearch) == false)
+                                    if (Flags.Is(ms.UsageType, ModelUsageTypes.PrimarySearch) == false)
                                     {
                                         // Must be related child, skip it.
                                         continue;
@@ -338,7 +338,7 @@ namespace AlleNor.Modelling.Generators
                                 {
                                     // Update-style operations are skipped when they belong to a
                                     // related parent, or when their root query already has a page.
-                                    if (ms.UsageType.Is(ModelUsageTypes.RelatedParent) || idList.Contains(ms.RootQueryId))
+                                    if (Flags.Is(ms.UsageType, ModelUsageTypes.RelatedParent) || idList.Contains(ms.RootQueryId))
                                     {
                                         continue;
                                     }

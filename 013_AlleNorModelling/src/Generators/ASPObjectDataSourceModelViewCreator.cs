@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using AlleNor.Modelling.MetaData;
-using AlleNor.Modelling.Toolkit;
 
 namespace AlleNor.Modelling.Generators
 {
@@ -14,7 +13,7 @@ namespace AlleNor.Modelling.Generators
         #region Properties
 
 
-        private CodeExpressionContext _ClassExpressionContext = null;
+        private CodeExpressionContext _ClassExpressionContext;
         public CodeExpressionContext ClassExpressionContext
         {
             get { return _ClassExpressionContext; }

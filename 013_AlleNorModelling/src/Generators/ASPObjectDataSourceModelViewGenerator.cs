@@ -2,12 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using AlleNor.Modelling.MetaData;
-using RuntimeStatements;
+using static AlleNor.Modelling.Generators.RuntimeStatements;
 using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Modelling.TypeMapping;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Emits one model-view class per primary-model class, plus an optional intercept partial class
     /// for each.

@@ -6,6 +6,7 @@ using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     public class ASPSiteMapGenerator : RuntimeStatements
     {
 

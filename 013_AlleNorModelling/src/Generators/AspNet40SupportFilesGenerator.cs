@@ -3,10 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using AlleNor.Modelling.GenerationManagement;
-using AlleNor.Modelling.GenerationManagement.CodeSnippets;
 using AlleNor.Modelling.MetaData;
 
 namespace AlleNor.Modelling.Generators {
+  using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
   public class AspNet40SupportFilesGenerator : RuntimeStatements
   {
     public const string PLACEHOLDER_INFO_AND_ACTIVITIES = "<InfoAndActivities/>";

@@ -6,10 +6,10 @@ using System.Data.SqlTypes;
 using System.Reflection;
 using System.Text;
 using AlleNor;
-using AlleNor.Data.Validation;
 using AlleNor.DBMS.MetaData;
 using AlleNor.Modelling.MetaData;
 using AlleNor.Modelling.TypeMapping;
+using AlleNor.Modelling.GenerationManagement;
 
 #endregion
 

@@ -5,7 +5,6 @@ using AlleNor.Modelling.MetaData;
 using AlleNor.Serialization;
 using AlleNor;
 using AlleNor.Modelling.TypeMapping;
-using AlleNor.Data.Persistor;
 using AlleNor.Diagnostics;
 using AlleNor.DBMS;
 using AlleNor.Data;
@@ -108,7 +107,7 @@ namespace AlleNor.Modelling.Generators
 
         #region constructors
         /// <summary>
-        /// statementType must be Delete, Insert, Update, Select or SelectAggregate. The lines after
+        /// statementType must be Delete, Insert, Update or Query. The lines after
         /// the switch dereference the generator it creates.
         /// </summary>
         public BaseDBStoredProcedures(AlleNor.Modelling.GenerationManagement.Configuration config
@@ -137,8 +136,7 @@ namespace AlleNor.Modelling.Generators
                 case DBStatementClassifications.Update:
                     _DBStatementGenerator = new DBUpdateStatements(entityModelXML, entityModel, config);
                     break;
-                case DBStatementClassifications.Select:
-                case DBStatementClassifications.SelectAggregate:
+                case DBStatementClassifications.Query:
                     _DBStatementGenerator = new DBSelectStatements(entityModelXML, entityModel, config);
                     break;
             }
@@ -152,8 +150,8 @@ namespace AlleNor.Modelling.Generators
             }
 
             _ActivityMessages = _DBStatementGenerator.ActivityMessages;
-            _DbIdentifierQuoteClose = _DBStatementGenerator.EntityModel.GetAttributeValue(WellKnownAttributes.DbmsIdentifierCloseQuote);
-            _DbIdentifierQuoteOpen = _DBStatementGenerator.EntityModel.GetAttributeValue(WellKnownAttributes.DbmsIdentifierOpenQuote);
+            _DbIdentifierQuoteClose = _DBStatementGenerator.EntityModel.GetAttributeValue(WellKnownAttributes.DbIdentifierQuoteClose);
+            _DbIdentifierQuoteOpen = _DBStatementGenerator.EntityModel.GetAttributeValue(WellKnownAttributes.DbIdentifierQuoteOpen);
         }
 
         #endregion
@@ -503,7 +501,7 @@ namespace AlleNor.Modelling.Generators
                 // "Messages.Xml" suffix.
                 String fileName = _DBStatementGenerator.EngineName.ToString() + "Messages.Xml";
                 String content = XmlSerializer.SerializeToUTF8(this._ActivityMessages);
-                return new OutputStatement(content, fileName, fileName);
+                return new OutputStatement(content, fileName, fileName, null);
             }
         }
 

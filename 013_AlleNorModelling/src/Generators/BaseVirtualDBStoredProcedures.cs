@@ -14,6 +14,7 @@ using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Base class that derives stored procedure names for every statement a generator produces and
     /// records each one on its entity. It then writes all procedure texts into a single XML or RESX
@@ -179,7 +180,7 @@ namespace AlleNor.Modelling.Generators
                         break;
 
                     // All is given only the select generator.
-                    case DBStatementClassifications.Select:
+                    case DBStatementClassifications.Query:
                     case DBStatementClassifications.All:
                         generators[i] = new DBSelectStatements(entityModelXML,
                             entityModel, config);

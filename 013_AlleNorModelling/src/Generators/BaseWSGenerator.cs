@@ -9,6 +9,7 @@ using AlleNor.Modelling.MetaData;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     public abstract class BaseWSGenerator: RuntimeStatements
     {
 

@@ -9,13 +9,13 @@ using System.Reflection;
 using AlleNor;
 using AlleNor.DBMS;
 
-using AlleNor.Modelling.HandlerFramework;
 using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Modelling.MetaData;
 using AlleNor.Diagnostics;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Generates the business entity classes from the PrimaryData classes. For each class it emits
     /// a generated part, an optional empty partial class and an optional intercept part, followed
@@ -35,6 +35,9 @@ namespace AlleNor.Modelling.Generators
         #endregion
         private string _RootNamespace;
         #region ApplicationLayers
+
+        // The data and business layers always build as class libraries.
+        public override bool UseClassLibrary { get { return true; } }
 
         public override ApplicationLayers ApplicationLayer
         {
@@ -58,7 +61,7 @@ namespace AlleNor.Modelling.Generators
             // throws.
             if (string.IsNullOrEmpty(_RootNamespace))
             {
-                string pdNS = EntityModel.GetAttributeValue(WellKnownAttributes.PrimaryNamespace);
+                string pdNS = EntityModel.GetAttributeValue(WellKnownAttributes.PrimaryDataNamespace);
                 InputValidator.InvalidOperationIfNullOrEmptyCheck(pdNS, "PrimaryBusinessNamespace not configured and the PrimaryDataNamespace not assigned in the EntityModel");
                  _RootNamespace = pdNS + ".Business";
             }
@@ -348,7 +351,7 @@ namespace AlleNor.Modelling.Generators
                 }
 
                 ClassStatement<RuntimeClass> partialInterceptClass;
-                if (GetInterceptPartialClass(primaryPartialClass, out partialInterceptClass, primaryPartialClass, eg.GetContainerPath(TEXT_INTERCEPTS_PATH)))
+                if (GetInterceptPartialClass(primaryPartialClass, out partialInterceptClass, primaryPartialClass, eg.GetContainerPath(TEXT_INTERCEPTS_PATH), null, null, null))
                 {
                     statements.Add(partialInterceptClass);
                 }

@@ -1,6 +1,7 @@
 namespace AlleNor.Modelling.Generators
 {
     using System;
+    using Attribute = AlleNor.Modelling.Attribute;
     using System.Collections.Generic;
     using System.Text;
 
@@ -414,7 +415,7 @@ namespace AlleNor.Modelling.Generators
                 {
                     bizMethod.SetId();
                 }
-                base.AppendClassMember(businessMethodStatement, ClassMainLine);
+                AppendClassMember(businessMethodStatement, ClassMainLine);
             }
 
             foreach (MethodSignature iMs in this._DataProviderCustomNonQueryWithRowCountMethod)
@@ -428,7 +429,7 @@ namespace AlleNor.Modelling.Generators
                 {
                     bizMethod.SetId();
                 }
-                base.AppendClassMember(businessMethodStatement, ClassMainLine);
+                AppendClassMember(businessMethodStatement, ClassMainLine);
             }
 
             foreach (MethodSignature iMs in this._DataProviderCustomNonQueryWithRowsAffectedMethod)
@@ -442,7 +443,7 @@ namespace AlleNor.Modelling.Generators
                 {
                     bizMethod.SetId();
                 }
-                base.AppendClassMember(businessMethodStatement, ClassMainLine);
+                AppendClassMember(businessMethodStatement, ClassMainLine);
             }
 
             #endregion
@@ -1995,7 +1996,7 @@ namespace AlleNor.Modelling.Generators
                         List<ExtendedAttribute> getInstanceNameMap = CreateNameMap(refAndOutputFields, bizGetInstanceMethod, cf.Name);
                         
                         StringBuilder sb = bizGetInstanceMethod.GetMethodCallStatement(null, MethodSignature.ParameterInputTypes.Parameter, getInstanceNameMap);
-                        sb.Insert(0, bizGetInstanceMethod.ReturnType.GetDeclarationAssignment(bizGetInstanceVariableName,false,false));
+                        sb.Insert(0, bizGetInstanceMethod.ReturnType.GetDeclarationAssignment(bizGetInstanceVariableName,false,false, null));
                         sb.Insert(0, SPACING_METHODSTATEMENT);
                         sb.Append(';');
 
@@ -2674,7 +2675,7 @@ namespace AlleNor.Modelling.Generators
             // The collection is inserted at index 0 to match the layout written to the cache
             // array, where the list comes first and the outputs follow. Unpacking reads from
             // offset 0 in the same order.
-            outputParams.Insert(0, new ClassField(NAME_ITEM_COLLECTION, entityCollectionName));
+            outputParams.Insert(0, new ClassField(NAME_ITEM_COLLECTION, entityCollectionName, false, false, false, null, false, false, false, null, false, 0, false, false, false, false, false, false, false));
 
             IncludeAssignFromObjectArrayText(outputParams, NAME_CACHED_SET, 0, mainLine, SPACING_SUBMETHODSTATEMENT);
 
@@ -2815,7 +2816,7 @@ namespace AlleNor.Modelling.Generators
 
             List<ClassField> outputParams = new List<ClassField>(dataProviderMethod.FilterParameterList(MethodSignature.ParameterProcessingTypes.OutParameters));
 
-            outputParams.Insert(0, new ClassField(NAME_COLLECTIONITEM, entityTypeName));
+            outputParams.Insert(0, new ClassField(NAME_COLLECTIONITEM, entityTypeName, false, false, false, null, false, false, false, null, false, 0, false, false, false, false, false, false, false));
 
             IncludeAssignFromObjectArrayText(outputParams, NAME_CACHED_SET, 0, mainLine, SPACING_SUBMETHODSTATEMENT);
             mainLine.AppendLine();

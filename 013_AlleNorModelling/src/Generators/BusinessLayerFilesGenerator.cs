@@ -6,6 +6,7 @@ using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 	/// <summary>
 	/// Generates discrete files used by the BusinessLayer service.
 	/// </summary>
@@ -36,7 +37,7 @@ namespace AlleNor.Modelling.Generators
 		{
 			get
 			{
-				return Modelling.GenerationManagement.KnownGenerators.BusinessLayer;
+				return KnownGenerators.BusinessLayer;
 			}
 		}
 

@@ -1,7 +1,7 @@
 using AlleNor.Diagnostics;
 using AlleNor.DBMS.MetaData;
 using AlleNor.Modelling.MetaData;
-using RuntimeStatements;
+using static AlleNor.Modelling.Generators.RuntimeStatements;
 using System;
 using System.Collections.Generic;
 using System.Text;

@@ -7,6 +7,7 @@ using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Modelling;
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Generates classes for the business layer of an AlleNor Framework Application
     /// </summary>
@@ -45,6 +46,9 @@ namespace AlleNor.Modelling.Generators
         #region properties
         public string RootNamespace { get { return _RootBusinessNamespace; } }
 
+        // The data and business layers always build as class libraries.
+        public override bool UseClassLibrary { get { return true; } }
+
         public override ApplicationLayers ApplicationLayer { get { return ApplicationLayers.BusinessService; } }
 
         public override KnownGenerators EngineName { get { return KnownGenerators.BLL; } }
@@ -71,7 +75,7 @@ namespace AlleNor.Modelling.Generators
             InputValidator.ArgumentNullOrEmptyCheck(config.PagingInfoClassName, "Configuration.PagingInfoClassName");
 
             _BusinessServiceClassName = config.BusinessServiceClassName;
-            _RootBusinessNamespace = EntityModel.GetAttributeValue(WellKnownAttributes.BusinessNamespace);
+            _RootBusinessNamespace = EntityModel.GetAttributeValue(WellKnownAttributes.PrimaryBusinessNamespace);
             // The namespace comes from the model's attribute rather than the configuration, so a
             // model without BusinessNamespace cannot be generated.
             InputValidator.InvalidOperationIfNullOrEmptyCheck(_RootBusinessNamespace, "BusinessNamespace must be assigned");

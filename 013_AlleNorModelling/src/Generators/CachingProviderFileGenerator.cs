@@ -2,9 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using AlleNor.Modelling.GenerationManagement;
+using AlleNor.Modelling.MetaData;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Describes a text generation engine that outputs the caching provider class file of the data layer.
     /// </summary>
@@ -15,6 +17,9 @@ namespace AlleNor.Modelling.Generators
         /// class name is never substituted.
         /// </summary>
         internal const string PLACEHOLDER_CACHEMANAGER_CLASSNAME = "/* -- CacheManagerClassName -- */";
+
+        // The data and business layers always build as class libraries.
+        public override bool UseClassLibrary { get { return true; } }
 
         public override ApplicationLayers ApplicationLayer
         {

@@ -1,14 +1,11 @@
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 	using System;
     using System.Text;
 	using System.Collections.Generic;
-	using AlleNor.Core;
-	using AlleNor.Core.Utilities;
 	using AlleNor.Diagnostics;
 	using AlleNor.Data;
-    using AlleNor.Data.Utility;
-    using AlleNor.Diagnostics.Logging;
 	using AlleNor.DBMS;
 	using AlleNor.DBMS.MetaData;
 	using AlleNor.DBMS.Oracle;
@@ -28,6 +25,9 @@ namespace AlleNor.Modelling.Generators
         const string METHOD_INDENT = "            ";
         private BaseClassCreator _ClassCreator;
 
+
+        // The data and business layers always build as class libraries.
+        public override bool UseClassLibrary { get { return true; } }
 
         public override ApplicationLayers ApplicationLayer { get { return ApplicationLayers.GeneratedObjects; } }
         public ChangeNotificationWatchGenerator(

@@ -7,6 +7,7 @@ using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     public class ClassInterfaceGenerator : RuntimeStatements
     {
         /// <summary>
@@ -67,6 +68,9 @@ namespace AlleNor.Modelling.Generators
 
 
         private IList<ClassIdentity> _TargetClasses;
+
+        // The data and business layers always build as class libraries.
+        public override bool UseClassLibrary { get { return true; } }
 
         public override ApplicationLayers ApplicationLayer
         {

@@ -11,6 +11,7 @@ using AlleNor.Modelling;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     public class DBDeleteStatements : SQLStatementGenerator
     {
         public override KnownGenerators EngineName
@@ -162,7 +163,7 @@ namespace AlleNor.Modelling.Generators
                             DataCentricOperationTypes.SetRow,
                             DBParameter.GetDBParameter<DataColumn>(tv.FindColumns(tv.PrimaryKey),ParameterPrefix),
                             getDeleteQueryName,
-                            VirtualLocation
+                            VirtualLocation, CommandExecutionTypes.ExecuteNonQuery, null
                             ));
                         //Delete child in hierarchy table only
                         StringBuilder setDeleteQueryName = GetObjectName(tv, null);
@@ -173,7 +174,7 @@ namespace AlleNor.Modelling.Generators
                             DataCentricOperationTypes.Delete,
                             new List<DBParameter>(),
                             setDeleteQueryName,
-                            VirtualLocation
+                            VirtualLocation, CommandExecutionTypes.ExecuteNonQuery, null
                             ));
 
                         if (relatedTables != null)
@@ -264,7 +265,7 @@ namespace AlleNor.Modelling.Generators
                             rel,
                             DBParameter.GetDBParameter<DataColumn>(metaTable.FindColumns(rel.GetIncludedColumnNames()),ParameterPrefix),
                             relatedTableQueryName,
-                            VirtualLocation
+                            VirtualLocation, CommandExecutionTypes.ExecuteNonQuery, null
                             ));
                         pKIdx++;
                     }

@@ -3,6 +3,7 @@ using AlleNor.Modelling.MetaData;
 
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 	using System;
 	using System.Collections.Generic;
 	using System.Text;
@@ -82,7 +83,7 @@ namespace AlleNor.Modelling.Generators
 			List <DBParameter> inputParameters)
 		{
 			sql.Append (TEXT_INSERT).Append (" ")
-				.Append (targetTable.GetQueryExpressionName (DBStatementClassifications.DML_Insert))
+				.Append (targetTable.GetQueryExpressionName (DBStatementClassifications.Insert))
 				.Append (" ( ").Append (GetColumnList<DBParameter>(targetTable.IdentifierQuoteOpen, targetTable.IdentifierQuoteClose, inputParameters)).Append (" ) ")
 				.AppendLine ()
 				.Append (TEXT_VALUES).Append (" ( ").Append (this.GetParameterList (inputParameters)).Append (" ) ");
@@ -114,9 +115,9 @@ namespace AlleNor.Modelling.Generators
 					
 					case DataStoreTypes.DB2:
 						
-					case DataStoreTypes.MySql:
+					case DataStoreTypes.DbmsMySQL:
 					
-					case DataStoreTypes.Postgres:
+					case DataStoreTypes.DbmsPostgreSQL:
 
 					case DataStoreTypes.SapDB:
 
@@ -126,13 +127,13 @@ namespace AlleNor.Modelling.Generators
 
 						break;
 					
-					case DataStoreTypes.Oracle:
+					case DataStoreTypes.DbmsOracle:
                         
 						sql
                             .AppendFormat("RETURNING {0} INTO {1}", identityCol.DataSourceName, cleanName.ParameterName);
 						break;
 						
-					case DataStoreTypes.MsSql:
+					case DataStoreTypes.DbmsSQLServer:
                         
 						sql
 							.AppendLine ()
@@ -186,7 +187,7 @@ namespace AlleNor.Modelling.Generators
 					}
 					tmpInsertBlock.AppendLine ();
 					tmpInsertBlock.Append (TEXT_INSERT).Append (" ")
-						.Append (t.GetQueryExpressionName (DBStatementClassifications.DML_Insert))
+						.Append (t.GetQueryExpressionName (DBStatementClassifications.Insert))
 						.Append (" ( ").Append (GetColumnList<DBParameter>(t.IdentifierQuoteOpen, t.IdentifierQuoteClose, insertableCols)).Append (" ) ")
 						.AppendLine ()
 						.Append (TEXT_SELECT).Append (' ').Append (this.GetParameterList (insertableCols)).Append (' ')
@@ -296,7 +297,7 @@ namespace AlleNor.Modelling.Generators
 			if (temporaryInserterQuery.Length > 0)
 			{
 				WriteTransactionTemplate (tmpQuery);
-				tmpQuery.Replace (DBStatementGeneratorBase.PLACEHOLDER_TRANSACTIONBODY, temporaryInserterQuery.ToString ());
+				tmpQuery.Replace (DBStatementGenerator.PLACEHOLDER_TRANSACTIONBODY, temporaryInserterQuery.ToString ());
 			}
 			
 			target = tmpQuery;
@@ -311,11 +312,11 @@ namespace AlleNor.Modelling.Generators
 					
 				case DataStoreTypes.DB2:
 					
-				case DataStoreTypes.MsSql:
+				case DataStoreTypes.DbmsSQLServer:
 					
-				case DataStoreTypes.MySql:
+				case DataStoreTypes.DbmsMySQL:
 					
-				case DataStoreTypes.Postgres:
+				case DataStoreTypes.DbmsPostgreSQL:
 
 				case DataStoreTypes.SapDB:
 
@@ -325,7 +326,7 @@ namespace AlleNor.Modelling.Generators
 
 					return;
 				
-				case DataStoreTypes.Oracle:
+				case DataStoreTypes.DbmsOracle:
 					// Placed after FROM dual and the WHERE clause, because Oracle takes RETURNING
 					// at the end of the insert.
 					tmpInsertBlock.AppendFormat ("{0} {1} {2} {3}", TEXT_RETURNING, idCol.DataSourceName, TEXT_INTO, identityOutputParameter.Name);
@@ -347,11 +348,11 @@ namespace AlleNor.Modelling.Generators
 				case DataStoreTypes.DB2:
 					
 
-				case DataStoreTypes.MsSql:
+				case DataStoreTypes.DbmsSQLServer:
 
-				case DataStoreTypes.MySql:
+				case DataStoreTypes.DbmsMySQL:
 
-				case DataStoreTypes.Postgres:
+				case DataStoreTypes.DbmsPostgreSQL:
 
 				case DataStoreTypes.SapDB:
 
@@ -361,7 +362,7 @@ namespace AlleNor.Modelling.Generators
 
 					return;
 					
-				case DataStoreTypes.Oracle:
+				case DataStoreTypes.DbmsOracle:
 					tmpInsertBlock.AppendLine("FROM dual");
 					break;
 			}
@@ -371,7 +372,7 @@ namespace AlleNor.Modelling.Generators
 		private void WriteTransactionTemplate (StringBuilder target)
 		{
 			// Looks up a resource named after the store type, for example
-			// "MsSqlSP_TEMPLATE_TRANSACTION_STRUCTURE". The template has to contain the
+			// "DbmsSQLServerSP_TEMPLATE_TRANSACTION_STRUCTURE". The template has to contain the
 			// transaction body placeholder.
 			string tmpl = string.Format ("{0}{1}", Config.DataStoreType.ToString (), "SP_TEMPLATE_TRANSACTION_STRUCTURE");
 			target.Append (QueriesAndMethods.ResourceManager.GetString (tmpl));
@@ -388,11 +389,11 @@ namespace AlleNor.Modelling.Generators
 					
 				case DataStoreTypes.DB2:
 					
-				case DataStoreTypes.Oracle:
+				case DataStoreTypes.DbmsOracle:
 					
-				case DataStoreTypes.MySql:
+				case DataStoreTypes.DbmsMySQL:
 					
-				case DataStoreTypes.Postgres:
+				case DataStoreTypes.DbmsPostgreSQL:
 
 				case DataStoreTypes.SapDB:
 
@@ -402,7 +403,7 @@ namespace AlleNor.Modelling.Generators
 
 					return;
 				
-				case DataStoreTypes.MsSql:
+				case DataStoreTypes.DbmsSQLServer:
 					tmpQuery.AppendLine(QueriesAndMethods.ResourceManager.GetString(erCheckTmpl));
 					break;
 			}
@@ -427,9 +428,9 @@ namespace AlleNor.Modelling.Generators
 			{
 				case DataStoreTypes.DB2:
 
-				case DataStoreTypes.Oracle:
+				case DataStoreTypes.DbmsOracle:
 
-				case DataStoreTypes.Postgres:
+				case DataStoreTypes.DbmsPostgreSQL:
 
 				case DataStoreTypes.SQLite:
 
@@ -439,7 +440,7 @@ namespace AlleNor.Modelling.Generators
 
 					break;
 					
-				case DataStoreTypes.MsSql:
+				case DataStoreTypes.DbmsSQLServer:
 					getIdStatement = this._IdentityFunctionTemplate.Replace (PLACEHOLDER_CLEANPARAMNAME, cleanName);
 					break;
 
@@ -447,7 +448,7 @@ namespace AlleNor.Modelling.Generators
 
 
 
-				case DataStoreTypes.MySql:
+				case DataStoreTypes.DbmsMySQL:
 					break;
 			}
 			return getIdStatement;
@@ -467,13 +468,13 @@ namespace AlleNor.Modelling.Generators
 			if (NonIdentityColumns.Count > 0)
 			{
                 
-				tmpQuery.Append (this.ProcessParameter (NonIdentityColumns[0].GetValueExpression (DBStatementClassifications.DML_Insert)));
+				tmpQuery.Append (this.ProcessParameter (NonIdentityColumns[0].GetValueExpression (DBStatementClassifications.Insert)));
                 
 				for (int i = 1; i < NonIdentityColumns.Count; i++)
 				{
 					
 					tmpQuery.Append (", ")
-						.Append (this.ProcessParameter (NonIdentityColumns[i].GetValueExpression (DBStatementClassifications.DML_Insert)));
+						.Append (this.ProcessParameter (NonIdentityColumns[i].GetValueExpression (DBStatementClassifications.Insert)));
 				}
 			}
 			
@@ -555,5 +556,10 @@ namespace AlleNor.Modelling.Generators
 		#endregion
 		#region SQL custom types
 		#endregion
+
+		// Inserts return no rowset, so they need no cursor parameter.
+		protected override void AddAdditionalParameters(TableStatement ts)
+		{
+		}
 	}
 }

@@ -3,7 +3,6 @@ using System.Text;
 using System.Data;
 using System.Collections.Generic;
 using AlleNor.Text;
-using ObjConverter = AlleNor.Modelling.Generators.DataConverters.BaseConverter;
 
 using TableView = AlleNor.Modelling.MetaData.TableView;
 using EntityModel = AlleNor.Modelling.MetaData.EntityModel;
@@ -11,11 +10,8 @@ using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 
 using DataColumn = AlleNor.DBMS.MetaData.DataColumn;
 using DBRelationship = AlleNor.DBMS.MetaData.DBRelationship;
-using DataCentricOperationTypes = AlleNor.DBMS.DataCentricOperationTypes;
-using ColumnPairCardinalities = AlleNor.DBMS.MetaData.ColumnPairCardinalities;
+using DataCentricOperationTypes = AlleNor.Modelling.DataCentricOperationTypes;
 using ColumnPair = AlleNor.DBMS.MetaData.ColumnPair;
-using DataItem = AlleNor.Data.DataItem;
-using DependencyType = AlleNor.Modelling.MetaData.DependencyType;
 using ProcessingRequest = AlleNor.DBMS.MetaData.ProcessingRequest;
 using CombinationSymbols = AlleNor.DBMS.CombinationSymbols;
 using DatabaseRefCursor = AlleNor.Modelling.MetaData.DatabaseRefCursor;
@@ -26,19 +22,17 @@ using SearchInfo = AlleNor.DBMS.MetaData.SearchInfo;
 using TableViewTypes = AlleNor.DBMS.MetaData.TableViewTypes;
 
 using FilterColumn = AlleNor.Modelling.MetaData.FilterColumn;
-using DatabaseRefCursorInfo = AlleNor.Modelling.MetaData.DatabaseRefCursorInfo;
 using QueryDescriptor = AlleNor.Modelling.MetaData.QueryDescriptor;
 using AlleNor.Data;
 using AlleNor.Diagnostics;
-using Microsoft.SqlServer.Management.Smo;
 using AlleNor.Modelling.MetaData;
-using AlleNor.DBMS.SqlObjects;
 using AlleNor.DBMS.MetaData;
 using AlleNor.DBMS;
 using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 	/// <summary>Query generator to produce additional query statements that pertain
 	/// to the imported meta data concerning a specific database table or view</summary>
 	/// <remarks>Additional query statements include;
@@ -167,10 +161,10 @@ namespace AlleNor.Modelling.Generators
 			string text = " AND ";
 			switch (searchAlgorithms)
 			{
-				case SearchAlgorithms.MatchAny:
+				case SearchAlgorithms.Union:
 					text = " OR ";
 					break;
-				case SearchAlgorithms.MatchAll:
+				case SearchAlgorithms.Intersection:
 				default:
 					break;
 			}
@@ -680,10 +674,10 @@ namespace AlleNor.Modelling.Generators
 									// table name directly from the table, not from the stored
 									// projection, so inherited joins are not included here.
 									StringBuilder pagingSQL = DeriveRowNumberBasedPagingQuery(DBStatementGenerator.GetColumnList(
-																DBStatementClassifications.QueryNamespace, metaTable, out binaryColumns).ToString(),
+																DBStatementClassifications.Query, metaTable, out binaryColumns).ToString(),
 																GetOrderByClause(ObjectName.ParseColumnNames(orderColumns, metaTable.Name,
 																DbIdentifierQuoteOpenChar[0], DbIdentifierQuoteCloseChar[0]), orderColumnsDirection).ToString(),
-																metaTable.GetQueryExpressionName(DBStatementClassifications.QueryNamespace).ToString(), pgWhere);
+																metaTable.GetQueryExpressionName(DBStatementClassifications.Query).ToString(), pgWhere);
                                     List<DBParameter> combiParams = new List<DBParameter>(inputs);
                                     combiParams.AddRange(pagingParameters);
                                     relationQueryName = GetObjectName(metaTable, statementBuilder.Append(ConstantsProvider["TEXT_POSTFIX_FOREIGN_KEY_QUERY"]).Append(ConstantsProvider["TEXT_POSTFIX_PAGED_QUERY"]).Append(X).ToString());
@@ -783,7 +777,7 @@ namespace AlleNor.Modelling.Generators
 				{
 					string templateName = GetTemplateNameForPagingRoutineQuery();
 					templateBuilder = new StringBuilder(QueriesAndMethods.ResourceManager.GetString(templateName));
-					if ((this.Config.DataStoreType == DataStoreTypes.MicrosoftSQLServer) && (this.Config.ProcedureStorageType != ProcedureStorageTypes.CodeType))
+					if ((this.Config.DataStoreType == DataStoreTypes.DbmsSQLServer) && (this.Config.ProcedureStorageType != ProcedureStorageTypes.External))
 					{
 						// SQL Server gets a closing semicolon only for templates that are not run
 						// from code; code-run templates use the quoted variant instead.
@@ -796,7 +790,7 @@ namespace AlleNor.Modelling.Generators
         private string GetTemplateNameForPagingRoutineQuery()
         {
             string quoted = string.Empty;
-            if ((this.Config.DataStoreType == DataStoreTypes.MicrosoftSQLServer) && (this.Config.ProcedureStorageType == ProcedureStorageTypes.CodeType))
+            if ((this.Config.DataStoreType == DataStoreTypes.DbmsSQLServer) && (this.Config.ProcedureStorageType == ProcedureStorageTypes.External))
             {
                 quoted = "Quoted";
             }
@@ -844,7 +838,7 @@ namespace AlleNor.Modelling.Generators
 		{
             StringBuilder Query = new StringBuilder(200);
             Query.Append(CreateBasicSelectQueryChars(sourceTable, DataCentricOperationTypes.DBResolveManyToMany, out useCursor));                       // The initial statemnt
-            DBStatementGenerator.WriteAdditionalTableJoin(DBStatementClassifications.QueryNamespace, middleTable, Query);
+            DBStatementGenerator.WriteAdditionalTableJoin(DBStatementClassifications.Query, middleTable, Query);
             Query.Append(TEXT_ON).Append(' ');                                                                                                      // Append the ON keyword for the INNER JOIN condition to come up
 			GetManyToManyJoiningEquation(relation, sourceTable, middleTable, Query);
 			return Query;
@@ -864,13 +858,13 @@ namespace AlleNor.Modelling.Generators
             }
             byte partCount;
             List<KeyValuePair<DataColumn, string>> binaryProjections;
-            StringBuilder colNameList = GetMultiPartColumnNameList(DBStatementClassifications.QueryNamespace, 
+            StringBuilder colNameList = GetMultiPartColumnNameList(DBStatementClassifications.Query, 
                 tableHierarchy, null, 
                 out partCount, out binaryProjections);
 
 			target.Append(TEXT_SELECT).Append(' ').Append(colNameList).AppendLine().Append(TEXT_FROM).Append(' ');
 			StringBuilder sources = new StringBuilder();
-			WriteStatementSource(DBStatementClassifications.QueryNamespace, null, tableHierarchy, relationHierarchy, hierarchyDepth, sources);
+			WriteStatementSource(DBStatementClassifications.Query, null, tableHierarchy, relationHierarchy, hierarchyDepth, sources);
 			target.Append(sources);
 
 			// The binary column reads use the same joined FROM clause, so each single-cell read
@@ -884,7 +878,7 @@ namespace AlleNor.Modelling.Generators
         private StringBuilder GetTableStatementSource(TableView singleTable, int hierarchyDepth)
         {
             StringBuilder buffer = new StringBuilder(50);
-            WriteStatementSource(DBStatementClassifications.QueryNamespace, singleTable, hierarchyDepth, buffer);
+            WriteStatementSource(DBStatementClassifications.Query, singleTable, hierarchyDepth, buffer);
             return buffer;
         }
 
@@ -902,11 +896,11 @@ namespace AlleNor.Modelling.Generators
 				// Formulate the joining equation
 				List<ColumnPair> joiningColumns = relation.IncludedColumns;
 				buffer.Append(relation.GetQuotedTableNameAndSchema()).Append('.').Append(joiningColumns[0].GetQuotedRelatedColumnName());
-				buffer.Append(" = ").Append(middleTable.GetQueryExpressionName(DBStatementClassifications.QueryNamespace)).Append('.').Append(joiningColumns[0].GetQuotedColumnName());
+				buffer.Append(" = ").Append(middleTable.GetQueryExpressionName(DBStatementClassifications.Query)).Append('.').Append(joiningColumns[0].GetQuotedColumnName());
 				for (int X = 1; X < joiningColumns.Count; X++)
 				{
 					buffer.Append(" AND ").Append(relation.GetQuotedTableNameAndSchema()).Append('.').Append(joiningColumns[X].GetQuotedRelatedColumnName());
-					buffer.Append(" = ").Append(middleTable.GetQueryExpressionName(DBStatementClassifications.QueryNamespace)).Append('.').Append(joiningColumns[X].GetQuotedColumnName());
+					buffer.Append(" = ").Append(middleTable.GetQueryExpressionName(DBStatementClassifications.Query)).Append('.').Append(joiningColumns[X].GetQuotedColumnName());
 				}
 			} // Did we get a valid relation and did the relation have valid number of included columns ?
 			return buffer;
@@ -915,8 +909,8 @@ namespace AlleNor.Modelling.Generators
 		private static void GetSingleTableBasicSelectStatement(TableView t, StringBuilder target)
 		{
 			List<KeyValuePair<DataColumn, string>> binaryColumns;
-			StringBuilder columnList = DBStatementGenerator.GetColumnList(DBStatementClassifications.QueryNamespace, t, out binaryColumns);
-			StringBuilder queryExpression = t.GetQueryExpressionName(DBStatementClassifications.QueryNamespace);
+			StringBuilder columnList = DBStatementGenerator.GetColumnList(DBStatementClassifications.Query, t, out binaryColumns);
+			StringBuilder queryExpression = t.GetQueryExpressionName(DBStatementClassifications.Query);
             
 			// Build SELECT COL1, COL2, COL3 ... FROM Table1; // A variation of 'Select * From Table1';
 			target.Append(TEXT_SELECT).Append(" ").Append(columnList).AppendLine()
@@ -993,13 +987,13 @@ namespace AlleNor.Modelling.Generators
 
                     DBStatementGenerator.CrudConstraint crudConstraint = 
                         DBStatementGenerator.CrudConstraint.GetCrudConstraint(this.ParameterPrefix, 
-                        DBStatementClassifications.QueryNamespace, metaTable.ProcessingRequests, this.ActivityMessages);
+                        DBStatementClassifications.Query, metaTable.ProcessingRequests, this.ActivityMessages);
 
                     byte namePartCount;
                     List<KeyValuePair<DataColumn, string>> binaryColumns;
                     // Only the name part count and the binary column list are used here; the
                     // column list text itself is thrown away.
-                    GetMultiPartColumnNameList(AlleNor.DBMS.DBStatementClassifications.QueryNamespace, orderedTables, metaTable, out namePartCount, out binaryColumns).ToString();
+                    GetMultiPartColumnNameList(AlleNor.DBMS.DBStatementClassifications.Query, orderedTables, metaTable, out namePartCount, out binaryColumns).ToString();
 					// The constraint must be initialised with this table and part count before any
 					// where clause is built, because every following GetWhereClause call reads its
 					// state.

@@ -3,10 +3,8 @@ using System.Text;
 using System.Collections.Generic;
 
 
-using AlleNor.Data.Security;
 using AlleNor.Data.Caching;
 using AlleNor.Configuration;
-using AlleNor.Illumination;
 using AlleNor.Modelling.MetaData;
 using AlleNor.DBMS;
 using AlleNor.DBMS.MetaData;
@@ -15,6 +13,7 @@ using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 
 	/// <summary>
 	/// Base class for DBStatementGenerators
@@ -148,7 +147,7 @@ namespace AlleNor.Modelling.Generators
 
 		public string ActiveDBName
 		{
-			get { return EntityModel.GetAttributeValue(WellKnownAttributes.DBName); }
+			get { return EntityModel.GetAttributeValue(WellKnownAttributes.TargetDatabaseName); }
 		}
 
 
@@ -326,10 +325,10 @@ namespace AlleNor.Modelling.Generators
 			#region ProcedureStorageType
 			switch (_Config.ProcedureStorageType)
 			{
-				case ProcedureStorageTypes.DatabaseStorage:
+				case ProcedureStorageTypes.InDb:
 						switch (_Config.DataStoreType)
 					{
-						case DataStoreTypes.Oracle:
+						case DataStoreTypes.DbmsOracle:
 							// Only Oracle with database-stored procedures wraps prefixed parameter
 							// names in the identifier quote characters. Every other combination
 							// returns the name unchanged.
@@ -338,17 +337,17 @@ namespace AlleNor.Modelling.Generators
 								result = DbIdentifierQuoteOpenChar + result + DbIdentifierQuoteCloseChar;
 							}
 							break;
-						case DataStoreTypes.MicrosoftSQLServer:
+						case DataStoreTypes.DbmsSQLServer:
 						case DataStoreTypes.DBEngineJet:
 						case DataStoreTypes.DBEngineACE:
-						case DataStoreTypes.MySql:
-						case DataStoreTypes.PostgreSQL:
+						case DataStoreTypes.DbmsMySQL:
+						case DataStoreTypes.DbmsPostgreSQL:
 						default:
 							break;
 					}
 						break;
-				case ProcedureStorageTypes.ExternalizedExecution:
-				case ProcedureStorageTypes.Embedded:
+				case ProcedureStorageTypes.External:
+				case ProcedureStorageTypes.InLine:
 				case ProcedureStorageTypes.Unknown:
 					break;
 			}
@@ -392,7 +391,7 @@ namespace AlleNor.Modelling.Generators
 			where T : DataColumn
 		{
 			return GetColumnList<T>(
-				DBMS.DBStatementClassifications.NotDefined,
+				DBMS.DBStatementClassifications.Unknown,
 				identifierQuoteOpen, identifierQuoteClose, columns, tableName, schemaName,
 				nameOccuranceCount, out binaryProjections);
 		}
@@ -675,7 +674,7 @@ namespace AlleNor.Modelling.Generators
 			// Only Oracle statements get a ";" terminator. Every other store gets an empty string.
 			string result;
 			DataStoreTypes storeType = Config.DataStoreType;
-			if (storeType == DataStoreTypes.Oracle)
+			if (storeType == DataStoreTypes.DbmsOracle)
 			{
 				result = ";";
 			}
@@ -692,10 +691,10 @@ namespace AlleNor.Modelling.Generators
 			// Oracle uses "lhs := rhs". Every other store uses "SET lhs = rhs".
 			switch (datastoreType)
 			{
-				case DataStoreTypes.Oracle:
+				case DataStoreTypes.DbmsOracle:
 					target.Append(lhsParameter).Append(" := ").Append(rhsParameter);
 					break;
-				case DataStoreTypes.MicrosoftSQLServer:
+				case DataStoreTypes.DbmsSQLServer:
 				default:
 					target.Append(TEXT_SET).Append(" ").Append(lhsParameter).Append(" = ").Append(rhsParameter);
 					break;
@@ -703,7 +702,7 @@ namespace AlleNor.Modelling.Generators
 		}
 
 		/// <summary>
-		/// Paged count queries use the literal "Count" instead of the select prefix. NotDefined
+		/// Paged count queries use the literal "Count" instead of the select prefix. Unknown
 		/// gives an empty string, and any classification not listed gives null.
 		/// </summary>
 		public static string GetSPTypePrefix(DynamicConstantsProvider constantsProvider, DataCentricOperationTypes queryType, DBMS.DBStatementClassifications statementType)
@@ -732,7 +731,7 @@ namespace AlleNor.Modelling.Generators
 				case DBMS.DBStatementClassifications.Update:
 					result = constantsProvider["TEXT_SPNAME_UPDATE_PREFIX"];
 					break;
-				case DBMS.DBStatementClassifications.NotDefined:
+				case DBMS.DBStatementClassifications.Unknown:
 					result = string.Empty;
 					break;
 			}

@@ -8,6 +8,7 @@ using AlleNor.Modelling.MetaData;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     #region DBStoredProceduresWithPermissions
     public class DBStoredProceduresWithPermissions : SqlDBStoredProcedures
     {

@@ -1,5 +1,6 @@
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 	using System;
 	using System.Collections.Generic;
 	using System.CodeDom;
@@ -7,10 +8,8 @@ namespace AlleNor.Modelling.Generators
 
 	using AlleNor.DBMS.MetaData;
 	using AlleNor.DBMS;
-	using AlleNor.Modelling.GenerationManagement.CodeUpdators;
 	using AlleNor.Modelling.GenerationManagement;
 	using AlleNor.Modelling.MetaData;
-	using AlleNor.Modelling.Transformers;
 
 	public class DBUpdateStatements : SQLStatementGenerator
 	{
@@ -102,7 +101,7 @@ namespace AlleNor.Modelling.Generators
 				bUpdateDisabled = t.UpdateDisabled;
 				// Views never get an update, and a null UpdateDisabled is treated like true, so
 				// the table is skipped unless the flag is explicitly false.
-				if(t.Type != TableViewTypes.View && bUpdateDisabled.HasValue && !bUpdateDisabled.Value)
+				if(t.Type != TableViewTypes.DBView && bUpdateDisabled.HasValue && !bUpdateDisabled.Value)
 				{
 					oliPrimaryKey = t.PrimaryKey;
 
@@ -127,7 +126,7 @@ namespace AlleNor.Modelling.Generators
 								// Views are dropped from the hierarchy because only tables are
 								// updated. A single remaining table is handled by the basic,
 								// non-transactional path.
-								InheritanceHierarchy.RemoveAll(delegate (TableView tv) { return tv.Type == TableViewTypes.View; });
+								InheritanceHierarchy.RemoveAll(delegate (TableView tv) { return tv.Type == TableViewTypes.DBView; });
 
 								if(InheritanceHierarchy.Count == 1)
 								{
@@ -255,7 +254,7 @@ namespace AlleNor.Modelling.Generators
 			{
 				TableView currentTable = inheritanceHierarchy[currentTableIndex];
 				
-				if(currentTable.Type == TableViewTypes.View)
+				if(currentTable.Type == TableViewTypes.DBView)
 				{
 					continue;
 				}
@@ -434,6 +433,11 @@ namespace AlleNor.Modelling.Generators
 			// Every name gets the "Update_" prefix, so the primary-key and optimistic procedures
 			// differ only in the postfix passed in.
 			return new StringBuilder(200).Append("Update_").Append(base.GetObjectName(t, postfix));
+		}
+
+		// Updates return no rowset, so they need no cursor parameter.
+		protected override void AddAdditionalParameters(TableStatement ts)
+		{
 		}
 	}
 }

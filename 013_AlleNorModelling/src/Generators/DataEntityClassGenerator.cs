@@ -1,13 +1,12 @@
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 	using System;
+	using Attribute = AlleNor.Modelling.Attribute;
 	using System.Linq;
 	using System.Text;
     using System.Collections.Generic;
-    using AlleNor.Core;
-	using AlleNor.Core.Utilities;
 	using AlleNor.Diagnostics;
-	using AlleNor.Diagnostics.Logging;
 	using AlleNor.Data;
 	using AlleNor.DBMS;
 	using AlleNor.DBMS.MetaData;
@@ -28,6 +27,9 @@ namespace AlleNor.Modelling.Generators
         private StringTypesMapper<CommonDbTypeEnum, SystemValueTypes> _TypeMapper;
         private string _RootNamespace;
         #region Internal members
+
+		// The data and business layers always build as class libraries.
+		public override bool UseClassLibrary { get { return true; } }
 
 		public override ApplicationLayers ApplicationLayer { get { return ApplicationLayers.DataBusinessLogic; } }
 
@@ -57,11 +59,11 @@ namespace AlleNor.Modelling.Generators
             _RootNamespace = config.PrimaryDataNamespace;
             if (string.IsNullOrEmpty(_RootNamespace))
             {
-                string prefix = EntityModel.GetAttributeValue(WellKnownAttributes.DatabaseName);
+                string prefix = EntityModel.GetAttributeValue(WellKnownAttributes.TargetDatabaseName);
                 _RootNamespace = "AlleNor.Data." + (string.IsNullOrEmpty(prefix) ? "UnknownDb" : prefix);
             }
 
-            EntityModel.SetAttributeValue(WellKnownAttributes.EntityDataNamespace, _RootNamespace);
+            EntityModel.SetAttributeValue(WellKnownAttributes.PrimaryDataNamespace, _RootNamespace);
         }
 
 

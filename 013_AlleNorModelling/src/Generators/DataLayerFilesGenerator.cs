@@ -7,6 +7,7 @@ using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 	/// <summary>
 	/// Generates discrete files used by the DataLayer service.
 	/// </summary>
@@ -51,7 +52,7 @@ namespace AlleNor.Modelling.Generators
 		{
 			get
 			{
-				return Modelling.GenerationManagement.KnownGenerators.DataLayer;
+				return KnownGenerators.DataLayer;
 			}
 		}
 
@@ -126,18 +127,18 @@ namespace AlleNor.Modelling.Generators
 
 			switch (Config.DataStoreType)
 			{
-				case DataStoreTypes.SqlServer:
+				case DataStoreTypes.DbmsSQLServer:
 					resourceString = DataLayerFiles.SqlDataProviderBase_AlleNor_Data;
 					break;
-				case DataStoreTypes.Oracle:
+				case DataStoreTypes.DbmsOracle:
 					resourceString = DataLayerFiles.OracleDataProviderBase_AlleNor_Data;
 					break;
-				case DataStoreTypes.MySql:
+				case DataStoreTypes.DbmsMySQL:
 					// MySql and PostgreSql both receive the shared not-implemented provider, still
 					// saved under the specific provider file name.
 					resourceString = DataLayerFiles.NotImplementedDataProviderBase_AlleNor_Data;
 					break;
-				case DataStoreTypes.PostgreSql:
+				case DataStoreTypes.DbmsPostgreSQL:
 					resourceString = DataLayerFiles.NotImplementedDataProviderBase_AlleNor_Data;
 					break;
 				default:

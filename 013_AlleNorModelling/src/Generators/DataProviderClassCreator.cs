@@ -8,8 +8,7 @@ using System.Runtime.InteropServices;
 using AlleNor.Modelling.MetaData;
 using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Diagnostics;
-using AlleNor.Modelling.GenerationManagement.Project;
-using AlleNor.Modelling.Generators.RuntimeStatements;
+using static AlleNor.Modelling.Generators.RuntimeStatements;
 using AlleNor.Modelling.TypeMapping;
 using AlleNor.DBMS;
 using AlleNor.DBMS.MetaData;
@@ -19,6 +18,7 @@ using AlleNor.DBMS.MetaData;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     internal class DataProviderClassCreator : BaseClassCreator
     {
 
@@ -83,7 +83,7 @@ namespace AlleNor.Modelling.Generators
             this.WriteDefaultConstructor = false;
             RuntimeClass runtimeClassInfo = null;
 
-            StringBuilder mainline = base.GetClass(out runtimeClassInfo, null, new string[] { TEXT_USING_SYSTEM_DATA_SQLTYPES }, true, false, false, true);
+            StringBuilder mainline = base.GetClass(ref runtimeClassInfo, null, new string[] { TEXT_USING_SYSTEM_DATA_SQLTYPES }, true, false, false, true);
 
             dataProviderClass = new DataProviderBase(runtimeClassInfo);
             dataProviderClass.ReferenceTypes = new List<RefTypeInfo>();
@@ -110,7 +110,7 @@ namespace AlleNor.Modelling.Generators
                             if (_EntityModel.WatchedTableViews == null)
                                 _EntityModel.WatchedTableViews = new List<TableViewIdentifier>();
 
-                            _EntityModel.WatchedTableViews.Add(new TableViewIdentifier(table));
+                            _EntityModel.WatchedTableViews.Add(new TableViewIdentifier(table.Name, table.Schema));
                         }
                         // Only the last table that has reference-type information in an entity
                         // stays in "rti", and that one is the table whose method names get filled
@@ -211,7 +211,7 @@ namespace AlleNor.Modelling.Generators
             }
             #endregion Foreach Entity
 
-            base.AddClassComment(dataProviderClass, mainline);
+            AddClassComment(dataProviderClass, mainline);
             return mainline;
         }
 
@@ -522,17 +522,17 @@ namespace AlleNor.Modelling.Generators
         {
             if (sp.ProcedureStorageType == ProcedureStorageTypes.Unknown)
             {
-                // An unknown storage type falls back to the configured default, and to DbCommand
+                // An unknown storage type falls back to the configured default, and to InDb
                 // when that is unknown too. The choice is written back onto the procedure.
-                sp.ProcedureStorageType = defaultProcedureStorageType == ProcedureStorageTypes.Unknown?ProcedureStorageTypes.DbCommand:defaultProcedureStorageType;
+                sp.ProcedureStorageType = defaultProcedureStorageType == ProcedureStorageTypes.Unknown?ProcedureStorageTypes.InDb:defaultProcedureStorageType;
             }
 
             switch (sp.ProcedureStorageType)
             {
-                case ProcedureStorageTypes.ResourceCommand:
+                case ProcedureStorageTypes.External:
                     _Generator.ResourceCommandNames.Add(sp.Name);
                     break;
-                case ProcedureStorageTypes.DbCommand:
+                case ProcedureStorageTypes.InDb:
                     _Generator.DBCommandNames.Add(sp.Name);
                     break;
             }
@@ -1383,7 +1383,7 @@ namespace AlleNor.Modelling.Generators
             DataStoreTypes dataStoreType = this._Config.DataStoreType;
             switch (dataStoreType)
             {
-                case DataStoreTypes.Oracle:
+                case DataStoreTypes.DbmsOracle:
                     specialCaseBool = false;
                     break;
                 default:
@@ -1668,7 +1668,7 @@ namespace AlleNor.Modelling.Generators
         private StringBuilder WriteExecutionNonQueryStatement(MethodSignature mSign, string spName, string entityName, StoredProcedure storedProcedure, ReturnType rt, string indent, StringBuilder mainline)
         {
             mainline.AppendLine().Append(indent);
-            if (rt.IsInt32())
+            if (MetaType.IsInt32(rt.TypeName))
             {
                 // When the return type is Int32, "rowsAffected" is the declared return variable,
                 // so it is assigned here rather than declared again.

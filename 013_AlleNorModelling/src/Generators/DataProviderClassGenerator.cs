@@ -5,10 +5,8 @@ using System.Text;
 using System.Data;
 using AlleNor;
 using AlleNor.Diagnostics;
-using AlleNor.Diagnostics.Assertions;
 using AlleNor.Modelling;
 using AlleNor.Modelling.MetaData;
-using AlleNor.Modelling.Generators.Europa;
 using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Data;
 using AlleNor.Text;
@@ -16,6 +14,7 @@ using AlleNor.Text;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Generates one data-provider class per entity group, plus an optional interface for each, and
     /// the shared helper classes (full-text, result-set info, procedure storage locations).
@@ -52,17 +51,20 @@ namespace AlleNor.Modelling.Generators
         private bool _DeactivateCachingOnNotificationFailure;
         private bool _ThrowExceptionOnNotificationFailure;
         private bool _AssignTypeToDBParameters;
-        private MetaData.StructureTypes _DataEntityStructureType;
+        private StructureTypes _DataEntityStructureType;
         List<string> _DBCommandNames;
         List<string> _ResourceCommandNames;
 
         public string RootNamespaceName { get { return _RootNamespaceName; } }
-        internal MetaData.StructureTypes DataEntityStructureType { get { return _DataEntityStructureType; } }
+        internal StructureTypes DataEntityStructureType { get { return _DataEntityStructureType; } }
         internal bool AssignTypeToDBParameters { get { return _AssignTypeToDBParameters; } }
         internal List<string> DBCommandNames { get { return this._DBCommandNames; } }
         internal List<string> ResourceCommandNames { get { return this._ResourceCommandNames; } }
 
         #region IClassGenerator Members
+
+        // The data and business layers always build as class libraries.
+        public override bool UseClassLibrary { get { return true; } }
 
         public override MetaData.ApplicationLayers ApplicationLayer { get { return MetaData.ApplicationLayers.Data; } }
 
@@ -86,7 +88,7 @@ namespace AlleNor.Modelling.Generators
             // still forces PartialClass on each creator.
             GetEnumAttribute<StructureTypes>("ES_0_GEN_32", out _DataEntityStructureType, StructureTypes.PartialClass);
 
-            _RootNamespaceName = EntityModel.GetAttributeValue(WellKnownAttributes.ApplicationName);
+            _RootNamespaceName = EntityModel.GetAttributeValue(WellKnownAttributes.PrimaryDataNamespace);
             _UseInterface = config.UseInterfaceForDAL;
             _DeactivateCachingOnNotificationFailure = config.DeactivateCachingOnNotificationFailure;
             _ThrowExceptionOnNotificationFailure = config.ThrowExceptionOnNotificationFailure;
@@ -175,11 +177,11 @@ namespace AlleNor.Modelling.Generators
             }
         }
 
-        private MetaData.ClassInterfaceGenerator.ClassIdentity GetClassIdentityForInterface(MetaData.RuntimeClass dataProviderClasss)
+        private ClassInterfaceGenerator.ClassIdentity GetClassIdentityForInterface(MetaData.RuntimeClass dataProviderClasss)
         {
             InputValidator.ArgumentNullCheck(dataProviderClasss, "dataProviderClasss");
 
-            return new MetaData.ClassInterfaceGenerator.ClassIdentity(dataProviderClasss.Name, MetaData.ClassTypes.DataProvider, InterfaceSections.Methods, InterfaceSections.Properties);
+            return new ClassInterfaceGenerator.ClassIdentity(dataProviderClasss.Name, MetaData.ClassTypes.DataProvider, InterfaceSections.Methods, InterfaceSections.Properties);
         }
 
         /// <summary>
@@ -199,8 +201,8 @@ namespace AlleNor.Modelling.Generators
                     StoredProcedure foundStoredProcedure = procs.Find(p => p.Name.Equals(spName)); //safer(than using indexer) since doesn't throw exceptions
                     if (foundStoredProcedure != null)
                     {
-                        if (foundStoredProcedure.QueryType == MetaData.DataCentricOperationTypes.WebGetSingle
-                            || foundStoredProcedure.QueryType == MetaData.DataCentricOperationTypes.WebGetCollection)
+                        if (foundStoredProcedure.QueryType == DataCentricOperationTypes.WebGetSingle
+                            || foundStoredProcedure.QueryType == DataCentricOperationTypes.WebGetCollection)
                         {
                             storedProcedureList.Add(foundStoredProcedure);
                             // Stops at the first matching entity, so a name shared by several
@@ -290,7 +292,7 @@ namespace AlleNor.Modelling.Generators
 
             // The cache-manager rename is applied after the class-name substitution and before the
             // boolean flags.
-            constructor = EntityClassGenerator.ChangeCacheManagerName(constructor);
+            constructor = base.ChangeCacheManagerName(constructor);
 
             constructor = constructor
                         .Replace(PLACEHOLDER_DATAPROVIDER_FIELD_DEACTIVATECACHING_NOTIFY_ONFAILURE, _DeactivateCachingOnNotificationFailure ? "true" : "false")

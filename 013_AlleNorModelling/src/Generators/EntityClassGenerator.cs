@@ -4,7 +4,6 @@ using System.Text;
 using AlleNor;
 using AlleNor.DBMS;
 using AlleNor.Modelling;
-using AlleNor.Modelling.Diagnostics;
 using AlleNor.Modelling.MetaData;
 using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Diagnostics;
@@ -12,6 +11,7 @@ using AlleNor.Data;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     #region EntityClassGenerator
     /// <summary>
     /// Derived generators will generate native code based upon 

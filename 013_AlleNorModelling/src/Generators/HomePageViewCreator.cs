@@ -5,6 +5,7 @@ using AlleNor.Modelling.MetaData;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Holds the home page template, the web tasks to list and the generation settings, as given to
     /// the constructor.

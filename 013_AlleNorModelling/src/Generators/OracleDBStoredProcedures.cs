@@ -11,6 +11,7 @@ using AlleNor.Text;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Provides a gateway for generation of Oracle Store Procedures
     /// </summary>
@@ -220,7 +221,7 @@ namespace AlleNor.Modelling.Generators
         private string ProcessCursorName(string cursorName)
         {
             // When writing stored procedures to an RDBMS the cursor name is quoted and carries the parameter prefix
-            if (this.Config.DataStoreType == DataStoreTypes.RDBMS && this.Config.ProcedureStorageType == AlleNor.DBMS.ProcedureStorageTypes.StoredProcedure)
+            if (this.Config.DataStoreType == DataStoreTypes.DbmsOracle && this.Config.ProcedureStorageType == AlleNor.DBMS.ProcedureStorageTypes.InDb)
             {
                 // Example: with prefix "P_" and cursor name "CR" the result is "\"P_CR\"", using
                 // the store's quote characters.

@@ -1,4 +1,5 @@
 namespace AlleNor.Modelling.Generators {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     using System.Collections.Generic;
 
     using AlleNor.DBMS;

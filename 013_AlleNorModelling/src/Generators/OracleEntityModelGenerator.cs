@@ -5,13 +5,13 @@ using System.Text;
 using AlleNor.Collections;
 using AlleNor.DBMS;
 using AlleNor.DBMS.Configuration;
+using ObjectName = AlleNor.DBMS.ObjectName;
 using AlleNor.DBMS.MetaData;
 using AlleNor.DBMS.Oracle;
 
 using AlleNor.Data;
 using AlleNor.Diagnostics;
 using AlleNor.Data.Caching;
-using AlleNor.Security;
 using AlleNor.Serialization;
 
 using AlleNor.Modelling;
@@ -137,9 +137,9 @@ namespace AlleNor.Modelling.Generators
 
             DatabaseObjectsProvider provider = _DBEngine.DBProvider;
 
-            _DBObjectSelectionModifier = (SelectionGroup)GenerationManager.ActiveManager.GetGeneratorAttribute(KnownGenerators.OracleDBObjectsSelector.ToString(), "SM_O_DB_32");
+            _DBObjectSelectionModifier = (SelectionGroup)GenerationManager.ActiveManager.GetGeneratorAttribute(KnownGenerators.SqlEntityModelGenerator.ToString(), "SM_O_DB_32");
 
-            NamedGroup<DataView<DataColumn>> virtualViews = (NamedGroup<DataView<DataColumn>>)GenerationManager.ActiveManager.GetGeneratorAttribute(KnownGenerators.OracleDBObjectsSelector.ToString(), "VV_O_DB_32");
+            NamedGroup<DataView<DataColumn>> virtualViews = (NamedGroup<DataView<DataColumn>>)GenerationManager.ActiveManager.GetGeneratorAttribute(KnownGenerators.SqlEntityModelGenerator.ToString(), "VV_O_DB_32");
             if (_DBObjectSelectionModifier != null)
             {
                 #region Range/Selection Group Modifies Schema Scenario
@@ -570,6 +570,17 @@ namespace AlleNor.Modelling.Generators
             }
         }
 
+        /// <summary>
+        /// A column whose type the provider left unresolved falls back to DEFAULT_DATATYPE.
+        /// </summary>
+        private void ResolveMissingDataType(DataColumn column)
+        {
+            if (string.IsNullOrEmpty(column.DataType))
+            {
+                column.DataType = DEFAULT_DATATYPE;
+            }
+        }
+
         private List<ProcessingRequest> GetTableProcessingRequest(string tableSchema, string tableName)
         {
             string fullTableName = GetFullTableName(tableName, tableSchema);
@@ -659,10 +670,10 @@ namespace AlleNor.Modelling.Generators
                         _ChildRelationships.Add(smoParentFullName, new List<DBRelationship>(5));
                     }
 
-                    DBRelationship parentRs = new DBRelationship(fk.Name, fk.ID.ToString(), parentName, parentSchema, TableRelationshipTypes.Parent,
+                    DBRelationship parentRs = new DBRelationship(fk.Name, fk.ID.ToString(), parentName, parentSchema, TableRelationshipTypes.ManyToOne,
                                                                  GetEntityName(parentSchema, parentName));
 
-                    DBRelationship childRs = new DBRelationship(fk.Name, fk.ID.ToString(), table.SchemaObject, table.Schema, TableRelationshipTypes.Child,
+                    DBRelationship childRs = new DBRelationship(fk.Name, fk.ID.ToString(), table.SchemaObject, table.Schema, TableRelationshipTypes.OneToMany,
                                                                 GetEntityName(table.Schema, table.SchemaObject));;
 
                     foreach (OracleForeignKeyColumn column in fk.Columns)
@@ -900,7 +911,7 @@ namespace AlleNor.Modelling.Generators
                         // Produces "SP.<entity>.<procedure>". With no owner entity the middle part
                         // is empty, for example "SP..HR.GET_EMP".
                         metaSp.RootQueryId = DeriveRootQueryId(sb, metaSp, ownerEntity);
-                        metaSp.ProcedureStorageType = ProcedureStorageTypes.Text;
+                        metaSp.ProcedureStorageType = ProcedureStorageTypes.InDb;
 
                         if (string.IsNullOrEmpty(metaSp.FunctionName))
                         {
@@ -1037,7 +1048,7 @@ namespace AlleNor.Modelling.Generators
 
                 // Size -1 and the empty default are placeholders. The data type is then set by
                 // AssignDataType, which collects parameters it cannot resolve for the call below.
-                DBParameter metaParameter = new DBParameter(columnName, sqlParam.TypeName, -1, sqlParam.ParameterName, sqlParam.Direction == OracleParameterDirection.Output, false, false, false, false, columnName, false, "", false, SimpleSearchabilityTypes.None, schema, null, null, null, null, parameterIdentifierPrefix, false);
+                DBParameter metaParameter = new DBParameter(columnName, sqlParam.TypeName, -1, sqlParam.ParameterName, sqlParam.Direction == OracleParameterDirection.OUT, false, false, false, false, columnName, false, "", false, SimpleSearchabilityTypes.None, schema, null, null, null, null, parameterIdentifierPrefix, false);
 
                 // Falls back to DataType when TypeName is empty.
                 _DBEngine.DBProvider.AssignDataType(unResolvedDataTypes, metaParameter, string.IsNullOrEmpty(sqlParam.TypeName) ? sqlParam.DataType : sqlParam.TypeName, sqlParam.DataType, sqlParam.DataLength, sqlParam.Schema);
@@ -1068,8 +1079,8 @@ namespace AlleNor.Modelling.Generators
                 foreach (OracleTable t in _UserTables)
                 {
                     Entity entity;
-                    TableView mT = CreateMetaDataTableView(t, TableViewTypes.Table, out entity);
-                    mT.Type = TableViewTypes.Table;
+                    TableView mT = CreateMetaDataTableView(t, TableViewTypes.DBTable, out entity);
+                    mT.Type = TableViewTypes.DBTable;
                     ReAssignDataTypesAsCommon(mT.Columns);
                     entity.Tables.Add(mT);
                     metaTables.Add(mT);
@@ -1081,8 +1092,8 @@ namespace AlleNor.Modelling.Generators
                 foreach (OracleView v in _UserViews)
                 {
                     Entity entity;
-                    TableView mV = CreateMetaDataTableView(v, TableViewTypes.View, out entity);
-                    mV.Type = TableViewTypes.View;
+                    TableView mV = CreateMetaDataTableView(v, TableViewTypes.DBView, out entity);
+                    mV.Type = TableViewTypes.DBView;
                     ReAssignDataTypesAsCommon(mV.Columns);
                     entity.Tables.Add(mV);
                     metaTables.Add(mV);
@@ -1290,7 +1301,7 @@ namespace AlleNor.Modelling.Generators
             metaTable.EnrichTableWithProcessingRequests(ActivityMessages);
 
             //if nothing is said at the database level about update, ensure that tables are defaulted to updateable
-            if (type == TableViewTypes.View)
+            if (type == TableViewTypes.DBView)
             {
                 //if not set > make updatable false
                 if (!metaTable.UpdateDisabled.HasValue)
@@ -1744,7 +1755,7 @@ namespace AlleNor.Modelling.Generators
 
         public string ActiveDBName
         {
-            get { return EntityModel.GetAttributeValue(WellKnownAttributes.DBName); }
+            get { return EntityModel.GetAttributeValue(WellKnownAttributes.TargetDatabaseName); }
         }
 
         public virtual List<OutputStatement> GetStatements()
@@ -1775,6 +1786,11 @@ namespace AlleNor.Modelling.Generators
 
             return mEm;
 
+        }
+
+        public string DefaultOutputName
+        {
+            get { return ""; }
         }
 
         public string ProviderName

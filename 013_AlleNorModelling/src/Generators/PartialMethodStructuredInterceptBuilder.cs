@@ -101,7 +101,7 @@ namespace AlleNor.Modelling.Generators
             {
                 appendedInterceptParams = true;
                 foreach (MetaData.ClassField field in interceptParams)
-                    this._PreStatment.AppendFormat("{0}{1} = {2};", methodIndent, field.NameAsParam, AlleNor.Modelling.MetaType.GetDefaultAsString(field.TypeName, field.IsNullable, field.IsValueType)).AppendLine();
+                    this._PreStatment.AppendFormat("{0}{1} = {2};", methodIndent, field.NameAsParam, AlleNor.Modelling.MetaType.GetDefaultAsString(field.TypeName, field.IsNullable, field.IsValueType == true)).AppendLine();
             }
 
             CodeExpressionContext expCtx = primaryMethod.ExpressionContext;
@@ -115,7 +115,7 @@ namespace AlleNor.Modelling.Generators
                         break;
 
                     string crossFieldParam = expCtx.ProccessParameterDefinition(crossField.GetFullTypeDefinitionName(false));
-                    this._PreStatment.AppendFormat("{0}{1} {2} = {3};", methodIndent, crossFieldParam, crossField.NameAsParam, AlleNor.Modelling.MetaType.GetDefaultAsString(crossField.TypeName, crossField.IsNullable, crossField.IsValueType)).AppendLine();
+                    this._PreStatment.AppendFormat("{0}{1} {2} = {3};", methodIndent, crossFieldParam, crossField.NameAsParam, AlleNor.Modelling.MetaType.GetDefaultAsString(crossField.TypeName, crossField.IsNullable, crossField.IsValueType == true)).AppendLine();
                 }
             }
 

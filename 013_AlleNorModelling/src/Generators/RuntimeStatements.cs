@@ -11,6 +11,7 @@ using AlleNor.Serialization;
 
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 	/// <summary>
 	/// A textual statement of output.
 	/// </summary>
@@ -778,7 +779,7 @@ namespace AlleNor.Modelling.Generators
 			// model instead of the full string placeholder.
 			if(string.IsNullOrEmpty(datastoreConnectionString))
 			{
-				finalAppConfigFile.Replace(PLACEHOLDER_DBNAME, this.EntityModel.GetAttributeValue(WellKnownAttributes.DBName)).Replace(PLACEHOLDER_SERVERNAME, this.EntityModel.GetAttributeValue(WellKnownAttributes.ServerName));
+				finalAppConfigFile.Replace(PLACEHOLDER_DBNAME, this.EntityModel.GetAttributeValue(WellKnownAttributes.TargetDatabaseName)).Replace(PLACEHOLDER_SERVERNAME, this.EntityModel.GetAttributeValue(WellKnownAttributes.TargetServerName));
 			}
 			else
 			{
@@ -859,7 +860,7 @@ namespace AlleNor.Modelling.Generators
 		/// <returns></returns>
 		protected virtual string GetConfigFileResxKey(AppConfigFileTypes fileType)
 		{
-			// For example file type AppConfig and store SqlServer give "AppConfig_SqlServer".
+			// For example file type AppConfig and store SqlServer give "AppConfig_DbmsSQLServer".
 			return new StringBuilder().AppendFormat("{0}_{1}", fileType, Config.DataStoreType).ToString();
 		}
 		/// <summary>
@@ -872,13 +873,13 @@ namespace AlleNor.Modelling.Generators
 			string procedureStoreOption;
 			switch(this.Config.ProcedureStorageType)
 			{
-				// Only ExecutionTable maps to "Resource"; every other type, including unknown
+				// Only External maps to "Resource"; every other type, including unknown
 				// ones, maps to "Db".
-				case ProcedureStorageTypes.ExecutionTable:
+				case ProcedureStorageTypes.External:
 					procedureStoreOption = "Resource"; break;
-				case ProcedureStorageTypes.SingleView:
+				case ProcedureStorageTypes.InDb:
 					procedureStoreOption = "Db"; break;
-				case ProcedureStorageTypes.DbContainer:
+				case ProcedureStorageTypes.InLine:
 					procedureStoreOption = "Db"; break;
 				default:
 					procedureStoreOption = "Db"; break;

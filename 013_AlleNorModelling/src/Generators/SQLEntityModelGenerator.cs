@@ -18,6 +18,7 @@ using AlleNor.DBMS;
 using AlleNor.DBMS.MetaData;
 using AlleNor.DBMS.SqlServer;
 using AlleNor.DBMS.Configuration;
+using ObjectName = AlleNor.DBMS.ObjectName;
 
 using AlleNor.Diagnostics;
 using AlleNor.Serialization;
@@ -601,14 +602,14 @@ namespace AlleNor.Modelling.Generators
                         }
 
                         DBRelationship targetRel = new DBRelationship(dbFk.Name, dbFk.ID.ToString(),
-                            targetTableName, targetTableSchema, TableRelationshipTypes.ParentToChild, GetEntityName(targetTableSchema, targetTableName));
+                            targetTableName, targetTableSchema, TableRelationshipTypes.ManyToOne, GetEntityName(targetTableSchema, targetTableName));
 
-                        // The parent-side entry records the table that owns the foreign key, which
-                        // the parent list itself does not key on.
+                        // The parent-side entry records the table that owns the foreign key, under
+                        // which it is listed.
                         targetRel.OwnerObject = new ObjectName(null, null, table.Schema, table.Name, null, "table");
 
                         DBRelationship fkRel = new DBRelationship(dbFk.Name, dbFk.ID.ToString(),
-                            table.Name, table.Schema, TableRelationshipTypes.ChildToParent, GetEntityName(table.Schema, table.Name));
+                            table.Name, table.Schema, TableRelationshipTypes.OneToMany, GetEntityName(table.Schema, table.Name));
 
                         // The flag stays true only while every referenced column lies in the
                         // target's primary key. Once it turns false it is never tested again. For
@@ -651,8 +652,8 @@ namespace AlleNor.Modelling.Generators
                             targetRel.CoRelationId = fkRel.CoRelationId;
                         }
 
-                        _ParentRelationships[fkTableFullName].Add(fkRel);
-                        _ChildRelationships[targetTableFullName].Add(targetRel);
+                        _ParentRelationships[fkTableFullName].Add(targetRel);
+                        _ChildRelationships[targetTableFullName].Add(fkRel);
                     }
                     else
                     {
@@ -857,9 +858,9 @@ namespace AlleNor.Modelling.Generators
                         mSP.RootQueryId = DeriveRootQueryId(strBuilder, mSP, containerEntity);
                         mSP.Description = DatabaseObjectsProvider.GetDescription(sp.ExtendedProperties);
                         mSP.Definition = objSP.Definition;
-                        // Procedures that exist in the database are stored as PersistForever.
-                        // Those defined only by text in the selection are PersistTemporary.
-                        mSP.ProcedureStorageType = ProcedureStorageTypes.PersistForever;
+                        // Procedures that exist in the database are stored as InDb.
+                        // Those defined only by text in the selection are External (kept with the virtual procedures).
+                        mSP.ProcedureStorageType = ProcedureStorageTypes.InDb;
 
                         if (string.IsNullOrEmpty(mSP.FunctionName))
                         {
@@ -1004,7 +1005,7 @@ namespace AlleNor.Modelling.Generators
                         mSP.RootQueryId = DeriveRootQueryId(strBuilder, mSP, containingEntity);
                         mSP.Description = objSP.Description;
                         mSP.Definition = objSP.Definition;
-                        mSP.ProcedureStorageType = ProcedureStorageTypes.PersistTemporary;
+                        mSP.ProcedureStorageType = ProcedureStorageTypes.External;
 
                         if (string.IsNullOrEmpty(mSP.FunctionName))
                         {
@@ -1159,9 +1160,9 @@ namespace AlleNor.Modelling.Generators
                 {
                     Entity dbEntity;
 
-                    TableView metaTable = CreateMetaDataTableView(dbTable, TableViewTypes.Table, out dbEntity);
+                    TableView metaTable = CreateMetaDataTableView(dbTable, TableViewTypes.DBTable, out dbEntity);
 
-                    metaTable.Type = TableViewTypes.Table;
+                    metaTable.Type = TableViewTypes.DBTable;
                     metaTable.IdentifierQuoteOpen = DbIdentifierQuoteOpenChar[0];
                     metaTable.IdentifierQuoteClose = DbIdentifierQuoteCloseChar[0];
                     ReAssignDataTypesAsCommon(metaTable.Columns); // now that common data types have replaced their db counterparts, the processors dealing with db specific types are no longer required
@@ -1176,9 +1177,9 @@ namespace AlleNor.Modelling.Generators
                 {
                     Entity dbEntity;
 
-                    TableView metaView = CreateMetaDataTableView(dbView, TableViewTypes.View, out dbEntity);
+                    TableView metaView = CreateMetaDataTableView(dbView, TableViewTypes.DBView, out dbEntity);
 
-                    metaView.Type = TableViewTypes.View;
+                    metaView.Type = TableViewTypes.DBView;
                     ReAssignDataTypesAsCommon(metaView.Columns); // now that common data types have replaced their db counterparts, the processors dealing with db specific types are no longer required
                     dbEntity.Tables.Add(metaView);
                     metaTables.Add(metaView);
@@ -1382,7 +1383,7 @@ namespace AlleNor.Modelling.Generators
             // processing request always wins over the default.
             bool insretDis, updateDis;
 
-            if (type == TableViewTypes.View)
+            if (type == TableViewTypes.DBView)
             {
                 if (!metaTable.UpdateDisabled.HasValue)
                 {
@@ -1770,7 +1771,7 @@ namespace AlleNor.Modelling.Generators
         {
             get
             {
-                return this.EntityModel.GetAttributeValue(WellKnownAttributes.DBName);
+                return this.EntityModel.GetAttributeValue(WellKnownAttributes.TargetDatabaseName);
             }
         }
 

@@ -1,5 +1,6 @@
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 	using System;
 	#region Using Directives
 
@@ -17,11 +18,9 @@ namespace AlleNor.Modelling.Generators
 
 	using AlleNor.DBMS;
 	using AlleNor.DBMS.MetaData;
-	using AlleNor.DBMS.Generator;
 
 	using AlleNor.Modelling.MetaData;
 	using AlleNor.Modelling.TypeMapping;
-	using AlleNor.Modelling.ProviderManagement;
 	using AlleNor.Modelling.GenerationManagement;
 
 	#endregion
@@ -485,14 +484,14 @@ namespace AlleNor.Modelling.Generators
 			// the same field.
 			param.ParameterName = param.ParameterName.Replace(ParameterPrefix, "@Start");
 			param.Alias = "Start" + param.Alias;
-			param.RangeRole = RangeRoles.StartOfRange;
+			param.RangeRole = RangeRoles.Start;
 			// The end parameter is built fresh from the column rather than copied from the start
 			// one, which has already been renamed.
 			param2 = new DBParameter(column, this.ParameterPrefix);
 			param2.TargetFieldName = param2.Alias;
 			param2.ParameterName = param2.ParameterName.Replace(ParameterPrefix, "@End");
 			param2.Alias = "End" + param2.Alias;
-			param2.RangeRole = RangeRoles.EndOfRange;
+			param2.RangeRole = RangeRoles.End;
 		}
 		#endregion
 
@@ -517,18 +516,18 @@ namespace AlleNor.Modelling.Generators
 			{
 				// The same sort direction is applied to every column, e.g. columns A,B with "DESC"
 				// gives ORDER BY [A] DESC, [B] DESC before placeholder replacement.
-				result.Append(TEXT_SPACE).Append("[").Append(columns[0]).Append("]").Append(' ').Append(order);
+				result.Append(CodeCreator.TEXT_SPACE).Append("[").Append(columns[0]).Append("]").Append(' ').Append(order);
 				for (Int32 a = 1; a < columns.Count; ++a)
 				{
-					result.Append(TEXT_COMMA_SPACE).Append("[").Append(columns[a]).Append("]").Append(' ').Append(order);
+					result.Append(CodeCreator.TEXT_COMMA_SPACE).Append("[").Append(columns[a]).Append("]").Append(' ').Append(order);
 				}
 			}
 			else
 			{
-				result.Append(TEXT_SPACE).Append(columns[0]).Append(' ').Append(order);
+				result.Append(CodeCreator.TEXT_SPACE).Append(columns[0]).Append(' ').Append(order);
 				for (Int32 a = 1; a < columns.Count; ++a)
 				{
-					result.Append(TEXT_COMMA_SPACE).Append(columns[a]).Append(' ').Append(order);
+					result.Append(CodeCreator.TEXT_COMMA_SPACE).Append(columns[a]).Append(' ').Append(order);
 				}
 
 			}
@@ -550,7 +549,7 @@ namespace AlleNor.Modelling.Generators
 				// Each assignment uses the parameter's update value expression rather than just
 				// its name, so computed values can be set. The columns are separated by a comma
 				// and a line break.
-				result.Append(TEXT_SPACE).Append("[").Append(dbParams[0].DataSourceName).Append("]").Append(" = ").Append(ProcessParameter(dbParams[0].GetValueExpression(DBStatementClassifications.Update)));
+				result.Append(CodeCreator.TEXT_SPACE).Append("[").Append(dbParams[0].DataSourceName).Append("]").Append(" = ").Append(ProcessParameter(dbParams[0].GetValueExpression(DBStatementClassifications.Update)));
 				if (dbParams.Count > 1)
 				{
 					for (Int32 i = 1; i < dbParams.Count; ++i)
@@ -558,7 +557,7 @@ namespace AlleNor.Modelling.Generators
 						result.Append(',').AppendLine().Append("[").Append(dbParams[i].DataSourceName).Append("]").Append(" = ").Append(ProcessParameter(dbParams[i].GetValueExpression(DBStatementClassifications.Update)));
 					}
 				}
-				result.Append(TEXT_SPACE);
+				result.Append(CodeCreator.TEXT_SPACE);
 				this.ReplaceQuotedIdentifierPlaceHolders(result);
 			}
 			return result;

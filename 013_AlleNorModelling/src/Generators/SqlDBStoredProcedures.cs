@@ -54,7 +54,7 @@ namespace AlleNor.Modelling.Generators
 
             // The paging helper is inserted first so it precedes the generated procedures. It is
             // added after base.GetStatements, so it is not registered on any entity.
-            if (_StatementType == DBStatementClassifications.SelectAggregate)
+            if (_StatementType == DBStatementClassifications.Query)
             {
                 output.Insert(0,new TableStatement(GetStartRowAndEndRowCalculator()
                                              , new StringBuilder("oSP_StartRowAndEndRowCalculatorForPagedResultSets")
@@ -64,6 +64,7 @@ namespace AlleNor.Modelling.Generators
                                              , new StringBuilder("oSP_StartRowAndEndRowCalculatorForPagedResultSets")
                                              , _DBStatementGenerator.VirtualLocation
                                              , CommandExecutionTypes.ExecuteNonQuery
+                                             , null
                                              ));
             }
 

@@ -11,6 +11,7 @@ using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// SQL Server version with no extra steps before or after each statement is named.
     /// </summary>

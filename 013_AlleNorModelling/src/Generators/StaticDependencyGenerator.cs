@@ -6,6 +6,7 @@ using AlleNor.Modelling.MetaData;
 
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 	/// <summary>
 	/// Emits a CacheDependencyMap class. Its static StaticMap property lists, for each cached
 	/// table, the generated class and list type names that depend on it.

@@ -143,7 +143,7 @@ namespace AlleNor.Modelling.Generators
                     // will never be a out type becuase we want to capture the resting value.
                     templateVariable = "{0}{1} {2} = {3};";
                     // build a typed empty reference
-                    _PreStatment.AppendFormat(templateVariable, methodIndent, dataType, field.NameAsParam, field.TypeName.GetDefaultAsString(field.IsNullable, field.IsValueType));
+                    _PreStatment.AppendFormat(templateVariable, methodIndent, dataType, field.NameAsParam, MetaType.GetDefaultAsString(field.TypeName, field.IsNullable, field.IsValueType == true));
                     _PreStatment.AppendLine();
                 }
             }

@@ -8,7 +8,7 @@ using AlleNor.Text;
 using AlleNor.Diagnostics;
 using AlleNor.DBMS.SqlServer;
 using AlleNor.DBMS.MetaData;
-using AlleNor.Modelling.Data;
+using AlleNor.Modelling.GenerationManagement;
 namespace AlleNor.Modelling.Generators
 {
     internal class UserInputCodeCreator : BaseClassCreator
@@ -144,7 +144,7 @@ namespace AlleNor.Modelling.Generators
 
         public StringBuilder GetSubmitMethod()
         {
-            MethodSignature oapplyFilterMethod = new MethodSignature(new ReturnType(MetaType.GetObject()), "OnSubmit", null, DataCentricOperationTypes.None);
+            MethodSignature oapplyFilterMethod = new MethodSignature(new ReturnType(MetaType.GetObject()), "OnSubmit", null, DataCentricOperationTypes.None, ModelUsageTypes.Unknown);
             StringBuilder methodContainer = GetMethodContainer("OnSubmit", "override object", null, false);
             if (_IncludeUIInputExtractionStatements == true)
             {
@@ -232,7 +232,7 @@ namespace AlleNor.Modelling.Generators
             if (_IncludeUIInputExtractionStatements == true)
             {
                 MethodSignature customQueryMethod = new MethodSignature(ReturnType.GetVoidReturnType(), "ClearControlValues", new List<ClassField>(0),
-                                                                        DataCentricOperationTypes.None);
+                                                                        DataCentricOperationTypes.None, ModelUsageTypes.Unknown);
                 StringBuilder methodContainer = GetMethodContainer("ClearControlValues", "override void", null, false);
 
                 foreach (KeyValuePair<string, List<FieldAndControl>> kvp in _PropertyGroups)
@@ -469,7 +469,7 @@ namespace AlleNor.Modelling.Generators
         {
             string retVal = "returnVal";
             ReturnType rt = _SearchMethod.ReturnType;
-            line.Append(SPACING_SUBMETHODSTATEMENT).Append(rt.GetDeclaration(retVal, true, true)).AppendLine(";");
+            line.Append(SPACING_SUBMETHODSTATEMENT).Append(rt.GetDeclaration(retVal, true, true, null)).AppendLine(";");
 
             CodeCreator.StartIF(SPACING_SUBMETHODSTATEMENT,
                 textBuilder.AppendFormat("Validate(this, out {0}{1})", retVal, validateCallParamList).ToString()
@@ -611,7 +611,7 @@ namespace AlleNor.Modelling.Generators
             // path is built.
             InputValidator.InvalidOperationIfNullOrEmptyCheck(parentFolder, "ctlRootFolder");
 
-            string controlClassName = ASPUserControlBridge.CreateTagName(rootName, instanceNumber, displayType);
+            string controlClassName = ASPUserControlBridge.CreateTagName(rootName, instanceNumber, displayType, null);
             // When an inheritance construct is given, the generated class gets a "Base" suffix so
             // that the derived class can keep the plain tag name.
             if (!string.IsNullOrEmpty(inheritanceConstruct))

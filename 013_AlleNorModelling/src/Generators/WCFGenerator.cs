@@ -10,17 +10,15 @@ using AlleNor;
 using AlleNor.Data;
 
 using AlleNor.Modelling.GenerationManagement;
-using AlleNor.Modelling.GenerationManagement.DotNeTiersGeneration;
-using AlleNor.Modelling.GenerationManagement.CodeEngines;
 
 using AlleNor.Modelling.MetaData;
-using AlleNor.Modelling.MetaData.Diagrams;
 using AlleNor.Modelling.MetaData.WCF;
 using AlleNor.DBMS;
 using System.Xml.Serialization;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// Generates WCF service code from the entity model. There are three modes: SOAP, REST, and
     /// REST with custom serialization. Both REST modes set GenerateWcfRest or
@@ -1066,7 +1064,7 @@ namespace AlleNor.Modelling.Generators
                 }
                 ClassField extraField = new ClassField(NAME_EXTENSIONDATA, TYPENAME_EXTENSIONDATAOBJECT
                     , false, false, false, null, false, false, false
-                    , "holds data from future versions of the class for backward compatibility"
+                    , "holds data from future versions of the class for backward compatibility", false, 0, false, false, false, false, false, false, false
                     );
                 fields.Add(extraField);
             }

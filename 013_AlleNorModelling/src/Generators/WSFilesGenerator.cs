@@ -1,9 +1,11 @@
 using System.Collections.Generic;
 
 using AlleNor.Modelling.GenerationManagement;
+using AlleNor.Modelling.MetaData;
 
 namespace AlleNor.Modelling.Generators
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 	public class WSFilesGenerator : RuntimeStatements
 	{
 		#region Fields

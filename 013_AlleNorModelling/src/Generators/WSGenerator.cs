@@ -7,6 +7,7 @@ using AlleNor.Modelling.MetaData;
 
 namespace AlleNor.Modelling.Generators
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// The Web Service Generator. Used to generate the .NET WCF service, operation context, and the service and data contract classes and files.
     /// </summary>
@@ -960,7 +961,7 @@ namespace AlleNor.Modelling.Generators
 	                            serviceClassCreator.WriteDefaultConstructor = false;
 
 	                            RuntimeClass serviceClass = null;
-	                            StringBuilder skeleton = serviceClassCreator.GetClass(ref serviceClass, customUsingStatements:additionalNamespaces, namespacesToRemove:namespacesToRemove);
+	                            StringBuilder skeleton = serviceClassCreator.GetClass(ref serviceClass, additionalNamespaces:additionalNamespaces, namespacesToRemove:namespacesToRemove, writePrivateMethodRegion: false, writePublicMethodRegion: false);
 	                            serviceClass.ClassAttributes = serviceClassAttributeList;
 	                            // Example: namespace "A.B.Sales" and class
 	                            // "A.B.Sales.SalesServiceInterface" give
@@ -1058,7 +1059,7 @@ namespace AlleNor.Modelling.Generators
 	                            // this will generate fragments that flow into the structured intercepts of the file
 	                            if (this.GetInterceptPartialClass<RuntimeClass>(serviceClass, out interceptPartialClass, serviceClass,
 	                                                     GetCodeFolder(_GeneratedInterceptsContainerName, g), ".cs",
-	                                                     interceptClassAccessModifier: "private"))
+	                                                     interceptMethodAccessibility: "private", alternateFileName: null))
 	                            {
 	                                statements.Add(interceptPartialClass);
 	                            } 
@@ -1473,7 +1474,7 @@ namespace AlleNor.Modelling.Generators
                 // on the compulsory definitions just added.
                 mc.ClassAttributes = GetMessagingClassCodeAttributes(returnedRClass, usesMessagingContract);
                 #endregion
-                StringBuilder sskeleton = mc.GetClass(ref returnedRClass, customUsingStatements: additionalNamespaces, namespacesToRemove: namespacesToRemove);
+                StringBuilder sskeleton = mc.GetClass(ref returnedRClass, additionalNamespaces: additionalNamespaces, namespacesToRemove: namespacesToRemove, writePrivateMethodRegion: false, writePublicMethodRegion: false);
 
                 createdClasses.Add(returnedRClass);
 
@@ -1612,7 +1613,7 @@ namespace AlleNor.Modelling.Generators
                 StringBuilder tranforStatementPrefix;
                 if (includeDeclaration)
                 {
-                    tranforStatementPrefix = returnValueOfBusinessCall.GetDeclaration(variableName).Insert(0, "            ").Append(" = ");
+                    tranforStatementPrefix = returnValueOfBusinessCall.GetDeclaration(variableName, false, true, null).Insert(0, "            ").Append(" = ");
                 }
                 else
                 {
@@ -1749,7 +1750,7 @@ namespace AlleNor.Modelling.Generators
                         // needed, meaning non-void and non-system.
                         if (!bizServiceMethod.ReturnType.IsVoid && !ReturnsSystemType(bizServiceMethod.ReturnType))
                         {
-                            bodyStatements.Add(bizServiceMethod.ReturnType.GetDeclaration(businessOutput).Append(';').Insert(0, "            ").ToString());
+                            bodyStatements.Add(bizServiceMethod.ReturnType.GetDeclaration(businessOutput, false, true, null).Append(';').Insert(0, "            ").ToString());
                         }
 
                         msgTypeStatement = GetMessagingTransformationStatements(bizMethod.ReturnType, serviceMethod.ReturnType, serviceResponseName, businessOutput, false);
@@ -1822,7 +1823,7 @@ namespace AlleNor.Modelling.Generators
                     {
                         // Build Business layer method and  assign return value
 
-                        bodyStatements = new List<string>(new string[] { bizServiceMethod.ReturnType.GetDeclaration(businessOutput).Append(';').Insert(0, "            ").ToString() });
+                        bodyStatements = new List<string>(new string[] { bizServiceMethod.ReturnType.GetDeclaration(businessOutput, false, true, null).Append(';').Insert(0, "            ").ToString() });
 
                         msgTypeStatement = GetMessagingTransformationStatements(bizMethod.ReturnType, serviceMethod.ReturnType, serviceResponseName, businessOutput, false);
                         if (!string.IsNullOrEmpty(msgTypeStatement))
@@ -1967,8 +1968,8 @@ namespace AlleNor.Modelling.Generators
             responseMessagingClass = GetResponseClass(serviceInterfaceMethod, siClass, className, tupleToParamMap, exp, out outParameters);
 
             // Service (messaging contract pattern) contains Request/Response classes, which are returned
-            ClassField request = new ClassField(NAME_REQUESTPARAMETER, requestMessagingClass.Name, false, false, false, null, false, false, false, "The Service operation request", false);
-            ClassField response = new ClassField(NAME_RESPONSEPARAMETER, responseMessagingClass.Name, false, false, false, null, false, false, false, "The Service operation response", false);
+            ClassField request = new ClassField(NAME_REQUESTPARAMETER, requestMessagingClass.Name, false, false, false, null, false, false, false, "The Service operation request", false, 0, false, false, false, false, false, false, false);
+            ClassField response = new ClassField(NAME_RESPONSEPARAMETER, responseMessagingClass.Name, false, false, false, null, false, false, false, "The Service operation response", false, 0, false, false, false, false, false, false, false);
 
             request.NamespaceName = siClass.Namespace;
             response.NamespaceName = siClass.Namespace;
@@ -2021,7 +2022,7 @@ namespace AlleNor.Modelling.Generators
                         outIdentifierSB.AppendFormat(
                             "{0}{1};",
                             "               ",
-                            mt.GetDeclarationAndDefaultInitialization(param.NameAsParam, !mt.IsInSystemNamespace())
+                            mt.GetDeclarationAndDefaultInitialization(param.NameAsParam, !MetaType.IsInSystemNamespace(mt.Namespace))
                             );
                     }
                     outIdentifierSB.AppendLine();
@@ -2183,7 +2184,7 @@ namespace AlleNor.Modelling.Generators
             }
 
             // Insert description
-            method.Insert(0, ((IMetaDataDescriptorProvider<CommentSummaryElement>)serviceInterfaceMethod).GetCommentText("        "));
+            method.Insert(0, CodeDescriptor.GetCommentText((IMetaDataDescriptorProvider<CommentSummaryElement>)serviceInterfaceMethod, "        "));
             BaseClassCreator.AppendClassMember(method, classMainLine);
             return serviceInterfaceMethod;
         }
@@ -2370,7 +2371,7 @@ namespace AlleNor.Modelling.Generators
             MethodSignature getBusinessObjectsCallSig = new MethodSignature(returnType, functionName, new List<ClassField>(new ClassField[] { requestParameter }), DataCentricOperationTypes.FillById, ModelUsageTypes.Unknown);
             getBusinessObjectsCallSig.ExpressionContext = serviceMapperExpContext;
             
-            bool isComplexType = !returnType.IsInSystemNamespace();
+            bool isComplexType = !MetaType.IsInSystemNamespace(returnType.Namespace);
 
             StringBuilder headerText;
             // The helper is emitted as "internal static" on the mapper. The header, braces and the
@@ -2594,7 +2595,7 @@ namespace AlleNor.Modelling.Generators
         private RuntimeClass GetResponseClass(MethodSignature caller, RuntimeClass siClass, string classRootName, List<ExtendedAttribute> tupleToParamMap, CodeExpressionContext currentExpressionContext, out List<ClassField> outParameters)
         {
             string returnClassName = string.Format("{0}{1}", classRootName, "Response");
-            RuntimeClass returnClass = new RuntimeClass(returnClassName, null, siClass.Namespace, ClassTypes.ServiceInfrastructure, "public", string.Format("The response message for the {0} operation", caller.Name));
+            RuntimeClass returnClass = new RuntimeClass(returnClassName, null, siClass.Namespace, ClassTypes.ServiceInfrastructure, "public", string.Format("The response message for the {0} operation", caller.Name), returnClassName);
             // FindAll never returns null. An empty result means no out or ref parameters.
             outParameters = caller.InputParameters.FindAll(p => p.IsOutput || p.IsRef);
 
@@ -2658,7 +2659,7 @@ namespace AlleNor.Modelling.Generators
             }
 
             string requestClassName = string.Format("{0}{1}", classRootName, "Request");
-            RuntimeClass requestClass = new RuntimeClass(requestClassName, parameters, siClass.Namespace, ClassTypes.ServiceInfrastructure, "public", string.Format("The request message for the {0} operation", classRootName));
+            RuntimeClass requestClass = new RuntimeClass(requestClassName, parameters, siClass.Namespace, ClassTypes.ServiceInfrastructure, "public", string.Format("The request message for the {0} operation", classRootName), requestClassName);
             string[] iArray = new string[] { "ServiceRequest" };
             requestClass.InterfaceImplementations = new List<string>(iArray);
       

@@ -3,8 +3,6 @@ using System.Xml.Serialization;
 using System.ComponentModel;
 using System.Text;
 using System.Collections.Generic;
-using AlleNor.Core.Helpers;
-using AlleNor.MetaData;
 using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling.MetaData
@@ -427,7 +425,7 @@ namespace AlleNor.Modelling.MetaData
                     ASPChildTemplate.AddControlsToEditTemplate(editTemplateContainer, cf, includeEditField, bizClass, bsName, true);
                     if (!isLastField)
                     {
-                        editTemplateContainer.Children.Add(new MarkUp.HTMLBreak());
+                        editTemplateContainer.Children.Add(new HTMLBreak());
                     }
 
                     MarkUp.SetInformationDisplayTypeToContext(InformationDisplayTypes.InsertView);
@@ -438,7 +436,7 @@ namespace AlleNor.Modelling.MetaData
                     {
                         if (added)
                         {
-                            insertTemplateContainer.Children.Add(new MarkUp.HTMLBreak());
+                            insertTemplateContainer.Children.Add(new HTMLBreak());
                         }
                     }
 
@@ -447,7 +445,7 @@ namespace AlleNor.Modelling.MetaData
                     ASPChildTemplate.AddControlsToItemTemplate(InnerContent, cf, bizClass, _FileNameFormat);
                     if (!isLastField)
                     {
-                        InnerContent.Children.Add(new MarkUp.HTMLBreak());
+                        InnerContent.Children.Add(new HTMLBreak());
                     }
                 }
             }
@@ -642,7 +640,7 @@ namespace AlleNor.Modelling.MetaData
             // returns before any user control is built.
             if (itemTemplateListFields == null)
             {
-                divCont.Children.Add(new MarkUp.TEXTLiteral("To view the child collections, enable the Data Source Paging option."));
+                divCont.Children.Add(new TEXTLiteral("To view the child collections, enable the Data Source Paging option."));
                 return divCont;
             }
             StringBuilder sb = new StringBuilder(50);
@@ -660,7 +658,7 @@ namespace AlleNor.Modelling.MetaData
                     bindList.Add(new ASPUserControlBridge.PropertyBindInfo("ListParam", colProp.Name));
                     baseClass = "AlleNor.UI.SimpleListBase";
                 }
-                ASPUserControlBridge aspControl = new ASPUserControlBridge(_GroupName, uiNameSpaceOfBaseBaseClasses, parentClass.ShortName, MarkUp.InformationDisplayTypes.ItemListView, colProp.Name, this, 0, mode, baseClass, false, bindList, true);
+                ASPUserControlBridge aspControl = new ASPUserControlBridge(_GroupName, uiNameSpaceOfBaseBaseClasses, parentClass.ShortName, InformationDisplayTypes.ItemListView, colProp.Name, this, 0, mode, baseClass, false, bindList, true);
                 bool writePlaceHolder = true;
                 // Without an entity model there is nothing to resolve child item types against, so
                 // the plain grid is forced.
@@ -713,7 +711,7 @@ namespace AlleNor.Modelling.MetaData
                 string returnItemName = colProp.ReturnType.ItemTypeName;
                 if (useBasicGrid)
                 {
-                    ASPGridView grid = new ASPGridView(ASPGridView.DeriveID(colProp.Name), this.DisplayType, colProp.Name, colProp.Name, false, null, null, null, false, string.Format(MarkupResources.EmptyDateTemplateTextForGridView, returnItemName));
+                    ASPGridView grid = new ASPGridView(ASPGridView.DeriveID(colProp.Name), this.DisplayType, colProp.Name, colProp.Name, false, null, null, null, false, string.Format(MarkupResources.EmptyDateTemplateTextForGridView, returnItemName), null);
                     if (bindDirectlyToParentProperty)
                         grid.OnPageIndexChanging = "SimpleListBasePageIndexChanging";
                     aspControl.Children.Add(grid);
@@ -735,13 +733,13 @@ namespace AlleNor.Modelling.MetaData
                     }
                     ASPGridView grid = new ASPGridView(ASPGridView.DeriveID(asPropName), this.DisplayType, itemBC.Name,
                         asPropName, true, objectDataSourceID, ef,
-                        itemBC, false, string.Format(MarkupResources.EmptyDateTemplateTextForGridView, returnItemName));
+                        itemBC, false, string.Format(MarkupResources.EmptyDateTemplateTextForGridView, returnItemName), null);
                     if (bindDirectlyToParentProperty)
                         grid.OnPageIndexChanging = "SimpleListBasePageIndexChanging";
                     aspControl.Children.Add(grid);
                 }
                 divCont.Children.Add(aspControl);
-                divCont.Children.Add(new MarkUp.HTMLBreak());
+                divCont.Children.Add(new HTMLBreak());
             }
             return divCont;
         }

@@ -1,6 +1,5 @@
 using System;
 
-using AlleNor.Web;
 
 namespace AlleNor.Modelling.MetaData
 {

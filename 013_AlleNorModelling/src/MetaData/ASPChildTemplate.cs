@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.ComponentModel;
 using System.Xml.Serialization;
-using AlleNor.Data.Common;
 
 namespace AlleNor.Modelling.MetaData
 {

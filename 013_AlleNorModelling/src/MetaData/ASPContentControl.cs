@@ -3,9 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text;
 using AlleNor.Modelling.GenerationManagement;
-using AlleNor.Reflection;
-using AlleNor.Reflection.Metadata;
-using AlleNor.META;
 using AlleNor.Modelling.Generators;
 
 namespace AlleNor.Modelling.MetaData
@@ -64,7 +61,7 @@ namespace AlleNor.Modelling.MetaData
             // The render mode is read from the shared generation context and decides below whether
             // the script placeholder becomes part of the output.
             ASPRenderModes renderMode = (ASPRenderModes)GenerationManager.ActiveManager.Context["387ACEDCBEF74863A387D46BD639F10D"];
-             _ASPGenerator = (RuntimeStatements)GenerationManager.ActiveManager.Context[KnownGenerators.RuntimeStatementsGenerator.ToString()];
+             _ASPGenerator = (RuntimeStatements)GenerationManager.ActiveManager.Context[KnownGenerators.ASPContentPageGenerator.ToString()];
             _UseWebAppProj = ASPUserControlBridge.Config.GenerateAspNetAsWebAppProject;
             // Unboxing to bool throws if this context entry is missing, so the generation context
             // must provide it before this constructor runs.

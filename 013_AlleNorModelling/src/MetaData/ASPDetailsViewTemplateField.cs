@@ -13,7 +13,7 @@ namespace AlleNor.Modelling.MetaData
 		{
 			HeaderText = property.Name;
 			SortExpression = property.Name;
-			ASPChildTemplate ct = new ASPChildTemplate("ItemTemplate");
+			ASPChildTemplate ct = new ASPChildTemplate("ItemTemplate", InformationDisplayTypes.DetailedView);
 
 			// Primary key columns render as a hyperlink to the class's detail page, whose URL
 			// keeps a {0} slot for the key; all other columns render as plain value labels.
@@ -23,7 +23,7 @@ namespace AlleNor.Modelling.MetaData
 			}
 			else
 			{
-				ct.Children.Add(new ASPLabel(property.Name, ASPLabel.LabelUsage.FieldValue));
+				ct.Children.Add(new ASPLabel(property.Name, ASPLabel.LabelUsage.FieldValue, null));
 			}
 			Children.Add(ct);
 		}

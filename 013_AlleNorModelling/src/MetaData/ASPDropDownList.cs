@@ -1,7 +1,6 @@
 using System;
 using AlleNor.Diagnostics;
 using AlleNor.Modelling.TypeMapping;
-using AlleNor.Modelling.Design;
 
 namespace AlleNor.Modelling.MetaData {
 /// <summary>

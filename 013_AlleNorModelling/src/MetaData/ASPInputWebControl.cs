@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Web.UI;
 using System.Xml.Serialization;
-using AlleNor.Modelling.BusinessObjects;
 
 namespace AlleNor.Modelling.MetaData
 {

@@ -4,9 +4,7 @@ using AlleNor.Data;
 using AlleNor.Diagnostics;
 using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Modelling.Generators;
-using AlleNor.Modelling.Schema;
 using AlleNor.Modelling.TypeMapping;
-using AlleNor.Modelling.TextManagement;
 using AlleNor.DBMS.MetaData;
 
 namespace AlleNor.Modelling.MetaData {

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
 using AlleNor.Diagnostics;
-using AlleNor.Modelling.Schema;
-using AlleNor.Modelling.TextManagement;
 using AlleNor.Data;
 using AlleNor.DBMS.MetaData;
 

@@ -9,6 +9,8 @@ using AlleNor.Modelling.Generators;
 
 namespace AlleNor.Modelling.MetaData
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
+
 	/// <summary>
 	/// Defines the ASPUserControlBridge, a markup type for explicitly building
 	/// an asp.net user control file, which is created along with a code behind class

@@ -30,7 +30,7 @@ namespace AlleNor.Modelling.MetaData
             this.Description = rtClass.Description;
             this.Fields = rtClass.Fields;
             this.Id = rtClass.Id;
-            this.IsPartialClass = rtClass.IsPartialClass;
+            this.StructureType = rtClass.StructureType;
             this.MethodSignatures = rtClass.MethodSignatures;
             this.Name = rtClass.Name;
             this.Namespace = rtClass.Namespace;

@@ -1,11 +1,9 @@
+using System;
 namespace AlleNor.Modelling.MetaData
 {
-	using System;
 
 	using System.Collections.Generic;
-	using AlleNor.Core.Utilities;
 	using AlleNor.Diagnostics;
-	using AlleNor.Diagnostics.Logging;
 
 	using AlleNor.DBMS;
 	using AlleNor.DBMS.MetaData;

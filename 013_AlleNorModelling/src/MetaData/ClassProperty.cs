@@ -131,7 +131,7 @@ namespace AlleNor.Modelling.MetaData
 			// An encapsulated field's descriptor takes priority over this property's own
 			// Description.
 			if (_EncapsulatedField != null) return (CommentSummaryElement)_EncapsulatedField.GetDescriptor(false);
-			return new CommentSummaryElement(this.Description);
+			return new CommentSummaryElement(this.Description, null, null);
 		}
 
 
@@ -312,7 +312,7 @@ namespace AlleNor.Modelling.MetaData
 			accessorValue.AppendLine ()
 				/*3*/.Append ("            ").Append("   ").Append ("if(").Append (cf.Value).AppendLine ("==null)")
 				/*3*/.Append ("            ").Append("   ").AppendLine ("{")
-				/*6*/.Append ("            ").Append("   ").Append("   ").Append (cf.Value).Append ("=").Append (mSign.GetMethodCallStatement ()).AppendLine (";")
+				/*6*/.Append ("            ").Append("   ").Append("   ").Append (cf.Value).Append ("=").Append (mSign.GetMethodCallStatement (null)).AppendLine (";")
 				/*3*/.Append ("            ").Append("   ").AppendLine ("}")
 				.AppendLine ()
 				/*3*/.Append ("            ").Append("   ").Append ("return").Append(" ").Append (cf.Value).Append (";");

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 using System.IO;
 using AlleNor.Diagnostics;
-using RuntimeStatements;
 
 namespace AlleNor.Modelling.MetaData
 {

@@ -153,7 +153,7 @@ namespace AlleNor.Modelling.MetaData
             _RootNamespace = rootNamespace;
             _ClassDefinitionNamespace = classDefinitionNamespace;
 
-            _ReturnTypeNamespaceExpressionMode = string.IsNullOrEmpty(rootNamespace) ? NamespaceExpressionModes.ExcludeRoot : NamespaceExpressionModes.IncludeRoot;
+            _ReturnTypeNamespaceExpressionMode = string.IsNullOrEmpty(rootNamespace) ? NamespaceExpressionModes.ExcludeRoot : NamespaceExpressionModes.Full;
             _ParameterNamespaceExpressionMode = _ReturnTypeNamespaceExpressionMode;
             _MemberNamespaceExpressionMode = _ReturnTypeNamespaceExpressionMode;
             _AlwaysExcludeSystemNamespaces = true;

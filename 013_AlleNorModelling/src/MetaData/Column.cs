@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
+using AlleNor.DBMS.MetaData;
 
 namespace AlleNor.Modelling.MetaData
 {

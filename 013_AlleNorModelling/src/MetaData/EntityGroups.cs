@@ -2,7 +2,6 @@ using System.Collections.Generic;
 
 using AlleNor.Collections;
 using AlleNor.Data;
-using AlleNor.Modelling.Utility;
 
 namespace AlleNor.Modelling.MetaData
 {

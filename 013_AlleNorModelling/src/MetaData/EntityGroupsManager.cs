@@ -7,6 +7,7 @@ namespace AlleNor.Modelling.MetaData
     using AlleNor.Collections;
     using AlleNor.DBMS.MetaData;
     using AlleNor.Modelling.Generators;
+    using AlleNor.Modelling.GenerationManagement;
 
     public class EntityGroupsManager
     {
@@ -19,7 +20,7 @@ namespace AlleNor.Modelling.MetaData
         private int _TableGroupMaxCapacity;
         private TableViewIdentifierGroups _TableGrouping;
         private string _DbmsDefaultSchemaName;
-        private NamedGroup<AlleNor.Attribute> _SchemaAlias;
+        private NamedGroup<AlleNor.Modelling.Attribute> _SchemaAlias;
 
         public ActivityMessages<string> ActivityMessages
         {
@@ -69,7 +70,7 @@ namespace AlleNor.Modelling.MetaData
             set { _DbmsDefaultSchemaName = value; }
         }
 
-        public NamedGroup<AlleNor.Attribute> SchemaAlias
+        public NamedGroup<AlleNor.Modelling.Attribute> SchemaAlias
         {
             get { return _SchemaAlias; }
             set { _SchemaAlias = value; }
@@ -77,7 +78,7 @@ namespace AlleNor.Modelling.MetaData
 
         public EntityGroupsManager(TableGroupInfo tableGroupingInfo, ActivityMessages<string> activityMessages, string dbmsDefaultSchemaName, string generatorName)
         {
-            _SchemaAlias = GenerationManager.ActiveManager.GetGeneratorAttribute(generatorName, "AL_0_DB_32") as NamedGroup<AlleNor.Attribute>;
+            _SchemaAlias = GenerationManager.ActiveManager.GetGeneratorAttribute(generatorName, "AL_0_DB_32") as NamedGroup<AlleNor.Modelling.Attribute>;
             _DbmsDefaultSchemaName = dbmsDefaultSchemaName;
             _TableGrouping = tableGroupingInfo.TableGrouping;
             // Zero or negative capacity is normalised to -1, which means no cap anywhere else in
@@ -162,7 +163,7 @@ namespace AlleNor.Modelling.MetaData
             string schemaAlias = schemaName;
             if (_SchemaAlias != null && !string.IsNullOrEmpty(schemaName))
             {               
-                foreach (AlleNor.Attribute g in _SchemaAlias.Items)                    
+                foreach (AlleNor.Modelling.Attribute g in _SchemaAlias.Items)                    
                 {
                     if (g.Name.Equals(schemaName, StringComparison.OrdinalIgnoreCase))
                     {

@@ -35,10 +35,6 @@ namespace AlleNor.Modelling.MetaData
 			set { _CreateLogicalGroups = value; }
 		}
 
-		/// <summary>
-		/// Only the lists set up in the constructor start non-null; the others stay null until the
-		/// XML sets them, so callers must check them.
-		/// </summary>
 		private TextContainerGroup _StoredProcedureOverrides;
 		private List<DBUserDefinedType> _UserDefinedTypes;
 		private List<Attribute> _Attributes;
@@ -166,7 +162,7 @@ namespace AlleNor.Modelling.MetaData
 			{
 				if (string.IsNullOrEmpty(configuredValue))
 				{
-					string businessNamespace = GetAttributeValue(WellKnownAttributes.BusinessNamespace);
+					string businessNamespace = GetAttributeValue(WellKnownAttributes.PrimaryBusinessNamespace);
 					// With neither a configured value nor a business namespace there is nothing to
 					// derive from, so this throws rather than storing ".UI".
 					InputValidator.InvalidOperationIfNullOrEmptyCheck(businessNamespace, 
@@ -557,8 +553,7 @@ namespace AlleNor.Modelling.MetaData
 		}
 
 		/// <summary>
-		/// Sizes are only starting capacities. The lists not set here stay null until
-		/// deserialization fills them.
+		/// Sizes are only starting capacities.
 		/// </summary>
 		public EntityModel()
 		{
@@ -569,6 +564,11 @@ namespace AlleNor.Modelling.MetaData
 			_BusinessServices = new List<RuntimeClass>(5);
 			_GeneratorActivities = new List<GeneratorActivity>();
 			_SiteNodes = new List<AlleNor.Modelling.MetaData.SiteNode>(200);
+			_PagingDbParameters = new List<DBParameter>();
+			_DirectPagingDbParameters = new List<DBParameter>();
+			_OperationsThatRequireRefCursor = new List<DataCentricOperationTypes>();
+			_WatchedTableViews = new List<TableViewIdentifier>();
+			_InfoAndAdditionalTasks = new List<WebTaskEntry>();
 		}
 
         #region Methods

@@ -92,7 +92,7 @@ namespace AlleNor.Modelling.MetaData
                 onClientClick = buttonClientClick;
             }
             HTMLAnchor anch = new HTMLAnchor("javascript:void(0)", buttonText,
-                onClientClick.ToString());
+                onClientClick.ToString(), null, null, null);
             _Button.Children.Add(anch);
             _Container = new HTMLDiv();
             _Container.Class = string.IsNullOrEmpty(containerClass) ? "CollapsibleDIVContent" : containerClass;

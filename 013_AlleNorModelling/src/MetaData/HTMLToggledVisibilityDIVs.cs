@@ -84,9 +84,9 @@ namespace AlleNor.Modelling.MetaData
             // not clash; the button div has no ID.
             string idOne = CodeCreator.GetUniqueCodeName();
             string idTwo = CodeCreator.GetUniqueCodeName();
-            _FirstContainer = new HTMLDiv(idOne, style1.ToString());
-            _SecondContainer = new HTMLDiv(idTwo, style2.ToString());
-            _ButtonDiv = new HTMLDiv(null, buttonStyle.ToString());
+            _FirstContainer = new HTMLDiv(idOne, style1.ToString(), null);
+            _SecondContainer = new HTMLDiv(idTwo, style2.ToString(), null);
+            _ButtonDiv = new HTMLDiv(null, buttonStyle.ToString(), null);
             _FirstContainer.Class = "ToggledVisDIV1st";
             _SecondContainer.Class = "ToggledVisDIV2nd";
             _ButtonDiv.Class = "ToggledVisDIVBtn";
@@ -100,7 +100,7 @@ namespace AlleNor.Modelling.MetaData
                 _SecondContainer.Children.Add(mp);
             }
             _ButtonDiv.Children.Add(new HTMLAnchor("javascript:void(0)", "...",
-                GetOnClickFunctionCall(idOne, idTwo)));
+                GetOnClickFunctionCall(idOne, idTwo), null, null, null));
             Children.Add(_FirstContainer);
             Children.Add(_SecondContainer);
             Children.Add(_ButtonDiv);

@@ -7,6 +7,7 @@ using System.ComponentModel;
 using System.Collections.Generic;
 using System.Web;
 using System.Xml.Serialization;
+using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling.MetaData
 {
@@ -674,9 +675,9 @@ namespace AlleNor.Modelling.MetaData
 		{
 			#region Argument checking
 
-			// None is rejected as an argument. Any other value that is not handled by the switch
+			// Unknown is rejected as an argument. Any other value that is not handled by the switch
 			// falls through to an InvalidOperationException.
-			if (templateType == TemplateProcessor.TemplateTypes.None)
+			if (templateType == TemplateProcessor.TemplateTypes.Unknown)
 				throw new ArgumentException("templateType");
 
 			#endregion
@@ -698,7 +699,7 @@ namespace AlleNor.Modelling.MetaData
 		{
 			#region Argument checking
 
-			if (templateType == TemplateProcessor.TemplateTypes.None)
+			if (templateType == TemplateProcessor.TemplateTypes.Unknown)
 				throw new ArgumentException("templateType");
 
 			#endregion
@@ -977,10 +978,10 @@ namespace AlleNor.Modelling.MetaData
 			{
 				if (hasMergeTemplate)
 				{
-					// Merged elements are written to output, not to the transform buffer. They are
-					// placed after the last child, and _ChildFormatMirror is used for their
-					// formatting.
-					mergeProcessor.ProcessElements(output, this._ChildFormatMirror);
+					// Merged elements go to the same writer as the children (the transform buffer
+					// when transforming). They are placed after the last child, and
+					// _ChildFormatMirror is used for their formatting.
+					mergeProcessor.ProcessElements(writer, this._ChildFormatMirror);
 					mergeProcessor.RegisterControls();
 					mergeProcessor.Dispose();
 				}

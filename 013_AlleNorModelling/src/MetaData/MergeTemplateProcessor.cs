@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Text;
 using System.Xml;
-using AlleNor.Utilities;
 using AlleNor.DBMS.MetaData;
 
 namespace AlleNor.Modelling.MetaData
@@ -119,7 +118,7 @@ namespace AlleNor.Modelling.MetaData
 							string atrValue = templateAtr.Value;
 
 							if (atrName.Equals(TargetMarkUp.IdentityAttributeName,
-								System.StringComparison.Ordinal))
+								System.StringComparison.Ordinal) || atrName == NAME_MARKER_ATTRIBUTE)
 							{
 								continue;
 							}

@@ -4,11 +4,8 @@ using System.Text;
 using System.IO;
 using System.Xml.Serialization;
 using AlleNor.DBMS.MetaData;
-using AlleNor.DBMS.MetaData.Relational;
 using AlleNor.Diagnostics;
-using AlleNor.Modelling.Exceptions;
 using AlleNor.Modelling.Generators;
-using AlleNor.Modelling.Parameters;
 using AlleNor.Modelling.TypeMapping;
 using AlleNor.Text;
 

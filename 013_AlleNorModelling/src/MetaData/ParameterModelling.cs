@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Resources;
 
 using AlleNor.Modelling.Generators;
+using AlleNor.Modelling.GenerationManagement;
 
 namespace AlleNor.Modelling.MetaData
 {	public static class DataPaging

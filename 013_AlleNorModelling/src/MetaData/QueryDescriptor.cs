@@ -5,7 +5,6 @@ using System.Text;
 
 using AlleNor.Diagnostics;
 using AlleNor.Serialization;
-using AlleNor.Modelling.SchemaManagement;
 
 // Class of BD & .Net related modelling meta data.
 namespace AlleNor.Modelling.MetaData

@@ -5,7 +5,6 @@ using System.IO;
 using System.Xml;
 using System.Xml.Serialization;
 
-using AlleNor.Modelling.MetaData.Collections;
 
 namespace AlleNor.Modelling.MetaData
 {

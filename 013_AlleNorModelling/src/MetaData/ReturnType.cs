@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Text;
 
 using AlleNor;
-using AlleNor.Data.Helper;
 
 namespace AlleNor.Modelling.MetaData
 {
@@ -184,18 +183,17 @@ namespace AlleNor.Modelling.MetaData
         {
             string genericListTypeName;
             string nameSpace;
-            // The multi-set flag selects the plain generic list text with the "AlleNor.Data"
-            // namespace, and the single-set path selects the multi-resultset text with the generic
-            // collections namespace.
+            // A multi-set is the multi-resultset list of "AlleNor.Data", a single set the generic
+            // list of the generic collections namespace.
             if (isMultiSet)
             {
                 nameSpace = "AlleNor.Data";
-                genericListTypeName = CodeCreator.CreateGenericListOfItemTypeText(itemTypeName, itemNamespace);
+                genericListTypeName = CodeCreator.CreateMultiResultsetOfItemTypeText(itemTypeName, itemNamespace);
             }
             else
             {
                 nameSpace = "System.Collections.Generic";
-                genericListTypeName = CodeCreator.CreateMultiResultsetOfItemTypeText(itemTypeName, itemNamespace);
+                genericListTypeName = CodeCreator.CreateGenericListOfItemTypeText(itemTypeName, itemNamespace);
             }
 
             return new ReturnType(genericListTypeName, nameSpace,  true, itemTypeName, itemNamespace);
@@ -497,11 +495,11 @@ namespace AlleNor.Modelling.MetaData
             StringBuilder comment;
             if ( IsCollection )
             {
-                comment = new StringBuilder( String.Format( AlleNor.Comments.AlleNor_Modelling_MetaData_ReturnType_Collection, ItemTypeName ) );
+                comment = new StringBuilder( String.Format( AlleNor.Modelling.Comments.AlleNor_Modelling_MetaData_ReturnType_Collection, ItemTypeName ) );
             }
             else
             {
-                comment = new StringBuilder( String.Format( AlleNor.Comments.AlleNor_Modelling_MetaData_ReturnType_SingleInstance, ItemTypeName ) );
+                comment = new StringBuilder( String.Format( AlleNor.Modelling.Comments.AlleNor_Modelling_MetaData_ReturnType_SingleInstance, ItemTypeName ) );
             }
             WriteCommentForAdditionalResultSets( comment );            
             return comment.ToString();
@@ -525,12 +523,12 @@ namespace AlleNor.Modelling.MetaData
                     comment.Append(Comments.AlleNor_Modelling_MetaData_ReturnType_Additional_1);
                 }
 
-                comment.Append(string.Format(AlleNor.Comments.GenericList, _SubTypes[0].GetFullItemTypeName()));
+                comment.Append(string.Format(AlleNor.Modelling.Comments.GenericList, _SubTypes[0].GetFullItemTypeName()));
                 for (int i = 1; i < _SubTypes.Count; i++)
                 {
                     comment.Append(", ");
                     MetaType subType = _SubTypes[i];
-                    comment.Append(string.Format(AlleNor.Comments.GenericList, subType.GetFullItemTypeName()));
+                    comment.Append(string.Format(AlleNor.Modelling.Comments.GenericList, subType.GetFullItemTypeName()));
                 }
             }
         }

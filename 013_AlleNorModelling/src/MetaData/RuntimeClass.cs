@@ -5,7 +5,6 @@ using System.Text;
 using AlleNor.Diagnostics;
 using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Modelling.TypeMapping;
-using AlleNor.DataCentric;
 
 namespace AlleNor.Modelling.MetaData
 {

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 using System.Text;
 using System.Xml.Serialization;
 using AlleNor.Data;
-using AlleNor.MetaData;
-using AlleNor.MetaData.Fields;
+using AlleNor.DBMS.MetaData;
 
 namespace AlleNor.Modelling.MetaData
 {
@@ -20,7 +19,7 @@ namespace AlleNor.Modelling.MetaData
 		private RefTypeInfo	_ReferenceTypeInfo;
 		private string _ParentEntityName;
 		private bool _EnableCaching;
-		private List<AlleNor.MetaData.Fields.QueryDescriptor> _QueryDescriptors;
+		private List<QueryDescriptor> _QueryDescriptors;
 		private Boolean _IsPrimaryKeyUpdateable;
 
 		#region Properties
@@ -558,7 +557,7 @@ namespace AlleNor.Modelling.MetaData
 		/// <summary>
 		/// Attempts to find a query descriptor whose name matches the relationship passed in.
 		/// </summary>
-		internal AlleNor.MetaData.Fields.QueryDescriptor GetMatchingDescriptor( DBRelationship rel )
+		internal QueryDescriptor GetMatchingDescriptor( DBRelationship rel )
 		{
 			QueryDescriptor result		= null;
 			// This call fills _QueryDescriptors, so it must come before the loop that reads the

@@ -1,5 +1,5 @@
+using System;
 namespace AlleNor.Modelling.MetaData {
-    using System;
     using System.Xml.Serialization;
 
     using AlleNor.Diagnostics;

@@ -33,7 +33,23 @@ namespace AlleNor.Modelling.TypeMapping
         "Guid",
         "Boolean",
         "String",
-        "String"};
+        "String",
+        // Rows 27-40 follow CommonDbTypeEnum: DateTime2, DateTimeOffset, Time, Date, geography,
+        // geometry, hierarchyid, structured, then the Oracle timestamps, row ids and ref cursor.
+        "DateTime",
+        "DateTimeOffset",
+        "TimeSpan",
+        "DateTime",
+        "Object",
+        "Object",
+        "Object",
+        "Object",
+        "DateTime",
+        "DateTime",
+        "DateTimeOffset",
+        "String",
+        "String",
+        "Object"};
 
         public override string[] GetValues()
         {
@@ -42,5 +58,7 @@ namespace AlleNor.Modelling.TypeMapping
         }
 
         public SystemValueTypes(string value) : base(value) { }
+
+        public SystemValueTypes() { }
     }
 }

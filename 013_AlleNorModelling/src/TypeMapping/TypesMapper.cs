@@ -1,3 +1,5 @@
+using AlleNor.DBMS.SqlServer;
+
 namespace AlleNor.Modelling.TypeMapping
 {
     /// <summary>

@@ -7,6 +7,10 @@ namespace AlleNor.Modelling.GenerationManagement
 	{
 		Unknown,
 		UserControl,
-		Inline
+		Inline,
+		StandAlone,
+		AllInOne,
+		Source,
+		Placeholder
 	}
 }

@@ -26,7 +26,7 @@ namespace AlleNor.Modelling.GenerationManagement
         /// assembly to load it from.
         /// </summary>
         [DataMember]
-        public string ConfigurationPersistanceLocalOnlyManager { get; set; } = "AlleNor.DBMS.Configuration.Managers.XmlPropertyManager, AlleNor.DBMS";
+        public string ConfigurationPersistanceLocalOnlyManager { get; set; } = "AlleNor.DBMS.Configuration.Managers.XmlPropertyManager, AlleNor.Modelling";
         #endregion
 
         #region ConfigurationPersistanceServerOnlyManager
@@ -44,7 +44,7 @@ namespace AlleNor.Modelling.GenerationManagement
         /// through a cached manager.
         /// </summary>
         [DataMember]
-        public string ConfigurationPersistanceCachedServerManager { get; set; } = "FenveRel.Configuration.Managers.WCFPropertyManager, FenveRel.Configuration.Managers";
+        public string ConfigurationPersistanceCachedServerManager { get; set; } = "FenveRel.Configuration.Managers.WCFPropertyManager, AlleNor.Modelling";
         #endregion
 
         #region ConfigurationPersistanceServerStore
@@ -1052,13 +1052,13 @@ namespace AlleNor.Modelling.GenerationManagement
         /// <returns></returns>
         public List<DBStatementClassifications> GetDBStatementClassificationChoice()
         {
-            // Capacity 4 covers the most that can be added: three optional kinds plus Read.
+            // Capacity 4 covers the most that can be added: three optional kinds plus Query.
             List<DBStatementClassifications> ddlStatementChoice = new List<DBStatementClassifications>(4);
-            // The order is Create, Delete, Update, then Read. Code that relies on position sees
+            // The order is Insert, Delete, Update, then Query. Code that relies on position sees
             // this sequence.
             if (_GenerateCreateStatements)
             {
-                ddlStatementChoice.Add(DBStatementClassifications.Create);
+                ddlStatementChoice.Add(DBStatementClassifications.Insert);
             }
             if (_GenerateDeleteStatements)
             {
@@ -1068,9 +1068,9 @@ namespace AlleNor.Modelling.GenerationManagement
             {
                 ddlStatementChoice.Add(DBStatementClassifications.Update);
             }
-            // Read is always included and always last, so the list is never empty even when all
+            // Query is always included and always last, so the list is never empty even when all
             // three flags are false.
-            ddlStatementChoice.Add(DBStatementClassifications.Read);
+            ddlStatementChoice.Add(DBStatementClassifications.Query);
             return ddlStatementChoice;
         }
         #endregion

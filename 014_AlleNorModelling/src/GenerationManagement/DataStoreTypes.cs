@@ -13,6 +13,13 @@ namespace AlleNor.Modelling.GenerationManagement
 		DbmsPostgreSQL,
 		Interface,
 		EntityModelProviderServer,
-		EntityModelVirtualServer
+		EntityModelVirtualServer,
+		// Stores that the statement generators name in their switches; none has a provider.
+		DB2,
+		SapDB,
+		SQLite,
+		Sybase,
+		DBEngineJet,
+		DBEngineACE
 	}
 }

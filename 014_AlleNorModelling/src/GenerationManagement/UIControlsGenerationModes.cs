@@ -7,6 +7,15 @@ namespace AlleNor.Modelling.GenerationManagement
 	{
 		Unknown,
 		Portlets,
-		GenericDataEntry
+		GenericDataEntry,
+		None,
+		ClassLibraryOnly,
+		MVC,
+		IntroductionDisabled,
+		Collapsible,
+		UnCollapsible,
+		UnOrderedListWithNoCDs,
+		CollapsibleDivs,
+		MultiviewTabs
 	}
 }

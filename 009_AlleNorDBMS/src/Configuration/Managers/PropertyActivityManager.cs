@@ -42,7 +42,9 @@ namespace AlleNor.DBMS.Configuration.Managers
 
 		public void Add( Property prop )
 		{
-			this.Add( new PropertyActivityInfo( prop ) );
+			// Callers' Add(activityInfo) also lands here, so an activity info is queued as given. The
+			// call goes through the base type so the numbering override runs, not this overload again.
+			( (Group<Threading.Collections.List<PropertyActivityInfo>, PropertyActivityInfo>)this ).Add( prop as PropertyActivityInfo ?? new PropertyActivityInfo( prop ) );
 		}
 
 

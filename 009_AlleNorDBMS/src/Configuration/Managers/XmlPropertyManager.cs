@@ -520,9 +520,8 @@ namespace AlleNor.DBMS.Configuration.Managers
             var p = this.GetProperty(id);
             if (p != null)
             {
-                // Removing does not set HasPendingChanges, so it reaches disk only if a later save
-                // sets the flag or Flush is called anyway.
                 this._Properties.Remove(p);
+                this._HasPendingChanges = true;
             }
             return p;
         }
@@ -542,6 +541,7 @@ namespace AlleNor.DBMS.Configuration.Managers
             if (p != null)
             {
                 this._Properties.Remove(p);
+                this._HasPendingChanges = true;
             }
             return p;
         }

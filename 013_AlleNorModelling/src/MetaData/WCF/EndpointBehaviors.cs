@@ -1,6 +1,5 @@
 using AlleNor.DBMS;
 using AlleNor.DBMS.MetaData;
-using AlleNor.Modelling.DBMSMetaEntities;
 
 namespace AlleNor.Modelling.MetaData.WCF
 {

@@ -1,0 +1,10 @@
+namespace AlleNor
+{
+	public enum ActivityMessageTypes
+	{
+		Error,
+		Warning,
+		InternalError,
+		Information
+	}
+}

@@ -1,0 +1,13 @@
+namespace FenveRel.Configuration.Managers.OCGDbObjs {
+    
+    
+    [System.ServiceModel.MessageContractAttribute(WrapperName="CreateOwnerResponse", WrapperNamespace="FenveRel.Configuration.Services", IsWrapped=true)]
+    public class CreateOwnerResponse {
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="FenveRel.Configuration.Services", Order=0)]
+        public string Data;
+        
+        [System.ServiceModel.MessageBodyMemberAttribute(Namespace="FenveRel.Configuration.Services", Order=1)]
+        public FenveRel.Configuration.Managers.OCGDbObjs.ServiceMessageHeader Header;
+    }
+}
