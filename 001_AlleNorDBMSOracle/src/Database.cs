@@ -22,6 +22,7 @@ AC.OWNER NOT IN ({1}) and
 CC.OWNER NOT IN ({2})  and 
 C.OWNER NOT IN ({3}) and 
 CC.CONSTRAINT_NAME = AC.R_CONSTRAINT_NAME  and
+CC.OWNER = AC.R_OWNER and C.OWNER = AC.OWNER and CC.POSITION = C.POSITION and
 C.CONSTRAINT_NAME =AC.CONSTRAINT_NAME
 ORDER BY C.CONSTRAINT_NAME";
 
@@ -123,6 +124,7 @@ ORDER BY C.CONSTRAINT_NAME";
             //Now we have a list of views
             foreach (OracleView oraView in viewList)
             {
+                oraView.ObjectType = "VIEW";
                 oraView.Columns = this.GetTableColumns(oraView.SchemaObject, oraView.Schema);
                 oraView.Dependencies = this.GetViewDependencies(oraView.SchemaObject, oraView.Schema);
                 // View keys come from the column flags already set by GetTableColumns, so columns
@@ -166,9 +168,9 @@ ORDER BY C.CONSTRAINT_NAME";
             //Now we have a list of procedures
             foreach (OracleStoredProcedure oraProc in procList)
             {
-                // Procedures are tagged with the TABLE object type, the same value used when their
-                // names are built.
-                oraProc.ObjectType = "TABLE";
+                // Procedures are tagged with the PROCEDURE object type, the same value used when
+                // their names are built.
+                oraProc.ObjectType = ObjectName.KnownObjectTypes.PROCEDURE.ToString();
                 oraProc.Parameters = this.GetProcedureParameters(oraProc.SchemaObject, oraProc.Schema);
                 oraProc.Text = GetProcedureText(oraProc.SchemaObject, oraProc.Schema);
             }
@@ -267,7 +269,7 @@ ORDER BY C.CONSTRAINT_NAME";
                 string schema = rdr["OWNER"].ToString();
                 string procName = rdr["NAME"].ToString();
 
-                procNames.Add(new ObjectName(null, null,schema, procName, null, ObjectName.KnownObjectTypes.TABLE.ToString()));
+                procNames.Add(new ObjectName(null, null,schema, procName, null, ObjectName.KnownObjectTypes.PROCEDURE.ToString()));
             }
             rdr.Dispose();
             return procNames;

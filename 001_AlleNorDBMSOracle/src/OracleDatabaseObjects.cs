@@ -592,7 +592,7 @@ namespace AlleNor.DBMS.Oracle
                 DataColumn metaColumn = new DataColumn();
                 metaColumn.ParentTable = t.SchemaObject;
                 metaColumn.TableSchema = t.Schema;
-                metaColumn.DataSourceName = column.ParentTable;
+                metaColumn.DataSourceName = column.ColumnName;
                 // AssignDataType must run first. Its DataType is overwritten on the next line, but
                 // the IsComputed flag it sets for timestamps is kept by the check below.
                 this.AssignDataType<DataColumn>(ColumnsWithUnresolvedDataTypes, metaColumn, column.OracleUserDefinedName, column.DataType, column.MaxLength, t.Schema);

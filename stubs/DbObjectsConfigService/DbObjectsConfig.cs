@@ -31,7 +31,11 @@ namespace FenveRel.Configuration.Services
 		{
 			ServiceHost host = new ServiceHost(new DbObjectsConfig(folder), new Uri(url));
 			host.AddServiceEndpoint(typeof(Proxy.IDbObjectsConfig), new BasicHttpBinding(), "");
-			host.Open();
+			// Mono's ServiceHost.Open leaves a transaction scope on the thread that opens it, and that
+			// scope breaks the thread's later database connections: it is opened on a thread of its own.
+			System.Threading.Thread opener = new System.Threading.Thread(host.Open);
+			opener.Start();
+			opener.Join();
 			return host;
 		}
 
