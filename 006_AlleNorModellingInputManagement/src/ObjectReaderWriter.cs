@@ -10,6 +10,8 @@ using AlleNor.Modelling.MetaData;
 
 namespace AlleNor.Modelling.InputManagement
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
+
 	/// <summary>
 	/// Maps each kind of model data to a fixed object name under the exchange folder and reads or
 	/// writes it as XML.
@@ -74,7 +76,7 @@ namespace AlleNor.Modelling.InputManagement
 		/// </summary>
 		public TemplateContainers ReadMarkUpTemplates(TemplateConsumerTypes templateConsumer)
 		{
-			// Throws for consumer types other than AspxFormLayer and WCFOperation.
+			// Throws for consumer types other than Aspx and WCF.
 			string name = TemplateConsumerCheck(templateConsumer);
 
 			return ReadXml<TemplateContainers>(GetNameAsContextObjectName(name));
@@ -273,8 +275,8 @@ namespace AlleNor.Modelling.InputManagement
 			}
 
 			// These two are set after the per-generator loop, so they replace any values stored
-			// under the same keys in the DatabaseCommand attribute file.
-			string str_KName = KnownGenerators.DatabaseCommand.ToString();
+			// under the same keys in the SqlEntityModelGenerator attribute file.
+			string str_KName = KnownGenerators.SqlEntityModelGenerator.ToString();
 			////Object Selection Group
 			generationManager.SetGroup(str_KName, "SM_O_DB_32", ReadObjectSelectionGroup());
 			generationManager.SetGroup(str_KName, "VV_O_DB_32", ReadVirtualViews());
@@ -298,10 +300,10 @@ namespace AlleNor.Modelling.InputManagement
 			string name;
 			switch (templateConsumer)
 			{
-				case TemplateConsumerTypes.AspxFormLayer:
+				case TemplateConsumerTypes.Aspx:
 					name = ObjectNames.ASP_TEMPLATE_CONTAINER;
 					break;
-				case TemplateConsumerTypes.WCFOperation:
+				case TemplateConsumerTypes.WCF:
 					name = ObjectNames.WCF_TEMPLATE_CONTAINER;
 					break;
 				default:
@@ -317,18 +319,18 @@ namespace AlleNor.Modelling.InputManagement
 		}
 
 		/// <summary>
-		/// Checks are tried in order and the first generator/key match wins; with no match the last
-		/// call leaves value as default(object), which is null, not the group.
+		/// Checks are tried in order and the first generator/key match wins; with no match the group
+		/// itself is returned.
 		/// </summary>
 		private object GetSpecificObject(GroupedGeneratorAttributeSelector attributeSelector)
 		{
-			KnownGenerators gen_DBGen = Modelling.GenerationManagement.KnownGenerators.DatabaseCommand;
-			KnownGenerators gen_BusinessCreateUpdateDelete = KnownGenerators.BusinessCreateUpdateDelete;
-			KnownGenerators gen_BusinessGen = KnownGenerators.BusinessGenerator;
-			KnownGenerators gen_InterfaceGen = KnownGenerators.InterfaceGenerator;
-			KnownGenerators gen_BusinessDP = KnownGenerators.BusinessDataProvider;
-			KnownGenerators gen_DAO = KnownGenerators.DAO;
-			KnownGenerators gen_DALGenerator = KnownGenerators.DALGenerator;
+			KnownGenerators gen_DBGen = KnownGenerators.SqlEntityModelGenerator;
+			KnownGenerators gen_BusinessCreateUpdateDelete = KnownGenerators.BLL;
+			KnownGenerators gen_BusinessGen = KnownGenerators.EntityClassGenerator;
+			KnownGenerators gen_InterfaceGen = KnownGenerators.ClassInterface;
+			KnownGenerators gen_BusinessDP = KnownGenerators.SpecificDataProviderEngine;
+			KnownGenerators gen_DAO = KnownGenerators.DataEntityClassGenerator;
+			KnownGenerators gen_DALGenerator = KnownGenerators.DataLayer;
 
 			object value = attributeSelector.Group;
 
@@ -372,15 +374,15 @@ namespace AlleNor.Modelling.InputManagement
 			{
 				return value;
 			}
-			if (attributeSelector.IsSpecificObject<string[]>("CM_1_GEN_32", gen_BusinessCreateUpdateDelete, out value))
+			if (attributeSelector.IsSpecificObject<string[]>("CM_0_GEN_32", gen_BusinessCreateUpdateDelete, out value))
 			{
 				return value;
 			}
-			if (attributeSelector.IsSpecificObject<string[]>("CM_1_GEN_32", gen_BusinessGen, out value))
+			if (attributeSelector.IsSpecificObject<string[]>("CM_0_GEN_32", gen_BusinessGen, out value))
 			{
 				return value;
 			}
-			if (attributeSelector.IsSpecificObject<string[]>("BC_0_DP_GEN_32", KnownGenerators.BusinessDataProvider, out value))
+			if (attributeSelector.IsSpecificObject<string[]>("BC_0_DP_GEN_32", gen_BusinessDP, out value))
 			{
 				return value;
 			}
@@ -441,8 +443,8 @@ namespace AlleNor.Modelling.InputManagement
 				return value;
 			}
 
-			// Reached only when nothing matched, so this returns null.
-			return value;
+			// Reached only when nothing matched, so the group itself is returned.
+			return attributeSelector.Group;
 		}
 
 		private bool IsSpecificObject<T>(string generatorName, string currentKey, NamedGroup<Attribute> group, string desiredKey, KnownGenerators desiredGenerator, out object value)

@@ -350,6 +350,10 @@ namespace TemplateEditor
         /// <param name="e"></param>
         private void contextMenuTree_Opening(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            // A right-click acts on the node under the pointer, so that node is selected first.
+            TreeNode nodeAtPointer = treeViewControls.GetNodeAt(treeViewControls.PointToClient(Cursor.Position));
+            if (nodeAtPointer != null)
+                treeViewControls.SelectedNode = nodeAtPointer;
             if (treeViewControls.SelectedNode != null)
             {
                
@@ -370,14 +374,14 @@ namespace TemplateEditor
                 // Checked last so it overrides the root/child choice above.
                 if (treeViewControls.SelectedNode == _PlaceHolderNode)
                 {
-                    contextMenuTree.Visible = false;
+                    e.Cancel = true;
                     contextMenuTree.Items[1].Visible = false;
                     contextMenuTree.Items[0].Visible = false;
                 }
             }
             else
             {
-                contextMenuTree.Visible = false;
+                e.Cancel = true;
                 contextMenuTree.Items[1].Visible = false;
                 contextMenuTree.Items[0].Visible = false;
             }
@@ -414,7 +418,8 @@ namespace TemplateEditor
         private void copyToAddToolStripMenuItem_Click(object sender, EventArgs e)
         {
             TreeNode selectedNode = treeViewControls.SelectedNode;
-            if (selectedNode != null)
+            // A target element without an element-wide template has nothing to copy.
+            if (selectedNode != null && selectedNode.Tag != null)
             {
                 TemplateContainer currentNodeContainer = (TemplateContainer)selectedNode.Tag;
                 // Cloned so that editing the copy leaves the selected node's Tag unchanged.
