@@ -11,11 +11,7 @@ namespace AlleNor.DBMS.SqlServer
 	public static class DataType
 	{
 		public const string BINARY = "binary";
-		/// <summary>
-		/// This must stay lowercase. EnsureDBType lowercases its input before the switch, so this
-		/// mixed-case constant can never match and "bigint" is reported as unknown.
-		/// </summary>
-		public const string BIGINT = "Bigint";
+		public const string BIGINT = "bigint";
 		public const string CHAR = "char";
 		public const string DATETIME = "datetime";
 		public const string DECIMAL = "decimal";
@@ -50,7 +46,7 @@ namespace AlleNor.DBMS.SqlServer
 		public const string HIERARCHYID = "hierarchyid";
 		/// <summary>
 		/// These values must match SQLServerDBTypes.Values entry for entry, apart from the casing
-		/// noted for BIGINT.
+		/// of "Bigint" there.
 		/// </summary>
 		public const string TABLEPARAMETER = "tablevaluedparameter";
 

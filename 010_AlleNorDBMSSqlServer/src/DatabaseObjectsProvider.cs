@@ -173,7 +173,8 @@ namespace AlleNor.DBMS.SqlServer
         public DatabaseObjectsProvider(string dbConnectionString, NamedGroup<DataView<DataColumn>> virtualViews)
         {
             DataConnector.ConnectionString = dbConnectionString;
-            _ServerConnection = new ServerConnection(DataConnector.getConnection());
+            // SMO's Connect() below opens the connection, so it is handed over unopened.
+            _ServerConnection = new ServerConnection(new System.Data.SqlClient.SqlConnection(DataConnector.ConnectionString));
             _DBServer = new Server(_ServerConnection);
             // Opened here so that TrueName and DatabaseName below are read from a live connection.
             // _DB must be set before its name is taken.

@@ -1,7 +1,5 @@
 using Microsoft.SqlServer.Management.Smo;
 
-using AlleNor.DBMS.SqlServer.GlobalizationSupport;
-
 using System.Collections.Generic;
 using System;
 
@@ -56,17 +54,17 @@ namespace AlleNor.DBMS.SqlServer {
 			// list for Dependents.
 			switch (dependencyType) {
 				case DependencyTypes.Required:
-					// In SMO, Children walks down to the objects this one uses, so these are the
+					// In SMO, Parents walks to the objects this one uses, so these are the
 					// objects it requires.
-					objInfo.RequiredObjects = GetDependencies(dbObj, wlkr, DependencyType.Children);
+					objInfo.RequiredObjects = GetDependencies(dbObj, wlkr, DependencyType.Parents);
 					break;
 				case DependencyTypes.Dependents:
-					// Parents walks up to the objects that use this one.
-					objInfo.DependentObjects = GetDependencies(dbObj, wlkr, DependencyType.Parents);
+					// Children walks to the objects that use this one.
+					objInfo.DependentObjects = GetDependencies(dbObj, wlkr, DependencyType.Children);
 					break;
 				case DependencyTypes.Both:
-					objInfo.RequiredObjects = GetDependencies(dbObj, wlkr, DependencyType.Children);
-					objInfo.DependentObjects = GetDependencies(dbObj, wlkr, DependencyType.Parents);
+					objInfo.RequiredObjects = GetDependencies(dbObj, wlkr, DependencyType.Parents);
+					objInfo.DependentObjects = GetDependencies(dbObj, wlkr, DependencyType.Children);
 					break;
 			}
 
