@@ -1,4 +1,3 @@
-using AlleNor.Core;
 using AlleNor.MetaDataOperations;
 using AlleNor.Modelling.OutputManagement;
 using AlleNor.XMove.ActivityService;

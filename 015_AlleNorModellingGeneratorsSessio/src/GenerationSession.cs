@@ -9,20 +9,17 @@ using AlleNor.Data.Caching;
 using AlleNor.Serialization.XML;
 using AlleNor.DBMS;
 using AlleNor.DBMS.Configuration;
-using AlleNor.DBMS.Configuration.ObjectProviders;
-using AlleNor.Modelling.Data.Mold;
 using AlleNor.Serialization;
-using AlleNor.Serialization.Agents.DataAsXml;
 using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Modelling.InputManagement;
 using AlleNor.Modelling.OutputManagement;
 using AlleNor.Modelling.Generators;
-using AlleNor.Modelling.Generators.CacheManagement;
 using AlleNor.MetaDataOperations;
 using AlleNor.XMove.ActivityService;
 
 namespace AlleNor.Modelling.Generators.Sessions
 {
+    using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
     /// <summary>
     /// GenerationSession contains a number of operations that will complete generating the model.
     /// What this may mean is that a executing a generator will produce side affects in other computer systems
@@ -87,7 +84,7 @@ namespace AlleNor.Modelling.Generators.Sessions
         private AlleNor.MetaDataOperations.BatchableOperations _BatchedOperations;
         private System.Collections.Generic.List<AlleNor.MetaDataOperations.Operation> _Operations;
         private AlleNor.MetaDataOperations.OperationManager _OperationManager;
-        private AlleNor.Threading.ResourceLocks.ResourceLock _StopRequestLock;
+        private AlleNor.Threading.Locks.ResourceLock _StopRequestLock;
         private bool _StopRequested;      
         private EventConnector<GenerationOperationType> _EventConnector;
         private bool _Disposed;
@@ -303,7 +300,7 @@ namespace AlleNor.Modelling.Generators.Sessions
                 // result's Status to detect failures.
                 if (stopOnError)
                 {
-                    if ((result.Status == OperationResult.StatusType.Fail) || (result.Status == OperationResult.StatusType.Error))
+                    if ((result.Status == OperationResult.StatusType.Failed) || (result.Status == OperationResult.StatusType.FailedArgCheck))
                     {
                         executionSuccessful = false; 
                         break;
@@ -379,6 +376,10 @@ namespace AlleNor.Modelling.Generators.Sessions
             executedBatch = null;
             bool executionSuccessful;
             List<Operation> batch;
+            if (_BatchedOperations == null)
+            {
+                _BatchedOperations = new BatchableOperations() { AllOperations = _Operations };
+            }
             // Returns false with an empty results list when the batch set is already concluded or
             // GetNextBatch hands out nothing. When a batch did run, the return value is Execute's,
             // so false can also mean a Fail or Error stop under stopOnError.
@@ -446,7 +447,7 @@ namespace AlleNor.Modelling.Generators.Sessions
 
             //--
 
-            typeInfo_DataObjectsProvider = "AlleNor.DBMS.SqlServer.DatabaseObjectsProvider, AlleNor.DBMS.SqlServer";
+            typeInfo_DataObjectsProvider = "AlleNor.DBMS.SqlServer.DatabaseObjectsProvider, AlleNor.Modelling";
             // The provider constructor receives the connection string and a null string parameter.
             // The SQL Server type is the default; SpecializeWellKnownOperation swaps it when the
             // store is Oracle.
@@ -460,7 +461,7 @@ namespace AlleNor.Modelling.Generators.Sessions
             cmdCreateDbObjectProvider.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.DbmsObjectsAccess, OperationCategoryTypes.DbmsCreateProvider, OperationCategoryTypes.MsSmo);
             result.Add(SpecializeWellKnownOperation(cmdCreateDbObjectProvider, generationConfig));
 
-            string typeInfo_DbObjects = "AlleNor.DBMS.SqlServer.DatabaseObjects, AlleNor.DBMS.SqlServer";
+            string typeInfo_DbObjects = "AlleNor.DBMS.SqlServer.DatabaseObjects, AlleNor.Modelling";
             // Each constructor reads the key stored by the step before it: the provider feeds
             // DatabaseObjects, and DatabaseObjects feeds SQLEntityModelGenerator. Excluding or
             // overriding one of these leaves the next without its input.
@@ -484,7 +485,7 @@ namespace AlleNor.Modelling.Generators.Sessions
 
             // The object GetSource stores under ENTITYMODEL_REG_KEY is the model that every later
             // generator step receives.
-            cmdGet_EntityModel = GetOperation(OperationType.Method, "GetSource", ENTITYMODEL_REG_KEY, "SQLEntityModelGenerator_REG_KEY");
+            cmdGet_EntityModel = GetOperation(OperationType.MethodCall, "GetSource", ENTITYMODEL_REG_KEY, "SQLEntityModelGenerator_REG_KEY");
             cmdGet_EntityModel.Id = NAME_WKO_OP_GETINITIAL_ENTITYMODEL;
             cmdGet_EntityModel.Description = "Retrieves the metadata derived from the DB. This is the EntityModel.";
             cmdGet_EntityModel.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.DbmsDBtoEntityModel);         
@@ -492,7 +493,7 @@ namespace AlleNor.Modelling.Generators.Sessions
 
             // The provider is ended only after GetSource has stored the entity model, so later
             // steps work from the model rather than the provider.
-            cmdEnd_DataObjectsProvider = GetOperation(OperationType.Method, "End", null, "DataObjectsProvider_REG_KEY");
+            cmdEnd_DataObjectsProvider = GetOperation(OperationType.MethodCall, "End", null, "DataObjectsProvider_REG_KEY");
             cmdEnd_DataObjectsProvider.Id = NAME_WKO_OP_END_DBOBJECTPROVIDER;
             cmdEnd_DataObjectsProvider.Description = "Disposes of objects used to get data from the DB";
             cmdEnd_DataObjectsProvider.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.DbmsObjectsAccess);
@@ -500,8 +501,8 @@ namespace AlleNor.Modelling.Generators.Sessions
 
             // Stored Procedures
 
-            cmdCreateStoredProcedures_Query = GetOperation(OperationType.Method, "GenerateStoredProcedures", ENTITYMODEL_REG_KEY, OUTPUTMANAGER_REG_KEY,
-                GetParameterObject(AlleNor.DBMS.DBStatementClassifications.Read),
+            cmdCreateStoredProcedures_Query = GetOperation(OperationType.MethodCall, "GenerateStoredProcedures", ENTITYMODEL_REG_KEY, OUTPUTMANAGER_REG_KEY,
+                GetParameterObject(AlleNor.DBMS.DBStatementClassifications.Query),
                 GetParameterKey(ENTITYMODEL_REG_KEY));
             // The four stored-procedure steps call GenerateStoredProcedures on the entity model,
             // also passing the model as an argument. They differ only in the statement
@@ -512,24 +513,24 @@ namespace AlleNor.Modelling.Generators.Sessions
                 OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.CrudRead, OperationCategoryTypes.DataADODirect, OperationCategoryTypes.DbStatementsPersistanceInDB);
             result.Add(cmdCreateStoredProcedures_Query);
 
-            cmdCreateStoredProcedures_Delete = GetOperation(OperationType.Method, "GenerateStoredProcedures", ENTITYMODEL_REG_KEY, OUTPUTMANAGER_REG_KEY,
-                GetParameterObject(DBStatementClassifications.DeleteCommand), GetParameterKey(ENTITYMODEL_REG_KEY));
+            cmdCreateStoredProcedures_Delete = GetOperation(OperationType.MethodCall, "GenerateStoredProcedures", ENTITYMODEL_REG_KEY, OUTPUTMANAGER_REG_KEY,
+                GetParameterObject(DBStatementClassifications.Delete), GetParameterKey(ENTITYMODEL_REG_KEY));
             cmdCreateStoredProcedures_Delete.Id = NAME_WKO_OP_GEN_SP_DELETE;
             cmdCreateStoredProcedures_Delete.Description = string.Format("Generates stored procedures for {0}. ", "Delete");
             cmdCreateStoredProcedures_Delete.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerData,
                 OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.CrudDelete, OperationCategoryTypes.DataADODirect, OperationCategoryTypes.DbStatementsPersistanceInDB);
             result.Add(cmdCreateStoredProcedures_Delete);
 
-            cmdCreateStoredProcedures_Update = GetOperation(OperationType.Method, "GenerateStoredProcedures", ENTITYMODEL_REG_KEY, OUTPUTMANAGER_REG_KEY,
-                GetParameterObject(DBStatementClassifications.UpdateCommand), GetParameterKey(ENTITYMODEL_REG_KEY));
+            cmdCreateStoredProcedures_Update = GetOperation(OperationType.MethodCall, "GenerateStoredProcedures", ENTITYMODEL_REG_KEY, OUTPUTMANAGER_REG_KEY,
+                GetParameterObject(DBStatementClassifications.Update), GetParameterKey(ENTITYMODEL_REG_KEY));
             cmdCreateStoredProcedures_Update.Id = NAME_WKO_OP_GEN_SP_UPDATE;
             cmdCreateStoredProcedures_Update.Description = string.Format("Generates stored procedures for {0}. ", "Update");                       
             cmdCreateStoredProcedures_Update.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerData,
                 OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.CrudUpdate, OperationCategoryTypes.DataADODirect, OperationCategoryTypes.DbStatementsPersistanceInDB);
             result.Add(cmdCreateStoredProcedures_Update);
 
-            cmdCreateStoredProcedures_Insert = GetOperation(OperationType.Method, "GenerateStoredProcedures", ENTITYMODEL_REG_KEY, OUTPUTMANAGER_REG_KEY,
-                GetParameterObject(DBStatementClassifications.InsertCommand), GetParameterKey(ENTITYMODEL_REG_KEY));
+            cmdCreateStoredProcedures_Insert = GetOperation(OperationType.MethodCall, "GenerateStoredProcedures", ENTITYMODEL_REG_KEY, OUTPUTMANAGER_REG_KEY,
+                GetParameterObject(DBStatementClassifications.Insert), GetParameterKey(ENTITYMODEL_REG_KEY));
             cmdCreateStoredProcedures_Insert.Id = NAME_WKO_OP_GEN_SP_INSERT;
             cmdCreateStoredProcedures_Insert.Description = string.Format("Generates stored procedures for {0}. ", "Create");
             cmdCreateStoredProcedures_Insert.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerData,
@@ -581,13 +582,13 @@ namespace AlleNor.Modelling.Generators.Sessions
             cmdGenerateFiles_DataProviderClassGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerDAL, OperationCategoryTypes.DataADODirect);
             result.Add(cmdGenerateFiles_DataProviderClassGenerator);
 
-            cmdPrepareDataLayerCommandFiles = GetOperation(OperationType.Method, "PrepareDataLayerCommandFiles", null, OUTPUTMANAGER_REG_KEY);
+            cmdPrepareDataLayerCommandFiles = GetOperation(OperationType.MethodCall, "PrepareDataLayerCommandFiles", null, OUTPUTMANAGER_REG_KEY);
             cmdPrepareDataLayerCommandFiles.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.LayerDAL,OperationCategoryTypes.DataADODirect);
             result.Add(cmdPrepareDataLayerCommandFiles);
            
             // Stores its result under "InterfaceGeneratorTargetClasses_REG_KEY", which the
             // ClassInterfaceGenerator constructor below takes as its third argument.
-            cmdGenerate_DataEntity_InterfaceDerivedClassIdentities = GetOperation(OperationType.Method, "DeriveClassIdentityArrayForDALInterface", "InterfaceGeneratorTargetClasses_REG_KEY", OUTPUTMANAGER_REG_KEY);
+            cmdGenerate_DataEntity_InterfaceDerivedClassIdentities = GetOperation(OperationType.MethodCall, "DeriveClassIdentityArrayForDALInterface", "InterfaceGeneratorTargetClasses_REG_KEY", OUTPUTMANAGER_REG_KEY);
             cmdGenerate_DataEntity_InterfaceDerivedClassIdentities.Description = "Derive the classes that need an interface. ";
             cmdGenerate_DataEntity_InterfaceDerivedClassIdentities.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.LayerDAL, OperationCategoryTypes.DataADODirect);
             result.Add(cmdGenerate_DataEntity_InterfaceDerivedClassIdentities);
@@ -627,7 +628,7 @@ namespace AlleNor.Modelling.Generators.Sessions
             cmdGenerateFiles_BusinessEntityClassGenerator.Description = string.Format("Executes the {0} generator and writes the output. ", "BusinessEntityClassGenerator");
             // Only the two business GenerateFiles steps get a Name, taken from
             // GenerationManager.GetGeneratorOutputName.
-            cmdGenerateFiles_BusinessEntityClassGenerator.Name = GenerationManager.GetGeneratorOutputName(AlleNor.Modelling.Generators.KnownGenerators.KnownGenerators.BusinessEntityClassGenerator.ToString());
+            cmdGenerateFiles_BusinessEntityClassGenerator.Name = GenerationManager.GetGeneratorOutputName(KnownGenerators.BusinessEntityClassGenerator.ToString());
             cmdGenerateFiles_BusinessEntityClassGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdGenerateFiles_BusinessEntityClassGenerator);
 
@@ -641,11 +642,11 @@ namespace AlleNor.Modelling.Generators.Sessions
 
             cmdGenerateFiles_BusinessEntityClassGenerator = GetGenerateFilesOperation("BusinessServicesGenerator_REG_KEY", BUSINESS_ENTITIES_FW_REG_KEY, ".cs", FILENAME_METADATA_2);
             cmdGenerateFiles_BusinessEntityClassGenerator.Description = string.Format("Executes the {0} generator and writes the output. ", "BusinessServicesGenerator");
-            cmdGenerateFiles_BusinessEntityClassGenerator.Name = GenerationManager.GetGeneratorOutputName(AlleNor.Modelling.Generators.KnownGenerators.KnownGenerators.BusinessServicesGenerator.ToString());
+            cmdGenerateFiles_BusinessEntityClassGenerator.Name = GenerationManager.GetGeneratorOutputName(KnownGenerators.BusinessServicesGenerator.ToString());
             cmdGenerateFiles_BusinessEntityClassGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdGenerateFiles_BusinessEntityClassGenerator);
 
-            cmdPrepareBusinessLayerCommandFiles = GetOperation(OperationType.Method, "PrepareBusinessLayerCommandFiles", null, OUTPUTMANAGER_REG_KEY);
+            cmdPrepareBusinessLayerCommandFiles = GetOperation(OperationType.MethodCall, "PrepareBusinessLayerCommandFiles", null, OUTPUTMANAGER_REG_KEY);
             cmdPrepareBusinessLayerCommandFiles.Description = "create the command files that will build the business layer. ";
             cmdPrepareBusinessLayerCommandFiles.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdPrepareBusinessLayerCommandFiles);
@@ -708,11 +709,11 @@ namespace AlleNor.Modelling.Generators.Sessions
             cmdGenerateFiles_ASMX_Generator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerWebService, OperationCategoryTypes.WsAsmx);
             result.Add(cmdGenerateFiles_ASMX_Generator);
 
-            cmdCreate_WriteWebsiteCommands_ASMX = GetOperation(OperationType.Method, "WriteWebsiteCommands", null, OUTPUTMANAGER_REG_KEY,
-                GetParameterKey("ASMXGenerator_REG_KEY"), GetParameterKey(ASMX_FW_REG_KEY), GetParameterObject(CommandFileTypes.CompileASMXCommand), GetParameterObject(CommandFileTypes.AsmxLaunchCommand),
+            cmdCreate_WriteWebsiteCommands_ASMX = GetOperation(OperationType.MethodCall, "WriteWebsiteCommands", null, OUTPUTMANAGER_REG_KEY,
+                GetParameterKey("ASMXGenerator_REG_KEY"), GetParameterKey(ASMX_FW_REG_KEY), GetParameterObject(CommandFileTypes.ASMXDefaultPage), GetParameterObject(CommandFileTypes.WebServerLoadASMX),
                 GetParameterObject(generationConfig.StartWebServerCmdName), GetParameterObject(generationConfig.LaunchDefaultcmdName));
-            // Arguments go in this order: generator, output directory, compile command type,
-            // launch command type, start-server name, default-launch name. The ASPX step below
+            // Arguments go in this order: generator, output directory, launch command type,
+            // start-server command type, start-server name, default-launch name. The ASPX step below
             // passes the same shape.
             cmdCreate_WriteWebsiteCommands_ASMX.Description = "Creates the command files that will launch the web server for the ASMX service. ";
             cmdCreate_WriteWebsiteCommands_ASMX.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.LayerWebService, OperationCategoryTypes.WsAsmx);
@@ -743,8 +744,8 @@ namespace AlleNor.Modelling.Generators.Sessions
             cmdGenerateFiles_WCF_Generator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerWebService, OperationCategoryTypes.WsWCF);
             result.Add(cmdGenerateFiles_WCF_Generator);
 
-            cmdCreate_Write_WCF_ServiceHostCommands = GetOperation(OperationType.Method, "WriteWCFLaunchCommands", null, OUTPUTMANAGER_REG_KEY,
-                GetParameterKey("WCFGenerator_REG_KEY"), GetParameterKey(WCF_FW_REG_KEY), GetParameterObject(CommandFileTypes.WcfServiceHostCommand), GetParameterObject(generationConfig.StartWebServerCmdName));
+            cmdCreate_Write_WCF_ServiceHostCommands = GetOperation(OperationType.MethodCall, "WriteWCFLaunchCommands", null, OUTPUTMANAGER_REG_KEY,
+                GetParameterKey("WCFGenerator_REG_KEY"), GetParameterKey(WCF_FW_REG_KEY), GetParameterObject(CommandFileTypes.WebServerLoadWCF), GetParameterObject(generationConfig.StartWebServerCmdName));
             cmdCreate_Write_WCF_ServiceHostCommands.Description = "Creates the command files that will launch the Service Host for the WCF service. ";
             cmdCreate_Write_WCF_ServiceHostCommands.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.LayerWebService, OperationCategoryTypes.WsWCF);
             result.Add(cmdCreate_Write_WCF_ServiceHostCommands);
@@ -760,7 +761,7 @@ namespace AlleNor.Modelling.Generators.Sessions
             cmdGenerateFiles_WcfWsFilesGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerWebService, OperationCategoryTypes.WsWCF);
             result.Add(cmdGenerateFiles_WcfWsFilesGenerator);
 
-            cmdCreate_WCF_ServiceLibrary_BuildCommandFiles = GetOperation(OperationType.Method, "PrepareWCFBuildCommandFiles", null, OUTPUTMANAGER_REG_KEY);
+            cmdCreate_WCF_ServiceLibrary_BuildCommandFiles = GetOperation(OperationType.MethodCall, "PrepareWCFBuildCommandFiles", null, OUTPUTMANAGER_REG_KEY);
             cmdCreate_WCF_ServiceLibrary_BuildCommandFiles.Description = "create the command files that will build the WCF Service Library. ";
             cmdCreate_WCF_ServiceLibrary_BuildCommandFiles.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.LayerWebServiceInterface, OperationCategoryTypes.BuildOutput, OperationCategoryTypes.WsWCF);
             result.Add(cmdCreate_WCF_ServiceLibrary_BuildCommandFiles);          
@@ -792,8 +793,8 @@ namespace AlleNor.Modelling.Generators.Sessions
                 OperationCategoryTypes.LayerUI, OperationCategoryTypes.UiAspx);
             result.Add(cmdGenerateFiles_ASPObjectDataSourceModelViewGenerator);
 
-            cmdCreate_WriteWebsiteCommands_ASPX = GetOperation(OperationType.Method, "WriteWebsiteCommands", null, OUTPUTMANAGER_REG_KEY,
-                GetParameterKey("ASPContentPageGenerator_REG_KEY"), GetParameterKey(ASPX_FW_REG_KEY), GetParameterObject(CommandFileTypes.CompileWebsiteCommand), GetParameterObject(CommandFileTypes.LaunchWebsiteCommand),
+            cmdCreate_WriteWebsiteCommands_ASPX = GetOperation(OperationType.MethodCall, "WriteWebsiteCommands", null, OUTPUTMANAGER_REG_KEY,
+                GetParameterKey("ASPContentPageGenerator_REG_KEY"), GetParameterKey(ASPX_FW_REG_KEY), GetParameterObject(CommandFileTypes.ExplorerDefaultPage), GetParameterObject(CommandFileTypes.WebServerLoadASPUI),
                 GetParameterObject(generationConfig.StartWebServerCmdName), GetParameterObject(generationConfig.LaunchDefaultcmdName));
             cmdCreate_WriteWebsiteCommands_ASPX.Description = "Creates the command files that will launch the web server for the ASP.NET website. ";
             cmdCreate_WriteWebsiteCommands_ASPX.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.LayerUI, OperationCategoryTypes.UiAspx);
@@ -825,14 +826,14 @@ namespace AlleNor.Modelling.Generators.Sessions
                 OperationCategoryTypes.LayerUI, OperationCategoryTypes.UiAspx);
             result.Add(cmdGenerateFiles_ASPApplicationFilesGenerator);
 
-            cmdCreate_AspNetClassLibrary_BuildCommandFiles = GetOperation(OperationType.Method, "PrepareAspNetClassLibraryCommandFiles", null, OUTPUTMANAGER_REG_KEY);
+            cmdCreate_AspNetClassLibrary_BuildCommandFiles = GetOperation(OperationType.MethodCall, "PrepareAspNetClassLibraryCommandFiles", null, OUTPUTMANAGER_REG_KEY);
             cmdCreate_AspNetClassLibrary_BuildCommandFiles.Description = "create the command files that will build the Asp.Net Web Application. ";
             cmdCreate_AspNetClassLibrary_BuildCommandFiles.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.LayerUI, OperationCategoryTypes.UiAspx, OperationCategoryTypes.PostExecuteGenerator);
             result.Add(cmdCreate_AspNetClassLibrary_BuildCommandFiles);
 
 
             // post execute operations
-            cmdGet_StopWatch_CodeGenerationTime = GetOperation(OperationType.Property, "ElapsedMilliseconds", DURATION_CODEGEN_REG_KEY, STOPWATCH_REG_KEY);
+            cmdGet_StopWatch_CodeGenerationTime = GetOperation(OperationType.GetProperty, "ElapsedMilliseconds", DURATION_CODEGEN_REG_KEY, STOPWATCH_REG_KEY);
             // Stores the stopwatch's ElapsedMilliseconds under DURATION_CODEGEN_REG_KEY. In this
             // list it comes after every generation step and before Build.
             cmdGet_StopWatch_CodeGenerationTime.Description = "Get the elapsed time. ";
@@ -842,12 +843,12 @@ namespace AlleNor.Modelling.Generators.Sessions
             // Drops the entity model entry after every step in this list that reads
             // ENTITYMODEL_REG_KEY. Any step placed after this one must not take that key; Build
             // and Conclude do not.
-            cmdRemoveObject_EntityModel = GetOperation(OperationType.RemoveObjectLastReference, null, null, ENTITYMODEL_REG_KEY); 
+            cmdRemoveObject_EntityModel = GetOperation(OperationType.MoveObject, null, null, ENTITYMODEL_REG_KEY); 
             cmdRemoveObject_EntityModel.Description = "Remove the last reference to the EntityModel object. ";
             cmdRemoveObject_EntityModel.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.PostExecuteGenerator);
             result.Add(cmdRemoveObject_EntityModel);
 
-            cmdBuild = GetOperation(OperationType.Method, "Build", null, OUTPUTMANAGER_REG_KEY, GetParameterObject(createNoWindow));
+            cmdBuild = GetOperation(OperationType.MethodCall, "Build", null, OUTPUTMANAGER_REG_KEY, GetParameterObject(createNoWindow));
             // createNoWindow is the only caller value baked into the known list; it reaches Build
             // as a wrapped bool.
             cmdBuild.Description = "Build the output. ";
@@ -857,7 +858,7 @@ namespace AlleNor.Modelling.Generators.Sessions
             // Conclude receives the stopwatch and the code-generation time recorded by the
             // ElapsedMilliseconds step. Its return value is stored under DURATION_BUILD_REG_KEY,
             // which GetDurations reads.
-            cmdConclude = GetOperation(OperationType.Method, "Conclude", DURATION_BUILD_REG_KEY, OUTPUTMANAGER_REG_KEY, GetParameterKey(STOPWATCH_REG_KEY),GetParameterKey(DURATION_CODEGEN_REG_KEY));
+            cmdConclude = GetOperation(OperationType.MethodCall, "Conclude", DURATION_BUILD_REG_KEY, OUTPUTMANAGER_REG_KEY, GetParameterKey(STOPWATCH_REG_KEY),GetParameterKey(DURATION_CODEGEN_REG_KEY));
             cmdConclude.Description = "Conclude the build. ";
             cmdConclude.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.Conclude);
             result.Add(cmdConclude);
@@ -872,7 +873,7 @@ namespace AlleNor.Modelling.Generators.Sessions
         {            
             AlleNor.InputValidator.ArgumentNullCheck(wellKnownOp, "wellKnownOp");
             // Only the Oracle branch changes TypeInfo, and only for the four constructor Ids;
-            // every other case keeps the SQL Server default and only gains a category. NotSet, or
+            // every other case keeps the SQL Server default and only gains a category. Unknown, or
             // a store type not listed, leaves the operation unchanged. generationConfig and
             // CategoryHierarchy must be non-null.
             AlleNor.InputValidator.ArgumentNullOrEmptyCheck(wellKnownOp.Id, "wellKnownOp.Id");
@@ -881,15 +882,15 @@ namespace AlleNor.Modelling.Generators.Sessions
             DataStoreTypes dataStoreType = generationConfig.DataStoreType;    
             switch (dataStoreType)
 	        {
-                case DataStoreTypes.Oracle:
+                case DataStoreTypes.DbmsOracle:
                     wellKnownOp.CategoryHierarchy.Add(OperationCategoryTypes.DbmsOracle.ToString());
                     switch (op_id)
                     {                            
                         case NAME_WKO_CTOR_DBOBJECTPROVIDER :                            
-                            wellKnownOp.TypeInfo = "AlleNor.DBMS.Oracle.DatabaseObjectsProvider, AlleNor.DBMS.Oracle";
+                            wellKnownOp.TypeInfo = "AlleNor.DBMS.Oracle.DatabaseObjectsProvider, AlleNor.Modelling";
                             break;
                         case NAME_WKO_CTOR_DBOBJECTS :                            
-                            wellKnownOp.TypeInfo = "AlleNor.DBMS.Oracle.DatabaseObjects, AlleNor.DBMS.Oracle";
+                            wellKnownOp.TypeInfo = "AlleNor.DBMS.Oracle.DatabaseObjects, AlleNor.Modelling";
                             break;
                         case NAME_WKO_CTOR_ENTITYMODELGENERATOR :                            
                             wellKnownOp.TypeInfo = "AlleNor.Modelling.Generators.OracleEntityModelGenerator, AlleNor.Modelling";
@@ -899,19 +900,19 @@ namespace AlleNor.Modelling.Generators.Sessions
                             break;
                     }
                     break;
-                case DataStoreTypes.XMLDB:
+                case DataStoreTypes.EntityModelVirtualServer:
                     wellKnownOp.CategoryHierarchy.Add(OperationCategoryTypes.DbmsVirtualServer.ToString());
                     break;
-                case DataStoreTypes.Bytes:
+                case DataStoreTypes.Interface:
                     wellKnownOp.CategoryHierarchy.Add(OperationCategoryTypes.DbmsVirtualServer.ToString());
                     break;                
-                case DataStoreTypes.SqlServer:
+                case DataStoreTypes.DbmsSQLServer:
                     wellKnownOp.CategoryHierarchy.Add(OperationCategoryTypes.DbmsSQLServer.ToString());
                     break;
-                case DataStoreTypes.Repository:
+                case DataStoreTypes.EntityModelProviderServer:
                     wellKnownOp.CategoryHierarchy.Add(OperationCategoryTypes.DbmsVirtualServer.ToString());
                     break;                
-                case DataStoreTypes.NotSet: // do nothing
+                case DataStoreTypes.Unknown: // do nothing
                     break;
             }
             return wellKnownOp;
@@ -1003,7 +1004,7 @@ namespace AlleNor.Modelling.Generators.Sessions
             object[] args = null;
 
             // adjust 
-            if ((configuration.ConfigurationPersistanceMode == PersistanceModes.App) && (string.IsNullOrEmpty(configuration.ConfigurationPersistanceStore)))
+            if ((configuration.ConfigurationPersistanceMode == PersistanceModes.LocalOnly) && (string.IsNullOrEmpty(configuration.ConfigurationPersistanceStore)))
             {                
                 configuration.ConfigurationPersistanceStore = configuration.DataExchangeFolder;
             }
@@ -1011,23 +1012,22 @@ namespace AlleNor.Modelling.Generators.Sessions
             PersistanceModes persistMode = configuration.ConfigurationPersistanceMode;
             switch ( persistMode)
             {
-                case PersistanceModes.App :
+                case PersistanceModes.LocalOnly :
                     AlleNor.InputValidator.InvalidOperationIfNullOrEmptyCheck(configuration.ConfigurationPersistanceLocalOnlyManager, "'configuration.ConfigurationPersistanceLocalOnlyManager' is nul or empty");
                     args = new object[] { configuration.ConfigurationPersistanceStore };
                     propertyManager = CreatePropManagerFromConfig(configuration.ConfigurationPersistanceLocalOnlyManager, args);
                     break;
-                // Sibling and SiblingCached use the same manager type setting and the same five
-                // constructor arguments, in this order.
-                case PersistanceModes.SiblingCached:
-                case PersistanceModes.Sibling: 
+                // CachedServer and ServerOnly use the same manager type setting and the same two
+                // constructor arguments (end point name, service url), in this order.
+                case PersistanceModes.CachedServer:
+                case PersistanceModes.ServerOnly: 
                     AlleNor.InputValidator.InvalidOperationIfNullOrEmptyCheck(configuration.ConfigurationPersistanceCachedServerManager, "'configuration.ConfigurationPersistanceCachedServerManager' is nul or empty");
-                    args = new object[] { configuration.ConfigurationPersistanceStore, configuration.ConfigurationPersistanceServerStore, persistMode,
-                    configuration.ConfigurationPersistanceOwnerKey, configuration.ConfigurationPersistanceConfigName};
+                    args = new object[] { configuration.ConfigurationPersistanceConfigName, configuration.ConfigurationPersistanceServerStore };
                     propertyManager = CreatePropManagerFromConfig(configuration.ConfigurationPersistanceCachedServerManager, args);
                     break;
-                // For none, or any mode not listed, no manager is created and Load is not called;
+                // For Unknown, or any mode not listed, no manager is created and Load is not called;
                 // null is returned.
-                case PersistanceModes.none: // do nothing
+                case PersistanceModes.Unknown: // do nothing
                     break;
             }
 
@@ -1073,9 +1073,9 @@ namespace AlleNor.Modelling.Generators.Sessions
 
         private void PublishEvent(Operation op, OperationResult opResult)
         {
-            GenerationOperationType opType = GenerationOperationType.Other;
+            GenerationOperationType opType = GenerationOperationType.GenericOperation;
             // Actions are compared as exact, case-sensitive text. Anything other than
-            // GenerateFiles or Build is published as Other.
+            // GenerateFiles or Build is published as GenericOperation.
             if (op.Action == "GenerateFiles")
             {
                 opType = GenerationOperationType.GenerateFiles;
@@ -1232,7 +1232,7 @@ namespace AlleNor.Modelling.Generators.Sessions
             // The value GenerateFiles returns is stored back under ENTITYMODEL_REG_KEY, replacing
             // the entity model entry for later steps. Arguments go in this order: directory
             // writer, generator, extension, metadata file name.
-            Operation result = GetOperation(OperationType.Method, "GenerateFiles", ENTITYMODEL_REG_KEY, OUTPUTMANAGER_REG_KEY,
+            Operation result = GetOperation(OperationType.MethodCall, "GenerateFiles", ENTITYMODEL_REG_KEY, OUTPUTMANAGER_REG_KEY,
                 GetParameterKey(keyDirectoryWriter), GetParameterKey(keyTargetGenerator), GetParameterObject(fileExtension),
                 GetParameterObject(metaDataFile));
             return result;
@@ -1242,7 +1242,7 @@ namespace AlleNor.Modelling.Generators.Sessions
         {
             // Same call as GetGenerateFilesOperation, but the return value is discarded and the
             // entity model entry is left as it was.
-            Operation result = GetOperation(OperationType.Method, "GenerateFiles", null, OUTPUTMANAGER_REG_KEY,
+            Operation result = GetOperation(OperationType.MethodCall, "GenerateFiles", null, OUTPUTMANAGER_REG_KEY,
                 GetParameterKey(keyDirectoryWriter), GetParameterKey(keyTargetGenerator), GetParameterObject(fileExtension),
                 GetParameterObject(metaDataFile));
             return result;
@@ -1256,7 +1256,7 @@ namespace AlleNor.Modelling.Generators.Sessions
         {
             // Non-string values, such as enum members and the createNoWindow bool, come through
             // here and are wrapped in Data.
-            Param result = new Param(MetaType.TypeCodes.@object, null, null);
+            Param result = new Param(MetaType.TypeCodes.Object, null, null);
             result.Data = new AlleNor.Serialization.XML.Data(value);
             return result;
         }
@@ -1271,7 +1271,7 @@ namespace AlleNor.Modelling.Generators.Sessions
         {
             // The value is the name of a registry entry, not a literal, so it must match a key
             // that Init registers or that an earlier step stores.
-            Param result = new Param(MetaType.TypeCodes.keyValue, value, null);
+            Param result = new Param(MetaType.TypeCodes.LookUpKey, value, null);
             return result;
         }
 
@@ -1282,7 +1282,7 @@ namespace AlleNor.Modelling.Generators.Sessions
         /// </summary>
         private static Param GetParameterObject(string value)
         {
-            Param result = new Param(MetaType.TypeCodes.@string, value, null);
+            Param result = new Param(MetaType.TypeCodes.String, value, null);
             return result;
         }
 

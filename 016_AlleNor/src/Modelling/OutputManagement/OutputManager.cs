@@ -19,6 +19,8 @@ using AlleNor.TextMerge.MSILLanguages;
 
 namespace AlleNor.Modelling.OutputManagement
 {
+	using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
+
 	/// <summary>
 	/// This class manages the generation of code artifacts, given the correct inputs.
 	/// For example, the stored procedure class generator writes a SQL file as output, but as
@@ -505,7 +507,7 @@ namespace AlleNor.Modelling.OutputManagement
 			// newText. Otherwise only the methods that newText adds between the //Start00Inter and
 			// //End00Inter markers are merged into oldText. If there are no such methods, oldText
 			// is returned unchanged with false.
-			if (StructuredInterceptsManager.Choice != StructuredInterceptsManager.InterceptMechanismTypes.Structured2UsingPartialMethods)
+			if (StructuredInterceptsManager.Choice != StructuredInterceptsManager.InterceptMechanismTypes.PartialMethod)
 			{
 				if (String.IsNullOrEmpty(oldText))
 				{
@@ -1773,7 +1775,7 @@ namespace AlleNor.Modelling.OutputManagement
 			string compileCmdFile = Path.Combine(_DataEntitiesDirectory.OutputFolder.FullName, "Run.cmd");
 			FileTransformationReaderWriter.WriteString(compileData.ToString(), compileCmdFile);
 
-			_CommandFiles.Add(new CommandFile(QuotePath(compileCmdFile), CommandFileTypes.CSCDLL, CommandFileExecutionGroups.CodeBuild, "Build data layer"));
+			_CommandFiles.Add(new CommandFile(QuotePath(compileCmdFile), CommandFileTypes.CSCBuildDataTier, CommandFileExecutionGroups.CodeBuild, "Build data layer"));
 		}
 
 		/// <summary>
@@ -1796,7 +1798,7 @@ namespace AlleNor.Modelling.OutputManagement
 			}
 
 			PrepareBuildCommandFiles(
-				CommandFileTypes.CSCWCFDLL,
+				CommandFileTypes.CSCBuildWCFServiceLibrary,
 				_WCFDirectory,
 				_Config.ServiceInterfaceNamespace, "",
 				null,
@@ -1919,7 +1921,7 @@ namespace AlleNor.Modelling.OutputManagement
 		public void PrepareAspNetClassLibraryCommandFiles()
 		{
 			PrepareBuildCommandFiles(
-				CommandFileTypes.ASPNETDLL,
+				CommandFileTypes.CSCBuildASPNETWebApp,
 				_UIDirectory,
 				_Config.AspNetWebFrmProjName, "",
 				null,
@@ -2001,7 +2003,7 @@ namespace AlleNor.Modelling.OutputManagement
 			string compileCmdFile = Path.Combine(_BusinessEntitiesDirectory.OutputFolder.FullName, "Run.cmd");
 			FileTransformationReaderWriter.WriteString(compileData.ToString(), compileCmdFile);
 
-			_CommandFiles.Add(new CommandFile(QuotePath(compileCmdFile), CommandFileTypes.CSCBusLayerDLL, CommandFileExecutionGroups.CodeBuild, "Build business layer"));
+			_CommandFiles.Add(new CommandFile(QuotePath(compileCmdFile), CommandFileTypes.CSCBuildBusinessTier, CommandFileExecutionGroups.CodeBuild, "Build business layer"));
 		}
 		
 		/// <summary>
@@ -2059,26 +2061,26 @@ namespace AlleNor.Modelling.OutputManagement
 		{
 
 			//If WCF is desired to be a particular application....web an cs project, we use a different host for this ASP .NET code
-			if (!_Config.GenerateWcfAsWebAppProject && !_Config.UseClassLibraryForWCF && this.IsBuildRequested(CommandFileTypes.CSCWCFDLL))
+			if (!_Config.GenerateWcfAsWebAppProject && !_Config.UseClassLibraryForWCF && this.IsBuildRequested(CommandFileTypes.CSCBuildWCFServiceLibrary))
 			{
-				_FilesToBuild.Remove(CommandFileTypes.CSCWCFDLL);
+				_FilesToBuild.Remove(CommandFileTypes.CSCBuildWCFServiceLibrary);
 			}
 
-			// REST services are hosted like a website. HOSTASPNET is requested so the launch
+			// REST services are hosted like a website. WCFDefaultPage is requested so the launch
 			// script is not filtered out, and the method returns without writing a service host
 			// script.
 			if (_Config.GenerateWcfRest || _Config.GenerateWcfRestCustomSerialization)
 			{
 				//What buildjob and hostjob are we running?
-				if (!this.IsBuildRequested(CommandFileTypes.HOSTASPNET))
+				if (!this.IsBuildRequested(CommandFileTypes.WCFDefaultPage))
 				{
-					_FilesToBuild.Add(CommandFileTypes.HOSTASPNET);
+					_FilesToBuild.Add(CommandFileTypes.WCFDefaultPage);
 				}
 				WriteWebsiteCommands(
 					wsGenerator,
 					frw,
-					CommandFileTypes.HOSTASPNET,
-					CommandFileTypes.HOSTWCFREST,
+					CommandFileTypes.WCFDefaultPage,
+					CommandFileTypes.WebServerLoadWCF,
 					_Config.StartWebServerCmdName,
 					_Config.LaunchDefaultcmdName);
 				return;
@@ -2156,11 +2158,11 @@ namespace AlleNor.Modelling.OutputManagement
 				{
 					DirectoryReaderWriter.Write(rVal, Path.Combine(_StoredProcedureDirectory.OutputFolder.FullName, OutputManager.FILENAME_METADATA));
 				}
-				// One script is written per classification, e.g. 'Setup_Run.cmd'.
+				// One script is written per classification, e.g. 'Query_Run.cmd'.
 				string compileCmdFile = Path.Combine(this._StoredProcedureDirectory.OutputFolder.FullName, statementClass + "_Run.cmd");
 				FileTransformationReaderWriter.WriteString(compileData.ToString(), compileCmdFile);
-				// This is called after the script is written. PostGenerationRoleRevocation and
-				// unknown classifications throw here, leaving the script on disk without a queued
+				// This is called after the script is written. DDL and other unlisted
+				// classifications throw here, leaving the script on disk without a queued
 				// command.
 				CommandFileTypes cf = this.GetCommandFileType(statementClass);
 				this._CommandFiles.Add(new CommandFile(QuotePath(compileCmdFile), cf, CommandFileExecutionGroups.SQLExecute, "Execute Stored Procedures against DB"));
@@ -2180,25 +2182,25 @@ namespace AlleNor.Modelling.OutputManagement
 			IPersistanceAttributesProvider<EntityModel> rVal = null;
 			switch (targetDb)
 			{
-				case DataStoreTypes.Oracle:
+				case DataStoreTypes.DbmsOracle:
 					rVal = new OracleDBStoredProceduresWithPermissions(this._Config, statementClass, null, xmldata);
 					break;
-				case DataStoreTypes.SQLServer:
+				case DataStoreTypes.DbmsSQLServer:
 					rVal = new DBStoredProceduresWithPermissions(this._Config, statementClass, null, xmldata);
 					break;
 				//This code is just a place holder for other DBMS's. This way the application
 				//can be easily extended to add more, without too much work.
-				case DataStoreTypes.Access:
+				case DataStoreTypes.DBEngineJet:
 					break;
-				case DataStoreTypes.DBase4:
+				case DataStoreTypes.DBEngineACE:
 					break;
-				case DataStoreTypes.FoxPro2:
+				case DataStoreTypes.DB2:
 					break;
-				case DataStoreTypes.Xml:
+				case DataStoreTypes.SapDB:
 					break;
-				case DataStoreTypes.Paradox:
+				case DataStoreTypes.SQLite:
 					break;
-				case DataStoreTypes.Text:
+				case DataStoreTypes.Sybase:
 					break;
 				default:
 					break;
@@ -2233,7 +2235,7 @@ namespace AlleNor.Modelling.OutputManagement
 			{
 				switch (_Config.ProcedureStorageType)
 				{
-					case ProcedureStorageTypes.ResourceFile:
+					case ProcedureStorageTypes.External:
 						result = String.Format("{0}.{1}.resources", _Config.PrimaryDataNamespace, "Generated.VirtualStoredProcedures");
 						break;
 
@@ -2592,7 +2594,7 @@ namespace AlleNor.Modelling.OutputManagement
 				retVal = new List<CommandFile>(_Config.FolderCopyCommands.Count + 1);
 				foreach (XCopyInfo info in _Config.FolderCopyCommands)
 				{
-					retVal.Add(new CommandFile(info.WriteXCopyStatement(this), CommandFileTypes.CUSTOM, CommandFileExecutionGroups.PostBuild, String.Format("Move folder: '{0}' to '{1}'", info.Source, info.Destination)));
+					retVal.Add(new CommandFile(info.WriteXCopyStatement(this), CommandFileTypes.cmdPostGenerationBuildRequests, CommandFileExecutionGroups.PostBuild, String.Format("Move folder: '{0}' to '{1}'", info.Source, info.Destination)));
 				}
 			}
 			else
@@ -2603,12 +2605,13 @@ namespace AlleNor.Modelling.OutputManagement
 			//This is the end of the pipeline...
 			if (!String.IsNullOrEmpty(_Config.PostGenerationCommandLine))
 			{
-				retVal.Add(new CommandFile(_Config.PostGenerationCommandLine, CommandFileTypes.CUSTOM, CommandFileExecutionGroups.PostBuild, "Post build custom requests"));
+				retVal.Add(new CommandFile(_Config.PostGenerationCommandLine, CommandFileTypes.cmdPostGenerationBuildRequests, CommandFileExecutionGroups.PostBuild, "Post build custom requests"));
 			}
-			// CUSTOM is enabled automatically whenever a custom post-build command exists. The
-			// pre-build command gets no such step and runs only if PRECUSTOM is listed in
+			// cmdPostGenerationBuildRequests is enabled automatically whenever a custom post-build
+			// command exists. The pre-build command gets no such step and runs only if
+			// cmdPreGenerationBuildRequests is listed in
 			// PostGenerationBuildRequests.
-			if (retVal.Count > 0) { _FilesToBuild.Add(CommandFileTypes.CUSTOM); }
+			if (retVal.Count > 0) { _FilesToBuild.Add(CommandFileTypes.cmdPostGenerationBuildRequests); }
 			return retVal;
 		}
 
@@ -2619,7 +2622,7 @@ namespace AlleNor.Modelling.OutputManagement
 			if (!String.IsNullOrEmpty(_Config.PreGenerationCommandLine))
 			{
 				retVal = new List<CommandFile>(1);
-				retVal.Add(new CommandFile(_Config.PreGenerationCommandLine, CommandFileTypes.PRECUSTOM, CommandFileExecutionGroups.PreCodeBuild, "Pre build custom requests"));
+				retVal.Add(new CommandFile(_Config.PreGenerationCommandLine, CommandFileTypes.cmdPreGenerationBuildRequests, CommandFileExecutionGroups.PreCodeBuild, "Pre build custom requests"));
 			}
 			else
 			{
@@ -2677,7 +2680,7 @@ namespace AlleNor.Modelling.OutputManagement
 				{
 					// One copy command is written per binary per bin folder, so three libraries
 					// and three bin folders give nine commands.
-					retVal.Add(new CommandFile(this.WriteCopyStatement(Path.Combine(bo.Location, bo.Name), di.FullName, this._Config.UseXCopy), CommandFileTypes.XCopy, CommandFileExecutionGroups.PostBuild, "Copy dlls to bin"));
+					retVal.Add(new CommandFile(this.WriteCopyStatement(Path.Combine(bo.Location, bo.Name), di.FullName, this._Config.UseXCopy), CommandFileTypes.XCopyToBin, CommandFileExecutionGroups.PostBuild, "Copy dlls to bin"));
 				}
 			}
 			return retVal;
@@ -2716,7 +2719,7 @@ namespace AlleNor.Modelling.OutputManagement
 			// For SQL Server any Latin letter in the output counts as an error, so only an empty
 			// or letter-free file passes. For Oracle the test is a case-sensitive search for
 			// 'ERROR'.
-			if (this._Config.DataStoreType == DataStoreTypes.Oracle)
+			if (this._Config.DataStoreType == DataStoreTypes.DbmsOracle)
 			{
 				return sqlOutput.Contains("ERROR");
 			}
@@ -2790,13 +2793,13 @@ namespace AlleNor.Modelling.OutputManagement
 			if (String.IsNullOrEmpty(pgbr)) { return; }
 
 			// A comma-separated list of CommandFileTypes names, matched case-sensitively; an
-			// unknown name makes the constructor throw. Example: 'CSCDLL,OSQLSetup' gives CSCDLL
-			// and OSQLSetup, followed by XCopy.
+			// unknown name makes the constructor throw. Example: 'CSCBuildDataTier,oSQLInsertProcedures'
+			// gives CSCBuildDataTier and oSQLInsertProcedures, followed by XCopyToBin.
 			string[] array = pgbr.Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
 
 			foreach (string s in array)
 			{
-				CommandFileTypes cft = CommandFileTypes.None;
+				CommandFileTypes cft = CommandFileTypes.Unknown;
 				try
 				{
 					cft = (CommandFileTypes)Enum.Parse(typeof(CommandFileTypes), s);
@@ -2808,14 +2811,14 @@ namespace AlleNor.Modelling.OutputManagement
 				}
 			}
 
-			if (_FilesToBuild.Contains(CommandFileTypes.CSCBusLayerDLL) ||
-				_FilesToBuild.Contains(CommandFileTypes.CSCDLL) ||
-				_FilesToBuild.Contains(CommandFileTypes.CSCWCFDLL) ||
-				_FilesToBuild.Contains(CommandFileTypes.ASPNETDLL))
+			if (_FilesToBuild.Contains(CommandFileTypes.CSCBuildBusinessTier) ||
+				_FilesToBuild.Contains(CommandFileTypes.CSCBuildDataTier) ||
+				_FilesToBuild.Contains(CommandFileTypes.CSCBuildWCFServiceLibrary) ||
+				_FilesToBuild.Contains(CommandFileTypes.CSCBuildASPNETWebApp))
 			{
 				// Any compile request also enables XCopy. Without it, the PostBuild copy commands
 				// that move built libraries into the bin folders would be filtered out.
-				_FilesToBuild.Add(CommandFileTypes.XCopy);
+				_FilesToBuild.Add(CommandFileTypes.XCopyToBin);
 			}
 		}
 
@@ -2829,7 +2832,7 @@ namespace AlleNor.Modelling.OutputManagement
 			// itself gives false whether or not it is listed.
 			return _FilesToBuild.Find(delegate(CommandFileTypes cft)
 			{ return cft == cmdType; })
-				!= CommandFileTypes.None;
+				!= CommandFileTypes.Unknown;
 		}
 
 		/// <summary>
@@ -2837,7 +2840,7 @@ namespace AlleNor.Modelling.OutputManagement
 		/// </summary>
 		private static void AppendoSQLCommand(DataStoreTypes targetDbms, StringBuilder batchScript, StringBuilder BaseName, StringBuilder baseFileName, string outputName, string oSQLPath, string userName, string password, string sqlServerName)
 		{
-			if (targetDbms == DataStoreTypes.Oracle)
+			if (targetDbms == DataStoreTypes.DbmsOracle)
 			{
 				// Piping 'exit' into sqlplus makes it quit after the script instead of waiting at
 				// its prompt. The output is redirected to the same '.sqlOutput.txt' name the osql
@@ -2889,18 +2892,18 @@ namespace AlleNor.Modelling.OutputManagement
 		{
 			switch (statementClass)
 			{
-				case DBStatementClassifications.PostGeneration:
-					return CommandFileTypes.OSQLPostGeneration;
-				case DBStatementClassifications.PostGenerationRoleRevocation:
-					throw new InvalidOperationException("A build command file for this type has not been defined. There's no CommandFileType set for " + DBStatementClassifications.PostGenerationRoleRevocation.ToString());
-				case DBStatementClassifications.PostGenerationRoleSetup:
-					return CommandFileTypes.OSQLPostGenerationRoleSetup;
-				case DBStatementClassifications.Retrieval:
-					return CommandFileTypes.OSQLRetrieval;
-				case DBStatementClassifications.None:
-					return CommandFileTypes.None;
-				case DBStatementClassifications.Setup:
-					return CommandFileTypes.OSQLSetup;
+				case DBStatementClassifications.Update:
+					return CommandFileTypes.oSQLUpdateProcedures;
+				case DBStatementClassifications.DDL:
+					throw new InvalidOperationException("A build command file for this type has not been defined. There's no CommandFileType set for " + DBStatementClassifications.DDL.ToString());
+				case DBStatementClassifications.Delete:
+					return CommandFileTypes.oSQLDeleteProcedures;
+				case DBStatementClassifications.Query:
+					return CommandFileTypes.oSQLSelectProcedures;
+				case DBStatementClassifications.Unknown:
+					return CommandFileTypes.Unknown;
+				case DBStatementClassifications.Insert:
+					return CommandFileTypes.oSQLInsertProcedures;
 				default:
 					throw new InvalidOperationException("Undefined DBStatementClassification");
 			}

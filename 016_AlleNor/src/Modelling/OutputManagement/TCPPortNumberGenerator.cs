@@ -175,8 +175,7 @@ namespace AlleNor.Modelling.OutputManagement
 
                     string[] ranges = numberRange.Split(new string[] { "-" }, System.StringSplitOptions.RemoveEmptyEntries);
 
-                    // A single part such as "584-" leaves NumberRange null, and AddRange then
-                    // throws ArgumentNullException.
+                    // A single part such as "584-" is read as that one port.
                     if (ranges.Length > 1)
                     {
                         if (ranges.Length > 2)
@@ -207,6 +206,10 @@ namespace AlleNor.Modelling.OutputManagement
                                 max--;
                             }
                         }
+                    }
+                    else
+                    {
+                        _NumberRange = new System.Collections.Generic.List<int> { int.Parse(ranges[0]) };
                     }
                 }
                 else
