@@ -22,23 +22,9 @@ namespace AlleNor.DBMS
 		ExecuteNonQueryWithRowsAffected,
 		ExecuteNonQueryWithRowCount,
 		None,
-		Undefined,
-		ReturnNothing,
 		RunStoredProcedure,
-		StoredProc,
 		ResultlessNonQuery,
 		ReadOnlyXml,
-		DBRead,
-		DBScalar,
-		BinaryDBRead,
-		ExecuteDataReader,
-		ExecuteDataReaderSingleRow,
-		ExecuteDataReaderWithOutputParameters,
-		ExecuteDataSet,
-		ExecuteDataTable,
-		ExecuteNonQueryWithReturnValue,
-		ExecuteNonQueryWithSystemReturnValue,
-		ExecuteXmlDocument,
-		ExecuteXmlReaderCommand
+		ExecuteDataReaderWithOutputParameters
 	}
 }

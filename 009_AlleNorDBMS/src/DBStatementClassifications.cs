@@ -19,12 +19,6 @@ namespace AlleNor.DBMS
 		Delete,
 		Insert,
 		DDL,
-		None,
-		All,
-		Retrieval,
-		Setup,
-		PostGeneration,
-		PostGenerationRoleSetup,
-		PostGenerationRoleRevocation
+		All
 	}
 }

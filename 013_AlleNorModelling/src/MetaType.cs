@@ -285,7 +285,11 @@ namespace AlleNor.Modelling
 			{
 				Type t;
 				if (_SystemTypes.TryGetValue(GetCTSName(mt.TypeName), out t))
+				{
+					// A bare System type name ("Int64") gets its namespace, as GetInt64() has it.
 					mt.IsValueType = t.IsValueType;
+					mt.Namespace = t.Namespace;
+				}
 			}
 			return mt;
 		}

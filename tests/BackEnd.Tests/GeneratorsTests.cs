@@ -73,7 +73,7 @@ namespace BackEnd.Tests
             List<TableStatement> updates = new DBUpdateStatements(null, model, config).GetStatements();
             List<TableStatement> deletes = new DBDeleteStatements(null, model, config).GetStatements();
 
-            string byKey = selects.Single(s => s.QueryType == DataCentricOperationTypes.DBGetByPrimaryKey).Statement.ToString();
+            string byKey = selects.Single(s => s.QueryType == DataCentricOperationTypes.PrimaryKeys).Statement.ToString();
             Assert.Contains("FROM [dbo].[Customer]", byKey);
             Assert.Contains("WHERE ( [CustomerId] = @CustomerId )", byKey);
             string insert = inserts.Single().Statement.ToString();

@@ -81,7 +81,7 @@ namespace BackEnd.Tests
 		{
 			GenerationManager manager = CreateManager();
 			Configuration config = manager.Configuration;
-			manager.Context["387ACEDCBEF74863A387D46BD639F10D"] = ASPRenderModes.AllInOne;
+			manager.Context["387ACEDCBEF74863A387D46BD639F10D"] = ASPRenderModes.Inline;
 			manager.Context["029510163510482a968E093D01440531"] = true;
 			manager.Context["589CB2ED55CA46ca90415B7B576D676A"] = false;
 			manager.Context["65A54BE24B694ddd8A12B7C290F648BA"] = config;

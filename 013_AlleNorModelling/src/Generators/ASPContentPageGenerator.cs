@@ -315,8 +315,8 @@ namespace AlleNor.Modelling.Generators
                     {
                         switch (ms.QueryType)
                         {
-                            case DataCentricOperationTypes.Search:
-                            case DataCentricOperationTypes.PagedSearch:
+                            case DataCentricOperationTypes.CustomSearchQuery:
+                            case DataCentricOperationTypes.CustomSearchQueryPaged:
                                 {
                                     // A search counts only when it is the primary search. Searches
                                     // are added without the RootQueryId duplicate check that
@@ -331,14 +331,16 @@ namespace AlleNor.Modelling.Generators
                                 }
                                 break;
                             case DataCentricOperationTypes.Update:
-                            case DataCentricOperationTypes.UpdateBatch:
-                            case DataCentricOperationTypes.Delete:
+                            case DataCentricOperationTypes.OptimisticUpdate:
+                            case DataCentricOperationTypes.PrimaryKeyDelete:
                             case DataCentricOperationTypes.Insert:
                             case DataCentricOperationTypes.InsertUpdate:
                                 {
                                     // Update-style operations are skipped when they belong to a
-                                    // related parent, or when their root query already has a page.
-                                    if (Flags.Is(ms.UsageType, ModelUsageTypes.RelatedParent) || idList.Contains(ms.RootQueryId))
+                                    // related parent, when a page cannot call them (a page calls
+                                    // the class's static methods with values typed into text
+                                    // boxes), or when their root query already has a page.
+                                    if (Flags.Is(ms.UsageType, ModelUsageTypes.RelatedParent) || !ms.IsStatic || !ms.InputParameters.TrueForAll(p => MetaType.IsInSystem(p.TypeName)) || idList.Contains(ms.RootQueryId))
                                     {
                                         continue;
                                     }

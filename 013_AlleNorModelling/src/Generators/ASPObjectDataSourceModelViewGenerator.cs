@@ -49,7 +49,7 @@ namespace AlleNor.Modelling.Generators
             // Sized from EntityModel.Entities.Count before the null check on EntityModel below, so
             // a null model throws here rather than returning empty.
             List<RuntimeStatements.ClassStatement<RuntimeClass>> classStatements = new List<RuntimeStatements.ClassStatement<RuntimeClass>>(EntityModel.Entities.Count);
-            string rootNameSpace = EntityModel.GetAttributeValue(WellKnownAttributes.DataUINamespace);
+            string rootNameSpace = EntityModel.GetAttributeValue(WellKnownAttributes.UINamespace);
 
             List<Entity> entities = EntityModel != null ? EntityModel.Entities : null;
             string[] usingStatements = new string[] { CodeCreator.CreateUsingStatement(rootNameSpace) };

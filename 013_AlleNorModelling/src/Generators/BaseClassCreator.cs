@@ -908,15 +908,15 @@ namespace AlleNor.Modelling.Generators
         }
 
         /// <summary>
-        /// The out list has its "out " keywords removed, so it can be used as values, for example
-        /// in an object array.
+        /// The out list has its "out " and the input list its "ref " keywords removed, so they can
+        /// be used as values, for example in an object array.
         /// </summary>
         protected static void GetMethodCallParts(MethodSignature method, out StringBuilder methodCallStatement, out string outParamList, out string inputParameterList)
         {
             List<string> callParams;
             StringBuilder textBuilder = new StringBuilder(50);
             methodCallStatement = method.GetMethodCallStatement(null, MethodSignature.ParameterInputTypes.Parameter, null, out callParams);
-            inputParameterList = GetParameterListForMethodCall(callParams, textBuilder, out outParamList);
+            inputParameterList = GetParameterListForMethodCall(callParams, textBuilder, out outParamList).Replace("ref ", "");
             outParamList = outParamList.Replace("out ", "");
         }
 
@@ -1113,7 +1113,7 @@ namespace AlleNor.Modelling.Generators
                 case DataCentricOperationTypes.CollectionPopulator:
                     internalMethodInstanceName = intercept.InputParameters[0].Name;
                     break;
-                case DataCentricOperationTypes.StatefulInstance:
+                case DataCentricOperationTypes.Insert:
                     preparatoryParams = new List<string>(1);
                     postoperativeParams = new List<string>(1);
 
@@ -1157,18 +1157,18 @@ namespace AlleNor.Modelling.Generators
                     internalMethodInstanceName = internalMethodOwner.Name;
                     break;
 
-                case DataCentricOperationTypes.ExecuteScalar:
-                case DataCentricOperationTypes.ExecuteReader:
-                case DataCentricOperationTypes.ExecuteNonQuery:
-                case DataCentricOperationTypes.CollectionRetriever:
-                case DataCentricOperationTypes.CollectionCounter:
-                case DataCentricOperationTypes.CollectionReader:
-                case DataCentricOperationTypes.EncapsulatedCollectionRetriever:
-                case DataCentricOperationTypes.EncapsulatedRecordInserter:
-                case DataCentricOperationTypes.EncapsulatedRecordUpdater:
-                case DataCentricOperationTypes.EncapsulatedRecordDeleter:
-                case DataCentricOperationTypes.EncapsulatedRecordRetriever:
-                case DataCentricOperationTypes.RequestCache:
+                case DataCentricOperationTypes.CustomNonQueryWithRowCount:
+                case DataCentricOperationTypes.CustomQuery:
+                case DataCentricOperationTypes.CustomNonQuery:
+                case DataCentricOperationTypes.GetAll:
+                case DataCentricOperationTypes.EntityCount:
+                case DataCentricOperationTypes.ForeignKeys:
+                case DataCentricOperationTypes.ResolvedQuery:
+                case DataCentricOperationTypes.Delete:
+                case DataCentricOperationTypes.Update:
+                case DataCentricOperationTypes.PrimaryKeyDelete:
+                case DataCentricOperationTypes.PrimaryKeys:
+                case DataCentricOperationTypes.CustomNonQueryWithRowsAffected:
                     internalMethodInstanceName = internalMethodOwner.Name;
                     break;
                 default:
@@ -1522,8 +1522,9 @@ namespace AlleNor.Modelling.Generators
 
         protected internal static string GetUniversalClassHeader()
         {
-            // An empty header is returned as it is, so the header marker is replaced with nothing.
-            string content = GenerationManager.ActiveManager.UniversalClassHeader.ToString();
+            // An empty or unset header (Configuration.UniversalClassHeader) is returned as it is, so
+            // the header marker is replaced with nothing.
+            string content = GenerationManager.ActiveManager.UniversalClassHeader;
 
             if (!string.IsNullOrEmpty(content))
             {

@@ -298,7 +298,7 @@ namespace AlleNor.Modelling.Generators
 
             if (relationship == null)
             {
-                if (ts.QueryType == DataCentricOperationTypes.SelectForSearch || ts.QueryType == DataCentricOperationTypes.SelectForReferenceLookup)
+                if (ts.QueryType == DataCentricOperationTypes.CustomSearchQuery || ts.QueryType == DataCentricOperationTypes.CustomSearchQueryPaged)
                 {
                     RelatedTableName = String.Empty;
                     // here create the list from the required inputs only.

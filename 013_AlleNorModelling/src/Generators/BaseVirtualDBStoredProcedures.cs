@@ -285,7 +285,7 @@ namespace AlleNor.Modelling.Generators
             // relationship step.
             if (relationship == null)
             {
-                if (ts.QueryType == DataCentricOperationTypes.Recursive || ts.QueryType == DataCentricOperationTypes.FetchByRequiredParameters)
+                if (ts.QueryType == DataCentricOperationTypes.CustomSearchQuery || ts.QueryType == DataCentricOperationTypes.CustomSearchQueryPaged)
                 {
                     RelatedTableName = string.Empty;
                     cols = new List<string>(ts.RequiredStatementInputs.Count);

@@ -986,7 +986,7 @@ namespace AlleNor.Modelling.Generators
         private MethodSignature CreateEntityCount(string getCountMethodName)
         {
             return new MethodSignature(DataPaging.GetTotalCountAsReturnType(false), getCountMethodName, null,
-                                       DataCentricOperationTypes.QueryCount, ModelUsageTypes.Select);
+                                       DataCentricOperationTypes.EntityCount, ModelUsageTypes.Select);
         }
 
         #endregion
@@ -1224,7 +1224,7 @@ namespace AlleNor.Modelling.Generators
                 if (relationship.Reason != RelationshipReasonTypes.Primary)
                 {
                     parentGetInstanceMethod = parentClass.MethodSignatures.Find(
-                        ms => ms.QueryType == DataCentricOperationTypes.PrimaryKeyQuery && Flags.Is(ms.UsageType, ModelUsageTypes.GetInstance));
+                        ms => ms.QueryType == DataCentricOperationTypes.PrimaryKeys && Flags.Is(ms.UsageType, ModelUsageTypes.GetInstance));
 
                     List<Attribute> fieldPairs = relationship.FieldRelationships.ConvertAll<Attribute>(om => om);
                     List<ExtendedAttribute> nameMaps = ExtendedAttribute.CopyAttributes(fieldPairs);
@@ -1759,7 +1759,7 @@ namespace AlleNor.Modelling.Generators
             //compute the how to setup the incoming class property variables
             List<ClassField> additionalParameters;
 
-            if (mSign.QueryType == DataCentricOperationTypes.SimpleUpdate)
+            if (mSign.QueryType == DataCentricOperationTypes.OptimisticUpdate)
             {
                 additionalParameters = new List<ClassField>(mSign.InputParameters.Count);
                 List<ClassField> locallyDeclaredFields = _OutputClass.GetAllFields(ParentGenerator.GetSource()); 
@@ -1900,11 +1900,11 @@ namespace AlleNor.Modelling.Generators
 
             switch (caller.QueryType)
             {
-                case DataCentricOperationTypes.CustomQueryWithReturnValue:
+                case DataCentricOperationTypes.Update:
                     caller.UsageType = Flags.Set(caller.UsageType, ModelUsageTypes.ServicePublication);
                     returnVariableName = NAME_METHODPARAMETERNAME_RETURNVALUE;
                     break;
-                case DataCentricOperationTypes.SimpleUpdate:
+                case DataCentricOperationTypes.OptimisticUpdate:
 
                     if (Flags.Is(bizMethod.UsageType, ModelUsageTypes.PrimaryUpdate))
                     {
@@ -1938,7 +1938,7 @@ namespace AlleNor.Modelling.Generators
                     returnVariableName = NAME_METHODPARAMETERNAME_RETURNVALUE;
 
                     break;
-                case DataCentricOperationTypes.SimpleInsert:
+                case DataCentricOperationTypes.Insert:
                     
                     caller.Name = INSERT_ENTITYCREATOR_METHODNAME_TEXT;
 
@@ -2028,7 +2028,7 @@ namespace AlleNor.Modelling.Generators
                     methodOutputInvocationName = _OutputClass.Name;
                     break;
 
-                case DataCentricOperationTypes.SimpleDelete:
+                case DataCentricOperationTypes.PrimaryKeyDelete:
                     if (Flags.Is(bizMethod.UsageType,ModelUsageTypes.PrimaryDelete))
                     {
                         caller.Name = DELETE_ENTITYCREATOR_METHODNAME_TEXT;
@@ -2908,13 +2908,13 @@ namespace AlleNor.Modelling.Generators
             // untouched.
             switch (dataProviderMethod.QueryType)
             {
-                case DataCentricOperationTypes.PreprocessedCustomQueryWithReturnValue:
-                case DataCentricOperationTypes.SimpleDelete:
-                case DataCentricOperationTypes.PreprocessedCustomQueryWithRowsAffectedReturn:
-                case DataCentricOperationTypes.CustomQueryWithReturnValue:
-                case DataCentricOperationTypes.PreprocessedCustomQueryWithRowCountReturn:
-                case DataCentricOperationTypes.SimpleUpdate:
-                case DataCentricOperationTypes.SimpleInsert:
+                case DataCentricOperationTypes.Delete:
+                case DataCentricOperationTypes.PrimaryKeyDelete:
+                case DataCentricOperationTypes.ForeignKeyDelete:
+                case DataCentricOperationTypes.Update:
+                case DataCentricOperationTypes.ForeignKeyUpdate:
+                case DataCentricOperationTypes.OptimisticUpdate:
+                case DataCentricOperationTypes.Insert:
                     foreach (string cacheExpiration in this._CacheExpirationStatements)
                     {
                         mainLine.AppendFormat("{0}{1}", SPACING_METHODSTATEMENT, cacheExpiration);
@@ -2955,7 +2955,7 @@ namespace AlleNor.Modelling.Generators
 
         private void SetDataProviderDeleteMethods()
         {
-            _DataProviderDeleteMethods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.SimpleDelete);
+            _DataProviderDeleteMethods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.PrimaryKeyDelete);
         }
 
         /// <summary>
@@ -2964,8 +2964,8 @@ namespace AlleNor.Modelling.Generators
         /// </summary>
         private void SetDataProviderUpdateMethods()
         {
-            List<MethodSignature> updateMethods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.CustomQueryWithReturnValue);
-            List<MethodSignature> customUpdateMethods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.SimpleUpdate);
+            List<MethodSignature> updateMethods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.Update);
+            List<MethodSignature> customUpdateMethods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.OptimisticUpdate);
 
             _DataProviderUpdateMethods = new List<MethodSignature>(updateMethods);
             _DataProviderUpdateMethods.AddRange(customUpdateMethods);
@@ -2973,7 +2973,7 @@ namespace AlleNor.Modelling.Generators
 
         private void SetDataProviderInsertMethods()
         {
-            _DataProviderInsertMethods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.SimpleInsert);
+            _DataProviderInsertMethods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.Insert);
         }
 
         private void SetDataProviderRelatedMethods()
@@ -2991,7 +2991,7 @@ namespace AlleNor.Modelling.Generators
         /// </summary>
         private void DeriveRelatedMethods()
         {
-            const DataCentricOperationTypes queryType = DataCentricOperationTypes.ForeignKeyQuery;
+            const DataCentricOperationTypes queryType = DataCentricOperationTypes.ForeignKeys;
 
             DataProviderMethodSignature dpm;
             foreach (MethodSignature mSign in _DataProvider.MethodSignatures)
@@ -3017,7 +3017,7 @@ namespace AlleNor.Modelling.Generators
 
         private void SetDataProviderForeignKeyQueryMethod()
         {
-            _DataProviderForeignKeyQueryMethods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.ForeignKeyQuery);
+            _DataProviderForeignKeyQueryMethods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.ForeignKeys);
         }
 
         /// <summary>
@@ -3026,7 +3026,7 @@ namespace AlleNor.Modelling.Generators
         /// </summary>
         private void SetDataProviderGetAllMethod()
         {
-            List<MethodSignature> methods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.SelectAllQuery);
+            List<MethodSignature> methods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.GetAll);
             if (methods != null && methods.Count > 0)
             {
                 _DataProviderGetAllMethod = methods[0];
@@ -3036,24 +3036,24 @@ namespace AlleNor.Modelling.Generators
         private void SetDataProviderPagedGetAllMethod()
         {
             _DataProviderPagedGetAllMethod = this.GetMethodsAndRelatedCountMethodsFromProvider(_DataEntityClass,
-                                                                                               DataCentricOperationTypes.PagedSelectAllQuery);
+                                                                                               DataCentricOperationTypes.GetAllPaged);
         }
 
         private void SetDataProviderSearchMethod()
         {
-            _DataProviderSearchMethod = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.SimpleSearchQuery);
+            _DataProviderSearchMethod = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.CustomSearchQuery);
         }
 
         private void SetDataProviderPagedSearchMethod()
         {
-            _DataProviderPagedSearchMethod = this.GetMethodsAndRelatedCountMethodsFromProvider(_DataEntityClass, DataCentricOperationTypes.PagedSimpleSearchQuery);
+            _DataProviderPagedSearchMethod = this.GetMethodsAndRelatedCountMethodsFromProvider(_DataEntityClass, DataCentricOperationTypes.CustomSearchQueryPaged);
         }
 
 
         private void SetDataProviderPagedForeignKeyQueryMethod()
         {
             _DataProviderPagedForeignKeyQueryMethod = this.GetMethodsAndRelatedCountMethodsFromProvider(_DataEntityClass,
-                DataCentricOperationTypes.PagedForeignKeyQuery);
+                DataCentricOperationTypes.ForeignKeysPaged);
         }
 
         /// <summary>
@@ -3062,7 +3062,7 @@ namespace AlleNor.Modelling.Generators
         /// </summary>
         private void SetDataProviderPrimaryKeyQueryMethod()
         {
-            List<MethodSignature> methods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.PrimaryKeyQuery);
+            List<MethodSignature> methods = _DataProvider.GetMethods(_DataEntityClass.Name, DataCentricOperationTypes.PrimaryKeys);
             _DataProviderPrimaryKeyQueryMethod = (methods == null) ? null : ((methods.Count == 0) ? null : methods[0]);
             _HasPrimaryQueryMethod = (_DataProviderPrimaryKeyQueryMethod != null);
         }
@@ -3070,13 +3070,13 @@ namespace AlleNor.Modelling.Generators
         private void SetDataProviderPKBinaryColQueryMethod()
         {
             _DataProviderPKBinaryColQueryMethod = _DataProvider.GetMethods(_DataEntityClass.Name, 
-                                          DataCentricOperationTypes.PrimaryKeyQueryWithBinaryColReturn);
+                                          DataCentricOperationTypes.PrimaryKeysBinaryColumn);
         }
 
         private void SetDataProviderPagedCustomMethod()
         {
             _DataProviderPagedCustomQueryMethod = this.GetMethodsAndRelatedCountMethodsFromProvider(_DataEntityClass,
-                DataCentricOperationTypes.PagedCustomQuery);
+                DataCentricOperationTypes.ResolvedTertiaryQueryPaged);
         }
 
         private void SetDataProviderCustomMethod()
@@ -3087,25 +3087,25 @@ namespace AlleNor.Modelling.Generators
         private void SetDataProviderCustomNonQueryMethod()
         {
             _DataProviderCustomNonQueryMethod = _DataProvider.GetMethods(_DataEntityClass.Name,
-                DataCentricOperationTypes.CustomNonFeedbackActionQuery);
+                DataCentricOperationTypes.CustomNonQuery);
         }
 
         private void SetDataProviderCustomNonQueryWithRowCountMethod()
         {
 			_DataProviderCustomNonQueryWithRowCountMethod = _DataProvider.GetMethods(_DataEntityClass.Name,
-				DataCentricOperationTypes.CustomQueryWithRowCountReturn);
+				DataCentricOperationTypes.CustomNonQueryWithRowCount);
         }
 
         private void SetDataProviderCustomNonQueryWithRowsAffectedMethod()
         {
             _DataProviderCustomNonQueryWithRowsAffectedMethod = _DataProvider.GetMethods(_DataEntityClass.Name,
-                DataCentricOperationTypes.CustomQueryWithRowsAffectedReturn);
+                DataCentricOperationTypes.CustomNonQueryWithRowsAffected);
         }
 
         private void SetDataProviderResolvedQueryMethod()
         {
             _DataProviderResolvedQueryMethod = _DataProvider.GetMethods(_DataEntityClass.Name,
-                                                                        DataCentricOperationTypes.ResolvedMethod);
+                                                                        DataCentricOperationTypes.ResolvedQuery);
         }
 
         /// <summary>

@@ -127,9 +127,9 @@ namespace AlleNor.Modelling.Generators
 					// never get a wrapper.
 					if(Flags.Is(ms.UsageType, ModelUsageTypes.StructuredIntercept))
 						continue;
-					// With paging on, QueryByQuery methods are skipped entirely and get no
+					// With paging on, ForeignKeys methods are skipped entirely and get no
 					// wrapper.
-					if (bGeneratingPaging && ms.QueryType == DataCentricOperationTypes.QueryByQuery)
+					if (bGeneratingPaging && ms.QueryType == DataCentricOperationTypes.ForeignKeys)
 					{
 						continue;
 					}
@@ -345,7 +345,7 @@ namespace AlleNor.Modelling.Generators
 			List<ClassField> fields = new List<ClassField>(ms.InputParameters.Count);
 			foreach (ClassField cf in ms.InputParameters)
 			{
-				if (cf.InstanceClassification == InstanceClassifications.PagingInfo)
+				if (cf.InstanceClassification == InstanceClassifications.PagingAndSorting)
 					continue;		// skip paging classifications
 				fields.Add(cf);
 			}
@@ -370,15 +370,15 @@ namespace AlleNor.Modelling.Generators
 				string returnVariableName = "value";	// the value will attempt to be the same name in both the input and output classes
                 switch (ms.QueryType)
                 {
-                    case DataCentricOperationTypes.OperationByInstance:
+                    case DataCentricOperationTypes.Insert:
                         nM = CreateInternalInstanceBasedMethodCall(_OutputClass, ms, businessClass, bizMethodName, false,
                                     qualifierForBizMethodCall, returnVariableName, _InterceptContainer, false,
                                     false, _DefaultMethodExpressionContext, out createdMethod);
                         break;
-                    case DataCentricOperationTypes.QueryByInstance:
+                    case DataCentricOperationTypes.ResolvedTertiaryQueryPaged:
                         createdMethod = CreateBusinessServiceQueryMethod(ms, businessClass, out nM, bizMethodName);
                         break;
-                    case DataCentricOperationTypes.AddAction:
+                    case DataCentricOperationTypes.CustomQuery:
                         // Collection-returning add actions go through the instance-based call;
                         // single results use the non-paged query wrapper.
                         if (ms.ReturnType.IsCollection)
@@ -392,28 +392,28 @@ namespace AlleNor.Modelling.Generators
                             createdMethod = CreateBusinessServiceNonPagedQueryMethod(ms, businessClass, out nM, bizMethodName);
                         }
                         break;
-                    case DataCentricOperationTypes.AddActionForCollection:
+                    case DataCentricOperationTypes.GetAll:
                         bizMethodName = GetActionBasedMethodName(businessClass.Name, GETALL_BUSINESSSERVICE_METHODNAME_TEXT_PREFIX);
                         createdMethod = CreateBusinessServiceNonPagedQueryMethod(ms, businessClass, out nM, bizMethodName);
                         break;
-                    case DataCentricOperationTypes.QueryByQuery:
+                    case DataCentricOperationTypes.ForeignKeys:
                         createdMethod = CreateBusinessServiceNonPagedQueryMethod(ms, businessClass, out nM, bizMethodName);
                         break;
-                    case DataCentricOperationTypes.QueryByTable:
+                    case DataCentricOperationTypes.GetAllPaged:
                         bizMethodName = GetActionBasedMethodName(businessClass.Name, GETALL_BUSINESSSERVICE_METHODNAME_TEXT_PREFIX);
                         createdMethod = CreateBusinessServiceQueryMethod(ms, businessClass, out nM, bizMethodName);
                         break;
-                    case DataCentricOperationTypes.QueryByTableWithPaging:
+                    case DataCentricOperationTypes.ForeignKeysPaged:
                         createdMethod = CreateBusinessServiceQueryMethod(ms, businessClass, out nM, bizMethodName);
                         break;
-                    case DataCentricOperationTypes.SingleValue:
+                    case DataCentricOperationTypes.PrimaryKeys:
                         createdMethod = CreateBusinessServiceNonPagedQueryMethod(ms, businessClass, out nM, bizMethodName);
                         break;
                     case DataCentricOperationTypes.ValueList:
                         createdMethod = CreateBusinessServiceQueryMethod(ms, businessClass, out nM, bizMethodName);
                         break;
-                    case DataCentricOperationTypes.DeleteByKeys:
-                    case DataCentricOperationTypes.DeleteByInstance:
+                    case DataCentricOperationTypes.PrimaryKeyDelete:
+                    case DataCentricOperationTypes.Delete:
                         // Both delete kinds share a fixed name, so a class publishing both
                         // produces two members with the same name.
                         bizMethodName = "Delete" + businessClass.Name;
@@ -421,29 +421,29 @@ namespace AlleNor.Modelling.Generators
                             qualifierForBizMethodCall, returnVariableName, _InterceptContainer, false, false,
                             _DefaultMethodExpressionContext, out createdMethod);
                         break;
-                    case DataCentricOperationTypes.UpdateByKeys:
+                    case DataCentricOperationTypes.Update:
                         bizMethodName = GetActionBasedMethodName(businessClass.Name, ms.Name);
                         nM = CreateBusinessServiceUpdateMethod(ms, businessClass, bizMethodName, out createdMethod);
                         break;
-                    case DataCentricOperationTypes.UpdateByInstance:
+                    case DataCentricOperationTypes.OptimisticUpdate:
                         bizMethodName = GetActionBasedMethodName(businessClass.Name, ms.Name);
                         nM = CreateBusinessServiceUpdateMethod(ms, businessClass, bizMethodName, out createdMethod);
                         break;
-                    case DataCentricOperationTypes.OperationByKeys:
+                    case DataCentricOperationTypes.EntityCount:
                         bizMethodName = GetActionBasedMethodName(businessClass.Name, ms.Name);
                         nM = CreateInternalInstanceBasedMethodCall(_OutputClass, ms, businessClass, bizMethodName, false,
                             qualifierForBizMethodCall, returnVariableName, _InterceptContainer, true, true, 
                             _DefaultMethodExpressionContext, out createdMethod);
                         break;
-                    case DataCentricOperationTypes.RandomQuery:
+                    case DataCentricOperationTypes.CustomSearchQuery:
                         createdMethod = CreateBusinessServiceNonPagedQueryMethod(ms, businessClass, out nM, bizMethodName);
                         break;
-                    case DataCentricOperationTypes.RandomQueryPaged:
+                    case DataCentricOperationTypes.CustomSearchQueryPaged:
                         createdMethod = CreateBusinessServiceQueryMethod(ms, businessClass, out nM, bizMethodName);
                         break;
-                    case DataCentricOperationTypes.CustomCreators:
-                    case DataCentricOperationTypes.CustomExecutors:
-                    case DataCentricOperationTypes.CustomRetrievers:
+                    case DataCentricOperationTypes.CustomNonQuery:
+                    case DataCentricOperationTypes.CustomNonQueryWithRowCount:
+                    case DataCentricOperationTypes.CustomNonQueryWithRowsAffected:
                         nM = CreateInternalInstanceBasedMethodCall(_OutputClass, ms, businessClass, bizMethodName, false,
                             qualifierForBizMethodCall, returnVariableName, _InterceptContainer, false, false,
                             _DefaultMethodExpressionContext, out createdMethod);
@@ -467,7 +467,7 @@ namespace AlleNor.Modelling.Generators
 		
 
         /// <summary>
-        /// Update wrapper: calls Update on the first parameter; for UpdateByInstance a second
+        /// Update wrapper: calls Update on the first parameter; for OptimisticUpdate a second
         /// parameter chooses between instance.Update() when it is null and the static
         /// Class.Update(a, b) otherwise.
         /// </summary>
@@ -497,7 +497,7 @@ namespace AlleNor.Modelling.Generators
                 methodStatements.Append(SPACING_METHODSTATEMENT).Append(returnType.GetDeclaration(NAME_ITEM, false, true, null))
                     .AppendLine(SYMBOL_STATEMENT_END);
             methodStatements.AppendLine();
-            bool ifThenElseNeeded = (serviceMethod.QueryType == DataCentricOperationTypes.UpdateByInstance);
+            bool ifThenElseNeeded = (serviceMethod.QueryType == DataCentricOperationTypes.OptimisticUpdate);
             string nextSpacing = SPACING_SUBMETHODSTATEMENT;
             if (ifThenElseNeeded)
             {

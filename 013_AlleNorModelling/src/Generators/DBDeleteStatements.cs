@@ -157,10 +157,10 @@ namespace AlleNor.Modelling.Generators
                         // statement.
                         aliasQueryCollector = multiTableQueryBuilder != null && multiTableQueryBuilder.Length > 0 ? multiTableQueryBuilder : aliasQueryCollector;
                         // Key-based delete, with parameters taken from the primary key columns.
-                        tsl.Add(new TableStatement(aliasQueryCollector,
+                        tsl.Add(new TableStatement(aliasQueryCollector.Append(GetEndStatementText()),
                             getDeleteQueryName,
                             tv,
-                            DataCentricOperationTypes.SetRow,
+                            DataCentricOperationTypes.PrimaryKeyDelete,
                             DBParameter.GetDBParameter<DataColumn>(tv.FindColumns(tv.PrimaryKey),ParameterPrefix),
                             getDeleteQueryName,
                             VirtualLocation, CommandExecutionTypes.ExecuteNonQuery, null
@@ -168,7 +168,7 @@ namespace AlleNor.Modelling.Generators
                         //Delete child in hierarchy table only
                         StringBuilder setDeleteQueryName = GetObjectName(tv, null);
                         // Delete with no parameters, whose WHERE comes only from the constraint.
-                        tsl.Add(new TableStatement(baseQueryCollector,
+                        tsl.Add(new TableStatement(baseQueryCollector.Append(GetEndStatementText()),
                             setDeleteQueryName,
                             tv,
                             DataCentricOperationTypes.Delete,
@@ -258,10 +258,10 @@ namespace AlleNor.Modelling.Generators
                         StringBuilder relatedTableQueryName =
                             GetObjectName(metaTable, ConstantsProvider["TEXT_POSTFIX_FOREIGN_KEY_QUERY"] + pKIdx.ToString());
                         statements.Add(new TableStatement(
-                            relatedTableQuery,
+                            relatedTableQuery.Append(GetEndStatementText()),
                             relatedTableQueryName,
                             metaTable,
-                            DataCentricOperationTypes.SetRows,
+                            DataCentricOperationTypes.ForeignKeyDelete,
                             rel,
                             DBParameter.GetDBParameter<DataColumn>(metaTable.FindColumns(rel.GetIncludedColumnNames()),ParameterPrefix),
                             relatedTableQueryName,

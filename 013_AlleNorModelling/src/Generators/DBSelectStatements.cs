@@ -322,7 +322,7 @@ namespace AlleNor.Modelling.Generators
                             StringBuilder Query = GetResolvedManyToManyQuery(dataSourceTable, middleTable, InputTable, relation, foreignRelation, crudConstraint, out queryInputs, out useCursor);
                             StringBuilder queryName = GetObjectName(dataSourceTable, ConstantsProvider["TEXT_POSTFIX_RESOLVED_QUERY"] + X.ToString());
                             TableStatement ts = new TableStatement(
-                                    Query, queryName, JoinTable, DataCentricOperationTypes.DBResolveManyToMany, relation, queryInputs, queryName, VirtualLocation, CommandExecutionTypes.DBRead, null);
+                                    Query, queryName, JoinTable, DataCentricOperationTypes.ResolvedQuery, relation, queryInputs, queryName, VirtualLocation, CommandExecutionTypes.ExecuteReader, null);
                             ts.UseCursor = useCursor;
                             AddAdditionalParameters(ts);
                             ts.RelationshipResolutionInfo = new TertiaryEntityRelationshipResolutionInfo(dataSourceTable, middleTable, InputTable);
@@ -373,7 +373,7 @@ namespace AlleNor.Modelling.Generators
 						List<List<DataColumn>> existingfilterColumns, List<DBParameter> pagingParameters, byte namePartCount, DBStatementGenerator.CrudConstraint crudConstraint)
         {
             bool useCursor;
-            StringBuilder Query = CreateBasicSelectQueryChars(metaTable, DataCentricOperationTypes.DBCustomQuery, out useCursor);
+            StringBuilder Query = CreateBasicSelectQueryChars(metaTable, DataCentricOperationTypes.CustomQuery, out useCursor);
 			List<char> combiners;
 			List<DataColumn> filterColumns;
             List<FilterColumn> filterProperties = GetColumnsFromProcessingRequests(processingRequest, metaTable, out filterColumns, out combiners);
@@ -435,8 +435,8 @@ namespace AlleNor.Modelling.Generators
 					string description = GetStatementDescription(statementBuilder, combiners, filterProperties, metaTable);
 					StringBuilder queryName = GetObjectName(metaTable, ConstantsProvider["TEXT_POSTFIX_CUSTOM_QUERY"] + x.ToString());
 					TableStatement ts = new TableStatement(
-										Query, queryName, metaTable, DataCentricOperationTypes.DBCustomQuery,
-										inputs, queryName, VirtualLocation, CommandExecutionTypes.DBRead, orderBySourceName);
+										Query, queryName, metaTable, DataCentricOperationTypes.CustomQuery,
+										inputs, queryName, VirtualLocation, CommandExecutionTypes.ExecuteReader, orderBySourceName);
 					ts.UseCursor = useCursor;
 					this.AddAdditionalParameters(ts);
 					ts.Combiners = combiners;
@@ -466,8 +466,8 @@ namespace AlleNor.Modelling.Generators
 							queryName = GetObjectName(metaTable, statementBuilder.Append(ConstantsProvider["TEXT_POSTFIX_CUSTOM_QUERY"]).Append(ConstantsProvider["TEXT_POSTFIX_PAGED_QUERY"]).Append(x).ToString());
 							statementBuilder.Length = 0;
 							TableStatement pagingTS = new TableStatement(
-									pagingSQL, queryName, metaTable, DataCentricOperationTypes.DBCustomQueryWithPaging,
-									combiParams, queryName, VirtualLocation, CommandExecutionTypes.DBRead, orderBySourceName);
+									pagingSQL, queryName, metaTable, DataCentricOperationTypes.ResolvedTertiaryQueryPaged,
+									combiParams, queryName, VirtualLocation, CommandExecutionTypes.ExecuteReader, orderBySourceName);
 							pagingTS.UseCursor = OperationsThatRequireRefCursor.Contains(pagingTS.QueryType);
 							AddAdditionalParameters(pagingTS);
 							pagingTS.Combiners = combiners;
@@ -487,7 +487,7 @@ namespace AlleNor.Modelling.Generators
 										CreateCountQuery(metaTable, whereColsFrag.ToString()), pagingQueryName, metaTable,
 										DataCentricOperationTypes.EntityCount,
 										DataPaging.ExcludeRowNumberParameters(combiParams), pagingQueryName, VirtualLocation, 
-										CommandExecutionTypes.DBScalar, null, pagingTS.RootQueryId);
+										CommandExecutionTypes.ExecuteScalar, null, pagingTS.RootQueryId);
 								paginCountTS.UseCursor = OperationsThatRequireRefCursor.Contains(paginCountTS.QueryType);
 								AddAdditionalParameters(paginCountTS);
 								customTableStatments.Add(paginCountTS);
@@ -623,7 +623,7 @@ namespace AlleNor.Modelling.Generators
                     {
                         queryCanBeBuilt = true;
                         bool useCursor;
-                        StringBuilder Query = CreateBasicSelectQueryChars(metaTable, DataCentricOperationTypes.DBGetByRelationship, out useCursor);
+                        StringBuilder Query = CreateBasicSelectQueryChars(metaTable, DataCentricOperationTypes.ForeignKeys, out useCursor);
 
                         // Get all the included columns used for performing the relational query
                         List<string> includedColumnNames = metaTableParentRelation.GetIncludedColumnNames();
@@ -646,8 +646,8 @@ namespace AlleNor.Modelling.Generators
                             List<DBParameter> inputs = DeriveWhereClauseAndInputParameters(metaTable, Query, whereColumns, namePartCount, crudConstraint, whereText);
                             StringBuilder relationQueryName = GetObjectName(metaTable, ConstantsProvider["TEXT_POSTFIX_FOREIGN_KEY_QUERY"] + X.ToString());
                             TableStatement ts = new TableStatement(
-                                Query, relationQueryName, metaTable, DataCentricOperationTypes.DBGetByRelationship, 
-                                metaTableParentRelation, inputs, relationQueryName, VirtualLocation, CommandExecutionTypes.DBRead, null);
+                                Query, relationQueryName, metaTable, DataCentricOperationTypes.ForeignKeys, 
+                                metaTableParentRelation, inputs, relationQueryName, VirtualLocation, CommandExecutionTypes.ExecuteReader, null);
                             ts.UseCursor = OperationsThatRequireRefCursor.Contains(ts.QueryType);
                             this.AddAdditionalParameters(ts);
                             tableStatements.Add(ts);
@@ -683,8 +683,8 @@ namespace AlleNor.Modelling.Generators
                                     relationQueryName = GetObjectName(metaTable, statementBuilder.Append(ConstantsProvider["TEXT_POSTFIX_FOREIGN_KEY_QUERY"]).Append(ConstantsProvider["TEXT_POSTFIX_PAGED_QUERY"]).Append(X).ToString());
                                     statementBuilder.Length = 0;
                                     TableStatement pagingTS = new TableStatement(
-                                        pagingSQL, relationQueryName, metaTable, DataCentricOperationTypes.DBGetByRelationshipPaged,
-                                        metaTableParentRelation, combiParams, relationQueryName, VirtualLocation, CommandExecutionTypes.DBRead, null);
+                                        pagingSQL, relationQueryName, metaTable, DataCentricOperationTypes.ForeignKeysPaged,
+                                        metaTableParentRelation, combiParams, relationQueryName, VirtualLocation, CommandExecutionTypes.ExecuteReader, null);
                                     pagingTS.UseCursor = OperationsThatRequireRefCursor.Contains(pagingTS.QueryType);
                                     this.AddAdditionalParameters(pagingTS);
                                     tableStatements.Add(pagingTS);
@@ -695,7 +695,7 @@ namespace AlleNor.Modelling.Generators
                                         TableStatement paginCountTS = new TableStatement(
                                             CreateCountQuery(metaTable, pgWhere.ToString()), pagingQueryName, metaTable, DataCentricOperationTypes.EntityCount,
                                             DataPaging.ExcludeRowNumberParameters(combiParams), pagingQueryName, VirtualLocation,
-                                            CommandExecutionTypes.DBScalar, null, pagingTS.RootQueryId);
+                                            CommandExecutionTypes.ExecuteScalar, null, pagingTS.RootQueryId);
                                         paginCountTS.UseCursor = OperationsThatRequireRefCursor.Contains(paginCountTS.QueryType);
                                         this.AddAdditionalParameters(paginCountTS);
                                         tableStatements.Add(paginCountTS);
@@ -837,7 +837,7 @@ namespace AlleNor.Modelling.Generators
 		private StringBuilder GetManyToManyJointQuery(TableView sourceTable, TableView middleTable, DBRelationship relation, out bool useCursor)
 		{
             StringBuilder Query = new StringBuilder(200);
-            Query.Append(CreateBasicSelectQueryChars(sourceTable, DataCentricOperationTypes.DBResolveManyToMany, out useCursor));                       // The initial statemnt
+            Query.Append(CreateBasicSelectQueryChars(sourceTable, DataCentricOperationTypes.ResolvedQuery, out useCursor));                       // The initial statemnt
             DBStatementGenerator.WriteAdditionalTableJoin(DBStatementClassifications.Query, middleTable, Query);
             Query.Append(TEXT_ON).Append(' ');                                                                                                      // Append the ON keyword for the INNER JOIN condition to come up
 			GetManyToManyJoiningEquation(relation, sourceTable, middleTable, Query);
@@ -1027,7 +1027,7 @@ namespace AlleNor.Modelling.Generators
 					if (records.Count > 0)
 					{
                         bool useCursor;
-                        StringBuilder Query = CreateBasicSelectQueryChars(metaTable, DataCentricOperationTypes.DBGetByPrimaryKey, out useCursor);
+                        StringBuilder Query = CreateBasicSelectQueryChars(metaTable, DataCentricOperationTypes.PrimaryKeys, out useCursor);
 						List<DataColumn> whereColumns = metaTable.FindColumns(records);
 						existingfilterColumns.Add(whereColumns);
 						StringBuilder whereText = GetWhereClause(whereColumns, null, namePartCount, crudConstraint);
@@ -1038,9 +1038,9 @@ namespace AlleNor.Modelling.Generators
 
 						StringBuilder queryName = GetObjectName(metaTable, ConstantsProvider["TEXT_POSTFIX_PRIMARY_KEY_QUERY"]);
 						TableStatement ts = new TableStatement(
-							Query, queryName, metaTable, DataCentricOperationTypes.DBGetByPrimaryKey,
+							Query, queryName, metaTable, DataCentricOperationTypes.PrimaryKeys,
 							DBParameter.GetDBParameter(whereColumns, this.ParameterPrefix), queryName, VirtualLocation,
-							CommandExecutionTypes.DBRead, null);
+							CommandExecutionTypes.ExecuteReader, null);
                         ts.UseCursor = useCursor;
 						this.AddAdditionalParameters(ts);
 						tableStatements.Add(ts);
@@ -1066,9 +1066,9 @@ namespace AlleNor.Modelling.Generators
 
                     bool useCurs;
 		            TableStatement ts0 = new TableStatement(
-						            CreateBasicSelectQueryChars(metaTable, DataCentricOperationTypes.DBGetAll, out useCurs), queryName0, 
-                                    metaTable, DataCentricOperationTypes.DBGetAll, new List<DBParameter>(), queryName0,
-						            VirtualLocation, CommandExecutionTypes.DBRead, null);
+						            CreateBasicSelectQueryChars(metaTable, DataCentricOperationTypes.GetAll, out useCurs), queryName0, 
+                                    metaTable, DataCentricOperationTypes.GetAll, new List<DBParameter>(), queryName0,
+						            VirtualLocation, CommandExecutionTypes.ExecuteReader, null);
 					ts0.UseCursor = useCurs;
 					this.AddAdditionalParameters(ts0);
 					tableStatements.Add(ts0);
@@ -1082,7 +1082,7 @@ namespace AlleNor.Modelling.Generators
                         bool searchUseCursor;
                         StringBuilder baseQueryWithWhereClause
                             = CreateBasicSelectQueryChars(metaTable, 
-                                    DataCentricOperationTypes.DBSearchEntity, out searchUseCursor);
+                                    DataCentricOperationTypes.CustomSearchQuery, out searchUseCursor);
 						foreach (SearchInfo search in metaTable.SearchDefinitions)
 						{
 							// Each search definition starts from its own copy of the shared base
@@ -1167,7 +1167,7 @@ namespace AlleNor.Modelling.Generators
 							StringBuilder queryName = GetObjectName(metaTable, ConstantsProvider["TEXT_POSTFIX_SEARCH_QUERY"]);
 
 							TableStatement tsp = new TableStatement(Query, queryName, metaTable, 
-									DataCentricOperationTypes.DBSearchEntity, queryInputs, queryName, VirtualLocation, CommandExecutionTypes.DBRead, search.Name);
+									DataCentricOperationTypes.CustomSearchQuery, queryInputs, queryName, VirtualLocation, CommandExecutionTypes.ExecuteReader, search.Name);
 							tsp.UseCursor = OperationsThatRequireRefCursor.Contains(tsp.QueryType);
 							this.AddAdditionalParameters(tsp);
 							tableStatements.Add(tsp);
@@ -1185,8 +1185,8 @@ namespace AlleNor.Modelling.Generators
 																	tableName, whereClause); 
 									StringBuilder queryName2 = GetObjectName(metaTable, ConstantsProvider["TEXT_POSTFIX_SEARCH_QUERY"] + ConstantsProvider["TEXT_POSTFIX_PAGED_QUERY"]);
 									tsp = new TableStatement(
-										pagingSQL, queryName2, metaTable, DataCentricOperationTypes.DBSearchEntityPaged,
-										combiParams, queryName2, VirtualLocation, CommandExecutionTypes.DBRead, search.Name);
+										pagingSQL, queryName2, metaTable, DataCentricOperationTypes.CustomSearchQueryPaged,
+										combiParams, queryName2, VirtualLocation, CommandExecutionTypes.ExecuteReader, search.Name);
 									tsp.UseCursor = OperationsThatRequireRefCursor.Contains(tsp.QueryType);
 									// Unlike the other paged statements, no additional parameters
 									// are added here, so a cursor-based paged search gets no
@@ -1202,7 +1202,7 @@ namespace AlleNor.Modelling.Generators
 										TableStatement paginCountTS = new TableStatement(
 												CreateCountQuery(metaTable, null), pagingQueryName, metaTable,
 												DataCentricOperationTypes.EntityCount, DataPaging.ExcludeRowNumberParameters(combiParams),
-												pagingQueryName, VirtualLocation, CommandExecutionTypes.DBScalar, null, tsp.RootQueryId);
+												pagingQueryName, VirtualLocation, CommandExecutionTypes.ExecuteScalar, null, tsp.RootQueryId);
 										paginCountTS.UseCursor = OperationsThatRequireRefCursor.Contains(paginCountTS.QueryType);
 										this.AddAdditionalParameters(paginCountTS);
 										tableStatements.Add(paginCountTS);
@@ -1265,8 +1265,8 @@ namespace AlleNor.Modelling.Generators
 							StringBuilder queryName = GetObjectName(metaTable, ConstantsProvider["TEXT_POSTFIX_PAGED_QUERY"]);
 
 							TableStatement pagingTS = new TableStatement(
-									pagingSQL, queryName, metaTable, DataCentricOperationTypes.DBGetAllPaged,
-									pagingBaseParameters, queryName, VirtualLocation, CommandExecutionTypes.DBRead, orderColumnsSource);
+									pagingSQL, queryName, metaTable, DataCentricOperationTypes.GetAllPaged,
+									pagingBaseParameters, queryName, VirtualLocation, CommandExecutionTypes.ExecuteReader, orderColumnsSource);
 							pagingTS.UseCursor = OperationsThatRequireRefCursor.Contains(pagingTS.QueryType);
 							this.AddAdditionalParameters(pagingTS);
 							tableStatements.Add(pagingTS);
@@ -1278,7 +1278,7 @@ namespace AlleNor.Modelling.Generators
 								TableStatement paginCountTS = new TableStatement(
 										CreateCountQuery(metaTable, null), pagingQueryName, metaTable,
 										DataCentricOperationTypes.EntityCount, DataPaging.ExcludeRowNumberParameters(pagingBaseParameters),
-										pagingQueryName, VirtualLocation, CommandExecutionTypes.DBScalar, null, pagingTS.RootQueryId);
+										pagingQueryName, VirtualLocation, CommandExecutionTypes.ExecuteScalar, null, pagingTS.RootQueryId);
 								paginCountTS.UseCursor = OperationsThatRequireRefCursor.Contains(paginCountTS.QueryType);
 								this.AddAdditionalParameters(paginCountTS);
 								tableStatements.Add(paginCountTS);
@@ -1364,9 +1364,9 @@ namespace AlleNor.Modelling.Generators
                     // its own statement name.
                     StringBuilder queryName = GetObjectName(t, binaryColumnStatement.Key.Alias);
                     TableStatement ts = new TableStatement(
-						            q, queryName, t, DataCentricOperationTypes.GetBinaryColumn,
+						            q, queryName, t, DataCentricOperationTypes.PrimaryKeysBinaryColumn,
                                     DBParameter.GetDBParameter(primaryKeyColumns, this.ParameterPrefix), queryName, VirtualLocation, 
-                                    CommandExecutionTypes.BinaryDBRead, null);
+                                    CommandExecutionTypes.ExecuteScalar, null);
                     ts.CellAliasName = binaryColumnStatement.Key.Alias;
 					ts.UseCursor = useCursor;
 					this.AddAdditionalParameters(ts);

@@ -719,7 +719,7 @@ namespace AlleNor.Modelling.Generators
 				case DBMS.DBStatementClassifications.Query:
 					switch (queryType)
 					{
-						case DataCentricOperationTypes.QueryByPageCount:
+						case DataCentricOperationTypes.EntityCount:
 						case DataCentricOperationTypes.QueryByPageWithoutCount:
 							result = "Count";
 							break;
@@ -739,51 +739,51 @@ namespace AlleNor.Modelling.Generators
 		}
 
 		/// <summary>
-		/// Operation types not listed, including NotDefined, yield an empty string.
+		/// Operation types not listed, including None, yield an empty string.
 		/// </summary>
 		public static string GetQueryTypeText(DynamicConstantsProvider constantsProvider, DataCentricOperationTypes queryType)
 		{
 			string queryTypeText = string.Empty;
 			switch (queryType)
 			{
-				case DataCentricOperationTypes.Custom:
+				case DataCentricOperationTypes.CustomQuery:
 					queryTypeText = constantsProvider["TEXT_POSTFIX_CUSTOM_QUERY"];
 					break;
-				case DataCentricOperationTypes.Resolved:
+				case DataCentricOperationTypes.ResolvedQuery:
 					queryTypeText = constantsProvider["TEXT_POSTFIX_RESOLVED_QUERY"];
 					break;
-				case DataCentricOperationTypes.CustomPaged:
+				case DataCentricOperationTypes.ResolvedTertiaryQueryPaged:
 					queryTypeText = constantsProvider["TEXT_POSTFIX_CUSTOM_QUERY"] + constantsProvider["TEXT_POSTFIX_PAGED_QUERY"];
 					break;
-				case DataCentricOperationTypes.PrimaryKeyAndDataColumns:
+				case DataCentricOperationTypes.Delete:
 				case DataCentricOperationTypes.GetAll:
 					queryTypeText = constantsProvider["TEXT_POSTFIX_GET_ALL"];
 					break;
-					case DataCentricOperationTypes.GetByFilter:
+					case DataCentricOperationTypes.PrimaryKeysBinaryColumn:
 						queryTypeText = "_PB";
 					break;
-				case DataCentricOperationTypes.GetByPrimaryKey:
-				case DataCentricOperationTypes.GetSingleRow:
-				case DataCentricOperationTypes.PrimaryKey:
+				case DataCentricOperationTypes.PrimaryKeys:
+				case DataCentricOperationTypes.PrimaryKeyDelete:
+				case DataCentricOperationTypes.Update:
 					queryTypeText = constantsProvider["TEXT_POSTFIX_PRIMARY_KEY_QUERY"];
 					break;
-				case DataCentricOperationTypes.GetByForeignKey:
-				case DataCentricOperationTypes.ForeignKey:
+				case DataCentricOperationTypes.ForeignKeys:
+				case DataCentricOperationTypes.ForeignKeyDelete:
 					queryTypeText = constantsProvider["TEXT_POSTFIX_FOREIGN_KEY_QUERY"];
 					break;
-				case DataCentricOperationTypes.GetByForeignKeyPaged:
+				case DataCentricOperationTypes.ForeignKeysPaged:
 					queryTypeText = constantsProvider["TEXT_POSTFIX_FOREIGN_KEY_QUERY"] + constantsProvider["TEXT_POSTFIX_PAGED_QUERY"];
 					break;
 				case DataCentricOperationTypes.GetAllPaged:
 					queryTypeText = constantsProvider["TEXT_POSTFIX_GET_ALL"] + constantsProvider["TEXT_POSTFIX_PAGED_QUERY"];
 					break;
-				case DataCentricOperationTypes.SearchPaged:
+				case DataCentricOperationTypes.CustomSearchQueryPaged:
 					queryTypeText = constantsProvider["TEXT_POSTFIX_SEARCH_QUERY"] + constantsProvider["TEXT_POSTFIX_PAGED_QUERY"];
 					break;
-				case DataCentricOperationTypes.Search:
+				case DataCentricOperationTypes.CustomSearchQuery:
 					queryTypeText = constantsProvider["TEXT_POSTFIX_SEARCH_QUERY"];
 					break;
-				case DataCentricOperationTypes.NotDefined:
+				case DataCentricOperationTypes.None:
 					break;
 			}
 			return queryTypeText;

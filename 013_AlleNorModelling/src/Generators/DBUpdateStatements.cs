@@ -169,7 +169,7 @@ namespace AlleNor.Modelling.Generators
 								if(PkUpdateParams.Count != OriginalValuesUpdateParams.Count && Query.Length > 0)
 								{
 									soPopulationDdl = GetObjectName(t, _DynamicConstants["TEXT_POSTFIX_PRIMARY_KEY_QUERY"]);
-				oliResult.Add(new TableStatement(Query, soPopulationDdl, t, DataCentricOperationTypes.Update, PkUpdateParams, soPopulationDdl, base.VirtualLocation, CommandExecutionTypes.StoredProc, null));
+				oliResult.Add(new TableStatement(Query, soPopulationDdl, t, DataCentricOperationTypes.Update, PkUpdateParams, soPopulationDdl, base.VirtualLocation, CommandExecutionTypes.ExecuteNonQuery, null));
 								}
 
 								// An empty builder means no usable WHERE clause was built, so no
@@ -177,7 +177,7 @@ namespace AlleNor.Modelling.Generators
 								if(tmpQuery.Length > 0)
 								{
 									soPopulationDdl = GetObjectName(t, null);
-				oliResult.Add(new TableStatement(tmpQuery, soPopulationDdl, t, DataCentricOperationTypes.OptimisticUpdate, OriginalValuesUpdateParams, soPopulationDdl, base.VirtualLocation, CommandExecutionTypes.StoredProc, null));
+				oliResult.Add(new TableStatement(tmpQuery, soPopulationDdl, t, DataCentricOperationTypes.OptimisticUpdate, OriginalValuesUpdateParams, soPopulationDdl, base.VirtualLocation, CommandExecutionTypes.ExecuteNonQuery, null));
 								}
 
 							}

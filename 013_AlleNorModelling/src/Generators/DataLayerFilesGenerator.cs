@@ -134,12 +134,12 @@ namespace AlleNor.Modelling.Generators
 					resourceString = DataLayerFiles.OracleDataProviderBase_AlleNor_Data;
 					break;
 				case DataStoreTypes.DbmsMySQL:
-					// MySql and PostgreSql both receive the shared not-implemented provider, still
-					// saved under the specific provider file name.
-					resourceString = DataLayerFiles.NotImplementedDataProviderBase_AlleNor_Data;
+					// MySql and PostgreSql both receive the shared not-implemented provider, naming
+					// their store, still saved under the specific provider file name.
+					resourceString = ReplaceNotImplementedPlaceholder(DataLayerFiles.NotImplementedDataProviderBase_AlleNor_Data, "MySQL");
 					break;
 				case DataStoreTypes.DbmsPostgreSQL:
-					resourceString = DataLayerFiles.NotImplementedDataProviderBase_AlleNor_Data;
+					resourceString = ReplaceNotImplementedPlaceholder(DataLayerFiles.NotImplementedDataProviderBase_AlleNor_Data, "PostgreSQL");
 					break;
 				default:
 					// Unknown store types fall through to null, which makes the caller skip the

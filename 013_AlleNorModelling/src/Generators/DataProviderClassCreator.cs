@@ -227,9 +227,9 @@ namespace AlleNor.Modelling.Generators
             // Exactly one input parameter is required, because callers read InputParameters[0].
             if (mSign.InputParameters.Count == 1)
             {
-                if (mSign.QueryType == DataCentricOperationTypes.KeySelect ||
-                    mSign.QueryType == DataCentricOperationTypes.ComplexSearch ||
-                    mSign.QueryType == DataCentricOperationTypes.ResolveOneToOne)
+                if (mSign.QueryType == DataCentricOperationTypes.ForeignKeys ||
+                    mSign.QueryType == DataCentricOperationTypes.CustomQuery ||
+                    mSign.QueryType == DataCentricOperationTypes.PrimaryKeys)
                 {
                     if (mSign.Name.EndsWith(compareString, StringComparison.OrdinalIgnoreCase))
                     {
@@ -277,7 +277,7 @@ namespace AlleNor.Modelling.Generators
                     #region Switch - Query Types
                     switch (sp.QueryType)
                     {
-                        case DataCentricOperationTypes.PagedCountForParentSelect:
+                        case DataCentricOperationTypes.EntityCount:
                             {
                                 // Count queries are tied to a parent query found earlier in this
                                 // same list, so the parent procedure must come before the count
@@ -288,7 +288,7 @@ namespace AlleNor.Modelling.Generators
                                 {
                                     rt = ReturnType.GetVoidReturnType();
                                     mSign.Name = GetMethodName("Count" + parentQueryMethod.Name, sp);
-                                    if (parentQueryMethod.QueryType == DataCentricOperationTypes.Get)
+                                    if (parentQueryMethod.QueryType == DataCentricOperationTypes.GetAllPaged)
                                     {
                                         mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.PrimaryCount);
                                     }
@@ -300,7 +300,7 @@ namespace AlleNor.Modelling.Generators
                             }
                             break;
 
-                        case DataCentricOperationTypes.ResolveManyToMany:
+                        case DataCentricOperationTypes.ResolvedQuery:
                             {
                                 Entity Ds = this.GetDatasourceEntity(sp);
                                 if (Ds != null)
@@ -322,9 +322,9 @@ namespace AlleNor.Modelling.Generators
                                 break;
                             }
 
-                        case DataCentricOperationTypes.ExecuteProcedure:
-                        case DataCentricOperationTypes.ExecuteTextBatch:
-                        case DataCentricOperationTypes.ExecuteXmlBatch:
+                        case DataCentricOperationTypes.CustomNonQuery:
+                        case DataCentricOperationTypes.CustomNonQueryWithRowCount:
+                        case DataCentricOperationTypes.CustomNonQueryWithRowsAffected:
                             {
                                 rt = this.SetReturnType(e, true, sp, _EntityModel, out dataClass);
                                 methodName = this.DeriveQueryMethodName(_ConstantsProvider[ConstantsProvider.GET_EXECUTE_SP_TEXT_PREFIX], e, sp, msm, sp.QueryType, sp.FunctionName);
@@ -333,8 +333,8 @@ namespace AlleNor.Modelling.Generators
                                 break;
                             }
 
-                        case DataCentricOperationTypes.PrimaryKeyUpdate:
-                        case DataCentricOperationTypes.KeySelect:
+                        case DataCentricOperationTypes.ForeignKeysPaged:
+                        case DataCentricOperationTypes.ForeignKeys:
                             {
                                 rt = this.SetReturnType(e, true, sp, _EntityModel, out dataClass);
                                 methodName = this.DeriveQueryMethodName(_ConstantsProvider[ConstantsProvider.GET_ENTITY_METHODNAME_TEXT_PREFIX], e, sp, msm, sp.QueryType, sp.FunctionName);
@@ -344,19 +344,19 @@ namespace AlleNor.Modelling.Generators
                             }
 
 
-                        case DataCentricOperationTypes.SimpleSearch:          //Simple
+                        case DataCentricOperationTypes.CustomSearchQuery:          //Simple
                             rt = SetReturnType(e, true, out dataClass);
                             mSign.Name = GetMethodName(_ConstantsProvider[ConstantsProvider.SEARCH_ENTITY_METHODNAME_TEXT_PREFIX] + e.Name, sp);
                             mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.SimpleSearch);
                             combinedSearchMethod = mSign;
                             break;
-                        case DataCentricOperationTypes.PrimarySearch:          //Combined
+                        case DataCentricOperationTypes.CustomSearchQueryPaged:          //Combined
                             rt = SetReturnType(e, true, out dataClass);
                             mSign.Name = GetMethodName(_ConstantsProvider[ConstantsProvider.SEARCH_ENTITY_METHODNAME_TEXT_PREFIX] + e.Name, sp);
                             mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.PrimarySearch);
                             primarySearchMethod = mSign;
                             break;
-                        case DataCentricOperationTypes.Get:          //Filter Many
+                        case DataCentricOperationTypes.GetAllPaged:          //Filter Many
                             rt = SetReturnType(e, true, out dataClass);
                             mSign.Name = GetMethodName(_ConstantsProvider[ConstantsProvider.GET_ENTITY_METHODNAME_TEXT_PREFIX] + e.Name, sp);
                             mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.PrimarySelect);
@@ -366,7 +366,7 @@ namespace AlleNor.Modelling.Generators
                             mSign.Name = GetMethodName(_ConstantsProvider[ConstantsProvider.GETALL_ENTITY_METHODNAME_TEXT_PREFIX] + e.Name, sp);
                             mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.Select);
                             break;
-                        case DataCentricOperationTypes.BinaryColumnSelect:    //ColumnSelect
+                        case DataCentricOperationTypes.PrimaryKeysBinaryColumn:    //ColumnSelect
                             // A binary column query with no input parameters leaves rt null, and
                             // the Description check below would then throw.
                             if (sp.InputParameters.Count > 0)
@@ -377,7 +377,7 @@ namespace AlleNor.Modelling.Generators
                                 mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.BinaryColumn);
                             }
                             break;
-                        case DataCentricOperationTypes.ResolveOneToOne:    //Individual Load
+                        case DataCentricOperationTypes.PrimaryKeys:    //Individual Load
                             // A one-to-one lookup needs key parameters; without them it is skipped
                             // with an informational message.
                             if (sp.InputParameters.Count == 0)
@@ -398,34 +398,34 @@ namespace AlleNor.Modelling.Generators
                                 }
                             }
                             break;
-                        case DataCentricOperationTypes.ComplexSearch:    //ProcedureSelect
-                        case DataCentricOperationTypes.ProcedureSelect:    //ProcedureSelect
-                            rt = SetReturnType(e, true, out dataClass);
+                        case DataCentricOperationTypes.CustomQuery:    //ProcedureSelect
+                        case DataCentricOperationTypes.ResolvedTertiaryQueryPaged:    //ProcedureSelect
+                            rt = this.SetReturnType(e, true, sp, _EntityModel, out dataClass);
                             methodName = this.DeriveQueryMethodName(_ConstantsProvider[ConstantsProvider.GET_ENTITY_METHODNAME_TEXT_PREFIX], e, sp, msm, sp.QueryType, sp.FunctionName);
                             mSign.Name = methodName.ToString();
                             mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.Select);
                             mSign = CreateDataProviderMethodSignature(e, sp, mSign);
                             break;
-                        case DataCentricOperationTypes.BulkDelete:    //Delete All
+                        case DataCentricOperationTypes.Delete:    //Delete All
                             mSign.Name = GetMethodName(_ConstantsProvider[ConstantsProvider.DELETEALL_ENTITY_METHODNAME_TEXT_PREFIX] + e.Name, sp);
                             rt = new ReturnType(MetaType.GetInt32());
                             rt.Description = Comments.AlleNor_Modelling_MetaData_DBStatementTypes_Delete_Return;
                             mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.Delete);
                             break;
-                        case DataCentricOperationTypes.KeyDelete:    //Delete
+                        case DataCentricOperationTypes.ForeignKeyDelete:    //Delete
                             methodName = this.DeriveQueryMethodName(_ConstantsProvider[ConstantsProvider.DELETE_ENTITY_METHODNAME_TEXT_PREFIX], e, sp, msm, sp.QueryType, sp.FunctionName);
                             mSign.Name = methodName.ToString();
                             rt = new ReturnType(MetaType.GetBoolean());
                             rt.Description = Comments.AlleNor_Modelling_MetaData_DBStatementTypes_PrimaryKeyDelete_Return;
                             mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.Delete);
                             break;
-                        case DataCentricOperationTypes.PrimaryDelete:    //Delete
+                        case DataCentricOperationTypes.PrimaryKeyDelete:    //Delete
                             mSign.Name = GetMethodName(_ConstantsProvider[ConstantsProvider.DELETE_ENTITY_METHODNAME_TEXT_PREFIX] + e.Name, sp);
                             rt = new ReturnType(MetaType.GetBoolean());
                             rt.Description = Comments.AlleNor_Modelling_MetaData_DBStatementTypes_PrimaryKeyDelete_Return;
                             mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.PrimaryDelete);
                             break;
-                        case DataCentricOperationTypes.PrimaryUpdate:    //Update/Delete
+                        case DataCentricOperationTypes.OptimisticUpdate:    //Update/Delete
                             mSign.Name = GetMethodName(_ConstantsProvider[ConstantsProvider.UPDATE_ENTITY_METHODNAME_TEXT_PREFIX] + e.Name, sp);
                             rt = new ReturnType(MetaType.GetBoolean());
                             rt.Description = Comments.AlleNor_Modelling_MetaData_DBStatementTypes_PrimaryUpdate_Return;
@@ -600,13 +600,13 @@ namespace AlleNor.Modelling.Generators
             // through to entity-based resolution below.
             switch (sp.ExecutionType)
             {
-                case CommandExecutionTypes.ReturnNothing:
+                case CommandExecutionTypes.ExecuteNonQuery:
                     rt = ReturnType.GetVoidReturnType();
                     break;
-                case CommandExecutionTypes.ExecuteNonQueryWithReturnValue:
+                case CommandExecutionTypes.ExecuteNonQueryWithRowsAffected:
                     rt = new ReturnType(MetaType.GetInt32());
                     break;
-                case CommandExecutionTypes.ExecuteNonQueryWithSystemReturnValue:
+                case CommandExecutionTypes.ExecuteNonQueryWithRowCount:
                     rt = new ReturnType(MetaType.GetBoolean());
                     break;
 
@@ -614,7 +614,7 @@ namespace AlleNor.Modelling.Generators
                     rt = new ReturnType(MetaType.GetMetaType(sp.SystemReturnTypeFullName));
                     break;
 
-                case CommandExecutionTypes.ExecuteXmlDocument:
+                case CommandExecutionTypes.ExecuteXmlReader:
                     if (string.IsNullOrEmpty(sp.SystemReturnTypeFullName))
                     {
                         rt = new ReturnType(MetaType.GetXmlDocument());
@@ -656,7 +656,7 @@ namespace AlleNor.Modelling.Generators
                             {
                                 rt = new ReturnType();
                                 rt.IsCollection = isCollection;
-                                if (sp.ExecutionType == CommandExecutionTypes.ExecuteDataReaderSingleRow)
+                                if (sp.ExecutionType == CommandExecutionTypes.ExecuteSingleRow)
                                 {
                                     rt.IsCollection = false;
                                 }
@@ -691,7 +691,7 @@ namespace AlleNor.Modelling.Generators
                 }
                 else
                 {
-                    rt = SetReturnType(e, isCollection, out primaryDataClass);
+                    rt = SetReturnType(e, isCollection && sp.ExecutionType != CommandExecutionTypes.ExecuteSingleRow, out primaryDataClass);
                 }
             }
             #endregion Process Query Execution Types
@@ -700,7 +700,7 @@ namespace AlleNor.Modelling.Generators
             {
                 rt = ReturnType.GetVoidReturnType();
             }
-            else if (sp.ExecutionType == CommandExecutionTypes.ExecuteDataReaderSingleRow)
+            else if (sp.ExecutionType == CommandExecutionTypes.ExecuteSingleRow)
             {
                 rt.IsCollection = false;
 
@@ -854,7 +854,7 @@ namespace AlleNor.Modelling.Generators
                 entityNameBldr.Append("By");
             }
 
-            if (queryType == DataCentricOperationTypes.ResolveManyToMany)
+            if (queryType == DataCentricOperationTypes.ResolvedQuery)
             {
                 try
                 {
@@ -1024,9 +1024,9 @@ namespace AlleNor.Modelling.Generators
             switch (storedProcedure.ExecutionType)
             {
                 #region ReturnsNothing, ExecuteNonQueryWithReturnValue and ExecuteNonQueryWithSystemReturnValue
-                case CommandExecutionTypes.ReturnNothing:
-                case CommandExecutionTypes.ExecuteNonQueryWithSystemReturnValue:
-                case CommandExecutionTypes.ExecuteNonQueryWithReturnValue:
+                case CommandExecutionTypes.ExecuteNonQuery:
+                case CommandExecutionTypes.ExecuteNonQueryWithRowCount:
+                case CommandExecutionTypes.ExecuteNonQueryWithRowsAffected:
                     WriteExecutionNonQueryStatement(ms, storedProcedure.Name, e.Name, storedProcedure, rt, methodIndent, mainline);
                     break;
                 #endregion ReturnsNothing, ExecuteScalarWithReturnValue and ExecuteScalarWithSystemReturnValue
@@ -1038,15 +1038,15 @@ namespace AlleNor.Modelling.Generators
                 #endregion ExecuteScalar
 
                 #region XmlTypes
-                case CommandExecutionTypes.ExecuteXmlDocument:
+                case CommandExecutionTypes.ExecuteXmlReader:
                     WriteXmlExecutionStatement(storedProcedure.Name, e.Name, rt, methodIndent, mainline);
                     break;
                 #endregion XmlTypes
 
                 #region DataTypes
-                case CommandExecutionTypes.ExecuteDataReader:
+                case CommandExecutionTypes.ExecuteReader:
                 case CommandExecutionTypes.ExecuteDataReaderWithOutputParameters:
-                case CommandExecutionTypes.ExecuteDataReaderSingleRow:
+                case CommandExecutionTypes.ExecuteSingleRow:
                     // Reader-based executions need the return item's primary data class in order
                     // to map columns. Failing here stops the build instead of producing code that
                     // cannot compile.
@@ -1073,7 +1073,7 @@ namespace AlleNor.Modelling.Generators
                     break;
                 #endregion ExecuteScalar
 
-                case CommandExecutionTypes.ExecuteXmlDocument:
+                case CommandExecutionTypes.ExecuteXmlReader:
                     returnVariableName = null;
                     mainline.AppendLine();
                     // The blank line comes before the XML return declaration is resolved. An XML
@@ -1082,7 +1082,7 @@ namespace AlleNor.Modelling.Generators
                     GetExecuteXmlReaderReturnStatement(rt, out returnTypeDeclarationStatment, out returnVariableName);
                     break;
 
-                case CommandExecutionTypes.ExecuteDataReaderSingleRow:
+                case CommandExecutionTypes.ExecuteSingleRow:
                     // For example, a data class named "Customer" gives a return variable named
                     // customerValue (using the parameter-style name from CLRNamingManager, as the
                     // code calls it).
@@ -1091,15 +1091,15 @@ namespace AlleNor.Modelling.Generators
                     break;
 
                 #region ExecuteNonQueryWithReturnValue and ExecuteNonQueryWithSystemReturnValue
-                case CommandExecutionTypes.ReturnNothing:
-                case CommandExecutionTypes.ExecuteNonQueryWithSystemReturnValue:
-                case CommandExecutionTypes.ExecuteNonQueryWithReturnValue:
+                case CommandExecutionTypes.ExecuteNonQuery:
+                case CommandExecutionTypes.ExecuteNonQueryWithRowCount:
+                case CommandExecutionTypes.ExecuteNonQueryWithRowsAffected:
                     mainline.AppendLine();
                     WriteExecuteNonQueryReturnStatement(mainline, rt, methodIndent, out returnTypeDeclarationStatment, out returnVariableName);
                     break;
                 #endregion ExecuteNonQueryWithReturnValue and ExecuteNonQueryWithSystemReturnValue
 
-                case CommandExecutionTypes.ExecuteDataReader:
+                case CommandExecutionTypes.ExecuteReader:
                 case CommandExecutionTypes.ExecuteDataReaderWithOutputParameters:
                     mainline.Append(GetEntityCollectionPopulationStatement(ms, e, rt, storedProcedure, dataClass, methodIndent, out returnTypeDeclarationStatment, out returnVariableName));
                     break;
@@ -1559,8 +1559,8 @@ namespace AlleNor.Modelling.Generators
         {
             switch (sp.QueryType)
             {
-                case DataCentricOperationTypes.SimpleSearch:
-                case DataCentricOperationTypes.PrimarySearch:
+                case DataCentricOperationTypes.CustomSearchQuery:
+                case DataCentricOperationTypes.CustomSearchQueryPaged:
                     switch (param.SimpleSearchability)
                     {
                         case SimpleSearchabilityTypes.ContainingAlphaAndOrNumeralContent:
@@ -1731,9 +1731,9 @@ namespace AlleNor.Modelling.Generators
             string rowsAffectedString;
             switch (storedProcedure.ExecutionType)
             {
-                case CommandExecutionTypes.ExecuteNonQueryWithSystemReturnValue:
-                case CommandExecutionTypes.ExecuteNonQueryWithReturnValue:
-                case CommandExecutionTypes.ReturnNothing:
+                case CommandExecutionTypes.ExecuteNonQueryWithRowCount:
+                case CommandExecutionTypes.ExecuteNonQueryWithRowsAffected:
+                case CommandExecutionTypes.ExecuteNonQuery:
                     rowsAffectedString = "rowsAffected";
                     break;
 
@@ -2064,7 +2064,7 @@ namespace AlleNor.Modelling.Generators
         /// <returns></returns>
         private StringBuilder GetGetStatementsToWatch(TableView[] tablesToWatch)
         {
-            MethodSignature msg = new MethodSignature(new ReturnType("string[]", string.Empty, false, "string[]", string.Empty), "GetStatementsToWatch", null, DataCentricOperationTypes.Unknown, ModelUsageTypes.Unknown);
+            MethodSignature msg = new MethodSignature(new ReturnType("string[]", string.Empty, false, "string[]", string.Empty), "GetStatementsToWatch", null, DataCentricOperationTypes.None, ModelUsageTypes.Unknown);
             string sqlQualifier = this._EntityModel.GetAttributeValue(WellKnownAttributes.SQLNamingOption);
 
             StringBuilder body = new StringBuilder(100);

@@ -201,8 +201,8 @@ namespace AlleNor.Modelling.Generators
                     StoredProcedure foundStoredProcedure = procs.Find(p => p.Name.Equals(spName)); //safer(than using indexer) since doesn't throw exceptions
                     if (foundStoredProcedure != null)
                     {
-                        if (foundStoredProcedure.QueryType == DataCentricOperationTypes.WebGetSingle
-                            || foundStoredProcedure.QueryType == DataCentricOperationTypes.WebGetCollection)
+                        if (foundStoredProcedure.QueryType == DataCentricOperationTypes.PrimaryKeys
+                            || foundStoredProcedure.QueryType == DataCentricOperationTypes.GetAll)
                         {
                             storedProcedureList.Add(foundStoredProcedure);
                             // Stops at the first matching entity, so a name shared by several

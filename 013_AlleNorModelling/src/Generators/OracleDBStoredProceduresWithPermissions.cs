@@ -11,11 +11,25 @@ namespace AlleNor.Modelling.Generators {
 	public class OracleDBStoredProceduresWithPermissions : OracleDBStoredProcedures {
 		// ==================================================
 		private IList<string> _DBUsers;
+		private string _PackageName;
 		// ==================================================
 		public OracleDBStoredProceduresWithPermissions(Configuration config, DBStatementClassifications statementClass, string entityModelXML, EntityModel entityModel) : base(config, statementClass, entityModelXML, entityModel) {
 			// Keeps the configured stored-procedure users for this generator; the list is held as
 			// given, not copied.
 			_DBUsers = config.StoredProcedureUsers;
+		}
+		// ==================================================
+		protected override void ModifyTemplateParameters(Dictionary<string, string> templateParameterValues) {
+			base.ModifyTemplateParameters(templateParameterValues);
+			// A statement with a cursor is created inside this package, which its grant names.
+			_PackageName = templateParameterValues[PLACEHOLDER_PK_FULLNAME];
+		}
+		// ==================================================
+		protected override void PostProcess(TableStatement ts) {
+			base.PostProcess(ts);
+			// Each stored-procedure user may execute the procedure (or its package).
+			foreach (string user in _DBUsers)
+				ts.Statement.AppendLine().Append("GRANT EXECUTE ON ").Append(ts.UseCursor ? _PackageName : ts.Name.ToString()).Append(" TO ").Append(user).Append(';');
 		}
 		// ==================================================
 		public override List<TableStatement> GetStatements() {

@@ -918,7 +918,7 @@ namespace AlleNor.Modelling.Generators
                             ActivityMessages.AddMessage(ActivityMessageTypes.Warning, "The Custom Stored Procedure was not assigned a FunctionName. The generated name is likely to be misleading.", 0, "FunctionName property was not set", spSchemaInfo.Name.ToString());
                         }
 
-                        if (metaSp.ExecutionType == CommandExecutionTypes.Undefined)
+                        if (metaSp.ExecutionType == CommandExecutionTypes.Unknown)
                         {
                             ActivityMessages.AddMessage(ActivityMessageTypes.Warning, "The Custom Stored Procedure was not assigned an ExecutionType. This may lead to runtime errors.", 0, "ExecutionType property was not set", spSchemaInfo.Name.ToString());
                         }
@@ -1014,21 +1014,21 @@ namespace AlleNor.Modelling.Generators
 
 
 
-            // Any execution type not listed, including Undefined, is treated as a select; paging
+            // Any execution type not listed, including Unknown, is treated as a select; paging
             // chooses between CustomPagedSelect and CustomSelect.
             switch (objSP.ExecutionType)
             {
+                case CommandExecutionTypes.ExecuteNonQuery:
+                    statementType = DataCentricOperationTypes.CustomNonQuery;
+                    break;
                 case CommandExecutionTypes.ExecuteScalar:
-                    statementType = DataCentricOperationTypes.CustomProcedure;
+                    statementType = DataCentricOperationTypes.CustomNonQueryWithRowCount;
                     break;
-                case CommandExecutionTypes.ExecuteDataSet:
-                    statementType = DataCentricOperationTypes.CustomDataSet;
-                    break;
-                case CommandExecutionTypes.ExecuteDataTable:
-                    statementType = DataCentricOperationTypes.CustomDataTable;
+                case CommandExecutionTypes.ExecuteXmlReader:
+                    statementType = DataCentricOperationTypes.CustomNonQueryWithRowsAffected;
                     break;
                 default:
-                    statementType = objSP.IsPagedQuery ? DataCentricOperationTypes.CustomPagedSelect : DataCentricOperationTypes.CustomSelect;
+                    statementType = objSP.IsPagedQuery ? DataCentricOperationTypes.ResolvedTertiaryQueryPaged : DataCentricOperationTypes.CustomQuery;
                     break;
             }
             return statementType;

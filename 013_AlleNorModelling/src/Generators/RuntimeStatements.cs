@@ -776,10 +776,10 @@ namespace AlleNor.Modelling.Generators
 			finalAppConfigFile.Replace(PLACEHOLDER_PROCEDURESTOREOPTIONVALUE, procedureStoreOptionValue);
 
 			// Without a connection string, separate database and server names are filled from the
-			// model instead of the full string placeholder.
+			// model and the full string is left empty, so the runtime builds it from those names.
 			if(string.IsNullOrEmpty(datastoreConnectionString))
 			{
-				finalAppConfigFile.Replace(PLACEHOLDER_DBNAME, this.EntityModel.GetAttributeValue(WellKnownAttributes.TargetDatabaseName)).Replace(PLACEHOLDER_SERVERNAME, this.EntityModel.GetAttributeValue(WellKnownAttributes.TargetServerName));
+				finalAppConfigFile.Replace(PLACEHOLDER_DBNAME, this.EntityModel.GetAttributeValue(WellKnownAttributes.TargetDatabaseName)).Replace(PLACEHOLDER_SERVERNAME, this.EntityModel.GetAttributeValue(WellKnownAttributes.TargetServerName)).Replace(PLACEHOLDER_DATASTORE_CONNECTIONSTRING, string.Empty);
 			}
 			else
 			{

@@ -1090,7 +1090,7 @@ namespace AlleNor.Modelling.Generators
         {
             // An XmlReader procedure with no return type given defaults to System.Xml.XmlReader.
             // Every other case copies both settings from the selection entry.
-            if (objSP.ExecutionType == CommandExecutionTypes.ExecuteXmlReaderCommand && string.IsNullOrEmpty(objSP.SystemReturnTypeFullName))
+            if (objSP.ExecutionType == CommandExecutionTypes.ExecuteXmlReader && string.IsNullOrEmpty(objSP.SystemReturnTypeFullName))
             {
                 metaSp.SystemReturnTypeFullName = "System.Xml.XmlReader";
                 metaSp.UsesSystemReturnType = true;
@@ -1109,18 +1109,18 @@ namespace AlleNor.Modelling.Generators
             switch (objSP.ExecutionType)
             {
                 case CommandExecutionTypes.ExecuteNonQuery:
-                    type = DataCentricOperationTypes.ExecuteNonQuery;
+                    type = DataCentricOperationTypes.CustomNonQuery;
                     break;
                 case CommandExecutionTypes.ExecuteScalar:
-                    type = DataCentricOperationTypes.ExecuteScalar;
+                    type = DataCentricOperationTypes.CustomNonQueryWithRowCount;
                     break;
                 case CommandExecutionTypes.ExecuteXmlReader:
-                    type = DataCentricOperationTypes.ExecuteXmlReaderCommand;
+                    type = DataCentricOperationTypes.CustomNonQueryWithRowsAffected;
                     break;
                 default:
                     // Any other execution type, including Unknown, is treated as a meta query,
                     // paged when the entry asks for paging.
-                    type = objSP.IsPagedQuery ? DataCentricOperationTypes.ExecutePagedMetaQuery : DataCentricOperationTypes.ExecuteMetaQuery;
+                    type = objSP.IsPagedQuery ? DataCentricOperationTypes.ResolvedTertiaryQueryPaged : DataCentricOperationTypes.CustomQuery;
                     break;
             }
 

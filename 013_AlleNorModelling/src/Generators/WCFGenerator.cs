@@ -373,10 +373,9 @@ namespace AlleNor.Modelling.Generators
                 {
                     routesText.AppendFormat("{0}{1}{2}", "            ", p, seperator);
                 });
-                // Removes the separator after the last route. With an empty routes list, the
-                // builder holds only the leading newline, and removing the separator's length
-                // would fail.
-                routesText.Remove(routesText.Length - seperator.Length, seperator.Length);
+                // Removes the separator after the last route; an empty routes list has none.
+                if (routes.Count > 0)
+                    routesText.Remove(routesText.Length - seperator.Length, seperator.Length);
 
                 string content = WSFiles.ServiceRouteManager;
                 string spns = content.Replace(PLACEHOLDER_SERVICEROUTES, routesText.ToString())
@@ -588,7 +587,7 @@ namespace AlleNor.Modelling.Generators
             {
                 switch (candidateWebMethod.QueryType)
                 {
-                    case DataCentricOperationTypes.Retrieval:
+                    case DataCentricOperationTypes.PrimaryKeys:
                         {
                             if (Flags.Is(candidateWebMethod.UsageType, ModelUsageTypes.GetInstance))
                             {
@@ -613,7 +612,7 @@ namespace AlleNor.Modelling.Generators
                             isValid = false;
                         }
                         break;
-                    case DataCentricOperationTypes.CustomQueryInstance:
+                    case DataCentricOperationTypes.CustomQuery:
                         {
                             if (candidateWebMethod.IsInstanceBasedCopy)
                             {
@@ -1030,9 +1029,10 @@ namespace AlleNor.Modelling.Generators
             // AddCompulsoryMessagingClassDefinitionText.
             if (Config.GenerateWcfRest || Config.GenerateWcfRestCustomSerialization)
             {
-                // The paging-info class is left out of the REST key and version interfaces. It is
-                // identified by this fixed Id.
-                if (!"PagingInfo_87B_".Equals(bizClass.Id, StringComparison.Ordinal))
+                // Only the primary model classes, which AddCompulsoryMessagingClassDefinitionText
+                // gives the bodies, take the REST key and version interfaces; the paging-info class
+                // and the request/response messages do not.
+                if (bizClass.Type == ClassTypes.PrimaryModel)
                 {
                     inheritance.Add("IKeyNamesProvider");
                     ClassField marker = bizClass.GetVersionMarkerField(EntityModel);

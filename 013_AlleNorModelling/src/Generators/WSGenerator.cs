@@ -1727,15 +1727,15 @@ namespace AlleNor.Modelling.Generators
             // type throws NotImplementedException, so a new query type needs a case here.
             switch (serviceMethod.QueryType)
             {
-                case DataCentricOperationTypes.Fill:
-                case DataCentricOperationTypes.FillById:
-                case DataCentricOperationTypes.FillByForm:
-                case DataCentricOperationTypes.FillCollection:
-                case DataCentricOperationTypes.FillCollectionById:
-                case DataCentricOperationTypes.FillCollectionByForm:
-                case DataCentricOperationTypes.FillCollectionByParameters:
-                case DataCentricOperationTypes.FillCollectionPaged:
-                case DataCentricOperationTypes.FillCollectionPagedByForm:
+                case DataCentricOperationTypes.CustomQuery:
+                case DataCentricOperationTypes.PrimaryKeys:
+                case DataCentricOperationTypes.ResolvedTertiaryQueryPaged:
+                case DataCentricOperationTypes.GetAll:
+                case DataCentricOperationTypes.ForeignKeys:
+                case DataCentricOperationTypes.CustomSearchQuery:
+                case DataCentricOperationTypes.ForeignKeysPaged:
+                case DataCentricOperationTypes.GetAllPaged:
+                case DataCentricOperationTypes.CustomSearchQueryPaged:
                     {
                         // A system-type result needs no conversion. The business call then assigns
                         // straight into the response variable.
@@ -1762,12 +1762,12 @@ namespace AlleNor.Modelling.Generators
                     }
                     break;
 
-                case DataCentricOperationTypes.InsertCollection:
-                case DataCentricOperationTypes.UpdateCollection:
-                case DataCentricOperationTypes.UpdateCollectionByParameters:
-                case DataCentricOperationTypes.DeleteCollection:
-                case DataCentricOperationTypes.DeleteCollectionByParameters:
-                case DataCentricOperationTypes.ExecuteScalarsCollection:
+                case DataCentricOperationTypes.CustomNonQueryWithRowCount:
+                case DataCentricOperationTypes.Update:
+                case DataCentricOperationTypes.OptimisticUpdate:
+                case DataCentricOperationTypes.Delete:
+                case DataCentricOperationTypes.PrimaryKeyDelete:
+                case DataCentricOperationTypes.CustomNonQueryWithRowsAffected:
                     {
                         // Collection writes return their result straight into the response without
                         // conversion.
@@ -1782,7 +1782,7 @@ namespace AlleNor.Modelling.Generators
                     }
                     break;
 
-                case DataCentricOperationTypes.ExecuteStructuredUpdateSet:
+                case DataCentricOperationTypes.Insert:
                     {
                         bodyStatements = GetBusinessTransformationStatements(serviceMethod, bizMethod);
 
@@ -1807,8 +1807,8 @@ namespace AlleNor.Modelling.Generators
 
                 // Scalar and structured query results go straight into the response. Only the
                 // inputs are converted.
-                case DataCentricOperationTypes.ExecuteScalar:
-                case DataCentricOperationTypes.ExecuteStructuredQuery:
+                case DataCentricOperationTypes.EntityCount:
+                case DataCentricOperationTypes.PrimaryKeysBinaryColumn:
                     {
 
                         // Body-level additional parameter tranformation
@@ -1819,7 +1819,7 @@ namespace AlleNor.Modelling.Generators
                     }
                     break;
 
-                case DataCentricOperationTypes.ExecuteNonQuery:
+                case DataCentricOperationTypes.CustomNonQuery:
                     {
                         // Build Business layer method and  assign return value
 
@@ -2367,8 +2367,8 @@ namespace AlleNor.Modelling.Generators
             }
 
             // The generated helper takes the request message as its only parameter. It is labelled
-            // FillById only to give the signature a query type.
-            MethodSignature getBusinessObjectsCallSig = new MethodSignature(returnType, functionName, new List<ClassField>(new ClassField[] { requestParameter }), DataCentricOperationTypes.FillById, ModelUsageTypes.Unknown);
+            // PrimaryKeys only to give the signature a query type.
+            MethodSignature getBusinessObjectsCallSig = new MethodSignature(returnType, functionName, new List<ClassField>(new ClassField[] { requestParameter }), DataCentricOperationTypes.PrimaryKeys, ModelUsageTypes.Unknown);
             getBusinessObjectsCallSig.ExpressionContext = serviceMapperExpContext;
             
             bool isComplexType = !MetaType.IsInSystemNamespace(returnType.Namespace);

@@ -209,7 +209,7 @@ namespace AlleNor.Modelling.MetaData
                 AlleNor.Modelling.MetaData.MethodSignature downloadMethod =
                     bizClass.MethodSignatures.Find((MethodSignature p) =>
                         {
-                            return p.QueryType == DataCentricOperationTypes.DownloadByteArrayByID
+                            return p.QueryType == DataCentricOperationTypes.PrimaryKeysBinaryColumn
                                 && string.Equals(p.CellAliasName, cf.OriginalAlias, System.StringComparison.Ordinal);
                         });
 
@@ -453,7 +453,7 @@ namespace AlleNor.Modelling.MetaData
 
                         ASPObjectDataSource relatedClassObjectDataSource =
                             new ASPObjectDataSource(modelName,
-                                parentClass.GetMethodNameByStatementType(DataCentricOperationTypes.RetrieveMultipleByFilter));
+                                parentClass.GetMethodNameByStatementType(DataCentricOperationTypes.GetAll));
 
                         // The list is bound to the data source by its ID. Its client-side change
                         // handler is given the text box ID so that a selection can update the

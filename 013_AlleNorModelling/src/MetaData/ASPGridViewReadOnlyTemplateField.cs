@@ -97,7 +97,7 @@ namespace AlleNor.Modelling.MetaData
             InputValidator.ArgumentNullOrEmptyCheck(fileNameFormat, "fileNameFormat");
             InputValidator.ArgumentNullCheck(parentClass, "parentClass");
             
-            MethodSignature pkMethod = parentClass.MethodSignatures.Find((MethodSignature p) => p.QueryType == DataCentricOperationTypes.Get);
+            MethodSignature pkMethod = parentClass.MethodSignatures.Find((MethodSignature p) => p.QueryType == DataCentricOperationTypes.PrimaryKeys);
             if (pkMethod != null && pkMethod.InputParameters != null && pkMethod.InputParameters.Count > 0)
             {
                 List<ClassField> relatedFields;

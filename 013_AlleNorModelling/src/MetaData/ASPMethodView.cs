@@ -64,7 +64,7 @@ public class ASPMethodView : MarkUpPlaceHolder {
       get { return _UIControlGenerationMode; }
     }
 
-    public virtual bool UseCustomPaging { get { return (_IsPagingEnabled && _Method.QueryType == DataCentricOperationTypes.BatchQuery); } }
+    public virtual bool UseCustomPaging { get { return (_IsPagingEnabled && _Method.QueryType == DataCentricOperationTypes.ResolvedTertiaryQueryPaged); } }
 
     public bool IsValid {
       set { _IsValid = value; }
@@ -225,7 +225,7 @@ public class ASPMethodView : MarkUpPlaceHolder {
               HTMLDiv innerContainer = new HTMLDiv();
               innerContainer.Class = "MethodViewInputControl" ;
               FieldAndControl fnc = fieldInstances[j];
-              fnc.Control = (ASPInputWebControl) ASPChildTemplate.AddControlsToEditTemplate(innerContainer, fnc.Field, false, true, true, ((fnc.Field.RangeRole==RangeRoles.RangeStart) ? "Start date:" : " End date:"), "InlineDiv", _BusinessClass, null, false);
+              fnc.Control = (ASPInputWebControl) ASPChildTemplate.AddControlsToEditTemplate(innerContainer, fnc.Field, false, true, true, ((fnc.Field.RangeRole==RangeRoles.Start) ? "Start date:" : " End date:"), "InlineDiv", _BusinessClass, null, false);
               container.Children.Add(innerContainer);
               ASPInputWebControl.SetAttributesForControlType(fnc.Control, _InputControlType);
             }
@@ -236,7 +236,7 @@ public class ASPMethodView : MarkUpPlaceHolder {
             startSpan.Children.Add(new TEXTLiteral(containerId + " range: "));
             container.Children.Add(startSpan);
             foreach (FieldAndControl fnc in fieldInstances) {
-              fnc.Control = (ASPInputWebControl) ASPChildTemplate.AddControlsToEditTemplate(container, fnc.Field, false, true, true,((fnc.Field.RangeRole==RangeRoles.RangeStart) ? " Start value: " : " End value: "), null, _BusinessClass, null, false);
+              fnc.Control = (ASPInputWebControl) ASPChildTemplate.AddControlsToEditTemplate(container, fnc.Field, false, true, true,((fnc.Field.RangeRole==RangeRoles.Start) ? " Start value: " : " End value: "), null, _BusinessClass, null, false);
               ASPInputWebControl.SetAttributesForControlType(fnc.Control, _InputControlType);
             }
           }

@@ -15,7 +15,7 @@ namespace AlleNor.Modelling.MetaData {
 	/// <summary>
 	/// Custom paging applies to Query operations here, whereas the base class uses BatchQuery.
 	/// </summary>
-	public override bool UseCustomPaging { get { return (IsPagingEnabled && Method.QueryType == DataCentricOperationTypes.Query); } }
+	public override bool UseCustomPaging { get { return (IsPagingEnabled && Method.QueryType == DataCentricOperationTypes.CustomSearchQueryPaged); } }
 
 
   public ASPSearchView(MarkUp parent, RuntimeClass bizClass, EntityModel em, bool isPagingEnabled, 

@@ -278,7 +278,7 @@ namespace AlleNor.Modelling.MetaData
 		/// </summary>
 		public ASPUserControlBridge()
 		{
-			_RenderMode = ASPRenderModes.AllInOne;
+			_RenderMode = ASPRenderModes.Inline;
 		}
 		#endregion
 
@@ -380,11 +380,13 @@ namespace AlleNor.Modelling.MetaData
                 _CodeFileBaseClass = string.Format( "{0}.{1}{2}", _UINamespace, _TagName, POSTFIX_DERIVEDBASE );
 			}
 
-			// Register, user control and placeholder are only made for Source and Placeholder. In
-			// AllInOne mode they stay null, so WriteUserControlFile must not run in that mode.
+			// Register, user control and placeholder are made for every mode WriteText writes as a
+			// user control (unset included). In Inline mode they stay null, so WriteUserControlFile
+			// must not run in that mode.
 			switch ( _RenderMode )
 			{
-				case ASPRenderModes.Source:
+				case ASPRenderModes.Unknown:
+				case ASPRenderModes.UserControl:
 				case ASPRenderModes.Placeholder:
 					{
 						_Register = new ASPRegister( srcFragment, _TagName, tagPrefix );
@@ -477,22 +479,22 @@ namespace AlleNor.Modelling.MetaData
 		/// <summary>
 		/// Operation implemented to generate either a register markup or 
 		/// a placeholder markup output. Emitted to the serviceContext's initial 
-		/// markup output contruct when in 'AllInOne' render mode.
+		/// markup output contruct when in 'Inline' render mode.
 		/// </summary>
 		/// <param name="output"></param>
 		public override void WriteText( System.IO.TextWriter output )
 		{
-            // AllInOne writes inline through the base class. Every other mode, unknown values
+            // Inline writes inline through the base class. Every other mode, unknown values
             // included, registers the control, optionally writes the placeholder tag, and queues
             // the separate control file, so each WriteText call queues one more set of output
             // files.
             switch (_RenderMode)
             {
-                case ASPRenderModes.AllInOne:
+                case ASPRenderModes.Inline:
                     base.WriteText(output);
                     return;
                 case ASPRenderModes.Placeholder:
-                case ASPRenderModes.Source:
+                case ASPRenderModes.UserControl:
                 default:
                     {
                         ExternalControlContainer.RegisterControlToActiveContainer(_Register);

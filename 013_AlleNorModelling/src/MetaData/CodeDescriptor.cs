@@ -45,7 +45,7 @@ namespace AlleNor.Modelling.MetaData {
 			System.Text.StringBuilder result = GetCombinedDescriptionFromComments<CommentSummaryElement>(source, joinString);
 			source.ExpressionContext = previousContext;
 
-			if (source.QueryType == DataCentricOperationTypes.GetObject) {
+			if (source.QueryType == DataCentricOperationTypes.PrimaryKeys) {
 				if (commentMode == CommentExpressionModes.WCFRest || commentMode == CommentExpressionModes.WCFRestCustom || commentMode == CommentExpressionModes.WCFWebApi) {
 					// For single-object reads under these three service modes, the if-null
 					// instance comment text is removed from the result.

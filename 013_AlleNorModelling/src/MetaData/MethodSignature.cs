@@ -298,7 +298,7 @@ namespace AlleNor.Modelling.MetaData
 		public MethodSignature()
 		{
 			_InputParameters = new List<ClassField>();
-			_QueryType = DataCentricOperationTypes.Undefined;
+			_QueryType = DataCentricOperationTypes.None;
 			_TextBuilder = new StringBuilder(50);
 		}
 
@@ -1524,7 +1524,7 @@ namespace AlleNor.Modelling.MetaData
 				case DataCentricOperationTypes.ForeignKeys:
 				case DataCentricOperationTypes.ForeignKeysPaged:
 				case DataCentricOperationTypes.CustomQuery:
-				case DataCentricOperationTypes.ResolvedTertiaryQuery:
+				case DataCentricOperationTypes.ResolvedQuery:
 				case DataCentricOperationTypes.ResolvedTertiaryQueryPaged:
 				case DataCentricOperationTypes.Delete:
 				case DataCentricOperationTypes.ForeignKeyDelete:
@@ -1539,7 +1539,7 @@ namespace AlleNor.Modelling.MetaData
 					tempParamNames.AppendFormat("/{0}", tempName);
 					break;
 
-				case DataCentricOperationTypes.PrimaryKeysCount:
+				case DataCentricOperationTypes.EntityCount:
 					{
 						tempParamNames.Append("/Count");
 					}
@@ -1580,7 +1580,7 @@ namespace AlleNor.Modelling.MetaData
 						tempParamNames.Append("/Update");
 					}
 					break;
-				case DataCentricOperationTypes.Undefined:
+				case DataCentricOperationTypes.None:
 					break;
 			}
 
@@ -1764,7 +1764,7 @@ namespace AlleNor.Modelling.MetaData
 						typeComment.Add(Comments.AlleNor_Modelling_MetaData_DBStatementTypes_CustomNonQueryWithRowCount);
 					}
 					break;
-				case DataCentricOperationTypes.ResolvedTertiaryQuery:
+				case DataCentricOperationTypes.ResolvedQuery:
 					{
 						typeComment.Add(GetResolvedQueryComments());
 					}
@@ -1824,7 +1824,7 @@ namespace AlleNor.Modelling.MetaData
 						typeComment.Add(Comments.AlleNor_Modelling_MetaData_DBStatementTypes_PrimaryUpdate);
 					}
 					break;
-				case DataCentricOperationTypes.Undefined:
+				case DataCentricOperationTypes.None:
 					break;
 			}
 

@@ -57,15 +57,15 @@ namespace AlleNor.Modelling.MetaData
 
 			switch ( queryType )
 			{
-				case DataCentricOperationTypes.ListAll:
-				case DataCentricOperationTypes.ListByProperty:
-				case DataCentricOperationTypes.ListByGroup:
-				case DataCentricOperationTypes.ListByQuery:
-				case DataCentricOperationTypes.ConditionalList:
+				case DataCentricOperationTypes.GetAllPaged:
+				case DataCentricOperationTypes.ForeignKeysPaged:
+				case DataCentricOperationTypes.GetAllPagedBatched:
+				case DataCentricOperationTypes.ForeignKeysPagedBatched:
+				case DataCentricOperationTypes.ResolvedTertiaryQueryPaged:
 					redirectToPaging = true;
 					break;
 
-				case DataCentricOperationTypes.ListDistinct:
+				case DataCentricOperationTypes.CustomSearchQueryPaged:
 					redirectToPaging = true;
 					attachSortInfoModifier = true;
 					break;

@@ -37,27 +37,27 @@ namespace AlleNor.Modelling.MetaData
             string defMethod = HTTP_METHOD_POST;
             switch (mSign.QueryType)
             {
-                case DataCentricOperationTypes.WebGetCollection:
-                case DataCentricOperationTypes.WebGetSingle:
-                case DataCentricOperationTypes.Create_Pk_Auto_Return_Pk:
-                case DataCentricOperationTypes.Create_Pk_Auto_Return_Pk_Ts:
-                case DataCentricOperationTypes.CreateReturnPkValue:
-                case DataCentricOperationTypes.CreateReturnPkValueAndTimestamp:
-                case DataCentricOperationTypes.Miscellaneous:
-                case DataCentricOperationTypes.ReportWithNoLogic:
-                case DataCentricOperationTypes.DynamicQuery:
-                case DataCentricOperationTypes.UserDefined:
-                case DataCentricOperationTypes.CountBy:
-                case DataCentricOperationTypes.FullText:
+                case DataCentricOperationTypes.GetAll:
+                case DataCentricOperationTypes.PrimaryKeys:
+                case DataCentricOperationTypes.GetAllPaged:
+                case DataCentricOperationTypes.ForeignKeys:
+                case DataCentricOperationTypes.ForeignKeysPaged:
+                case DataCentricOperationTypes.CustomSearchQuery:
+                case DataCentricOperationTypes.CustomSearchQueryPaged:
+                case DataCentricOperationTypes.CustomQuery:
+                case DataCentricOperationTypes.ResolvedTertiaryQueryPaged:
+                case DataCentricOperationTypes.ResolvedQuery:
+                case DataCentricOperationTypes.EntityCount:
+                case DataCentricOperationTypes.PrimaryKeysBinaryColumn:
                     preMethod = HTTP_METHOD_GET;
                     break;
-                case DataCentricOperationTypes.DeleteByConcurrency:
-                case DataCentricOperationTypes.DeleteByIdentity:
+                case DataCentricOperationTypes.PrimaryKeyDelete:
+                case DataCentricOperationTypes.ForeignKeyDelete:
                     preMethod = HTTP_METHOD_DELETE;
                     break;
-                case DataCentricOperationTypes.UpdateByConcurrency:
-                case DataCentricOperationTypes.UpdateByIdentity:
-                case DataCentricOperationTypes.UpdateByIdentityTrackChanges:
+                case DataCentricOperationTypes.OptimisticUpdate:
+                case DataCentricOperationTypes.Update:
+                case DataCentricOperationTypes.ForeignKeyUpdate:
                     preMethod = HTTP_METHOD_PUT;
                     break;
             }

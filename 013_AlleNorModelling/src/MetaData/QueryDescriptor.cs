@@ -251,13 +251,13 @@ namespace AlleNor.Modelling.MetaData
 				// These types are located by RootQueryId because the same method can appear more
 				// than once and only the id tells them apart.
 				case DataCentricOperationTypes.GetRelatedCollection:
-				case DataCentricOperationTypes.Execute:
+				case DataCentricOperationTypes.CustomQuery:
 					sb = new StringBuilder(128);
 					// Values are inserted unescaped, so a name containing a single quote yields an
 					// invalid XPath expression.
 					sb.AppendFormat("/Entities//Class[@Name='{0}' and @Type='{1}']/MethodSignature[@Id='{2}']", className, classType, mSign.RootQueryId);
 					break;
-				case DataCentricOperationTypes.Get:
+				case DataCentricOperationTypes.ResolvedQuery:
 				case DataCentricOperationTypes.GetSingle:
 				case DataCentricOperationTypes.ParentChildNaming:
 					// These types are located by source entity plus the name of the first input

@@ -368,6 +368,16 @@ namespace AlleNor.Modelling.MetaData
             return _Void;
         }
 
+        /// <summary>
+        /// The type text a declaration writes without namespaces (MethodSignature.GetText uses it).
+        /// </summary>
+        public override string ToString()
+        {
+            if (!IsCollection)
+                return TypeName;
+            return (SubTypes == null || SubTypes.Count == 0) ? GetFullTypeName(false, false) : CodeCreator.CreateMultiResultsetOfItemTypeText(ItemTypeName, null);
+        }
+
         public ClassField ConvertToOutputParameter(string outputParameterName)
         {
             // The output field keeps this type's name, nullability and description; the many fixed

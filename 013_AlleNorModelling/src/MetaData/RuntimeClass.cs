@@ -455,7 +455,7 @@ namespace AlleNor.Modelling.MetaData
         public MethodSignature FindQueryCountCompanionMethod(MethodSignature parent)
         {
             MethodSignature result = null;
-            List<MethodSignature> mIn = FindChildMethods(parent, DataCentricOperationTypes.QueryCount);
+            List<MethodSignature> mIn = FindChildMethods(parent, DataCentricOperationTypes.EntityCount);
             if (mIn.Count > 0)
                 result = mIn[0];
             return result;
@@ -472,7 +472,7 @@ namespace AlleNor.Modelling.MetaData
             {
                 result = new List<MethodSignature>(parents.Count);
                 foreach (MethodSignature m in parents)
-                    result.AddRange(FindChildMethods(m, DataCentricOperationTypes.QueryCount));
+                    result.AddRange(FindChildMethods(m, DataCentricOperationTypes.EntityCount));
             }
             else
                 result = new List<MethodSignature>(0);

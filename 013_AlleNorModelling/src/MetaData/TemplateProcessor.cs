@@ -604,11 +604,9 @@ namespace AlleNor.Modelling.MetaData
                     }
                     else
                     {
-                        // Dictionary.Add throws ArgumentException if the key already exists, so
-                        // callers must pass only queries that are not yet cached. Misses before a
-                        // hit in the same loop are recorded; queries after the hit are never
-                        // tried.
-                        TemplateProcessor._LoadedTemplates.Add(query, null);
+                        // Misses before a hit in the same loop are recorded (the same query may
+                        // come twice); queries after the hit are never tried.
+                        TemplateProcessor._LoadedTemplates[query] = null;
                     }
                 }
             }
