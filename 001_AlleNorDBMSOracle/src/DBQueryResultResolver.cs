@@ -62,7 +62,7 @@ namespace AlleNor.DBMS.Oracle
 		/// </summary>
 		public override List<DataView<DataColumn>> ResolveResultSetSchema (StoredProcedureInfo sp, out CommandExecutionTypes preferredExecutionType)
 		{
-			preferredExecutionType = CommandExecutionTypes.None;
+			preferredExecutionType = CommandExecutionTypes.Unknown;
 			List<DataView<DataColumn>> resultSetCollection = new List<DataView<DataColumn>> (5);
 			OracleConnection sqlCon = DataConnector.getConnection (this._ConnectionString);
 			ObjectName spName = sp.Name;
@@ -113,7 +113,7 @@ namespace AlleNor.DBMS.Oracle
 
 			// No views, or one view with no columns, both mean the call returns nothing usable.
 			if (resultSetCollection.Count == 0 || (resultSetCollection.Count == 1 && resultSetCollection [0].Columns.Count == 0)) {
-				preferredExecutionType = CommandExecutionTypes.ResultlessNonQuery;
+				preferredExecutionType = CommandExecutionTypes.ExecuteNonQuery;
 			}
 
 			return resultSetCollection;
@@ -150,7 +150,7 @@ namespace AlleNor.DBMS.Oracle
 		/// </summary>
 		private DataView<DataColumn> ProcessSchemaTable (DataTable dataTable, ObjectName spName, int idx, out CommandExecutionTypes preferredExecutionType)
 		{
-			preferredExecutionType = CommandExecutionTypes.None;
+			preferredExecutionType = CommandExecutionTypes.Unknown;
 			DataView<DataColumn> resultView = new DataView<DataColumn> ();
 			MemberSignatureManager columnSignatureManager = new MemberSignatureManager ();
 			MemberSignatureManager columnAliasManager = new MemberSignatureManager ();
@@ -203,7 +203,7 @@ namespace AlleNor.DBMS.Oracle
 			// has exactly one column.
 			if (resultView.Columns.Count == 1) {
 				if (isXmlColumn) {
-					preferredExecutionType = CommandExecutionTypes.ReadOnlyXml;
+					preferredExecutionType = CommandExecutionTypes.ExecuteXmlReader;
 				}
 			}
 

@@ -803,13 +803,13 @@ namespace AlleNor.DBMS.Oracle
                     DataCentricOperationTypes.Drop,
                     DataCentricOperationTypes.Delete,
                     DataCentricOperationTypes.Insert,
-                    DataCentricOperationTypes.Procedure,
-                    DataCentricOperationTypes.DeleteProcedure,
-                    DataCentricOperationTypes.GetProcedure,
-                    DataCentricOperationTypes.LoadAllProcedure,
-                    DataCentricOperationTypes.LoadProcedure,
+                    DataCentricOperationTypes.CustomQuery,
+                    DataCentricOperationTypes.PrimaryKeyDelete,
+                    DataCentricOperationTypes.PrimaryKeys,
+                    DataCentricOperationTypes.GetAll,
+                    DataCentricOperationTypes.ForeignKeys,
                     DataCentricOperationTypes.Update,
-                    DataCentricOperationTypes.UpdateProcedure
+                    DataCentricOperationTypes.OptimisticUpdate
                 };
         }
 

@@ -21,10 +21,6 @@ namespace AlleNor.DBMS
 		ExecuteNonQuery, //"ExecuteNonQuery
 		ExecuteNonQueryWithRowsAffected,
 		ExecuteNonQueryWithRowCount,
-		None,
-		RunStoredProcedure,
-		ResultlessNonQuery,
-		ReadOnlyXml,
 		ExecuteDataReaderWithOutputParameters
 	}
 }

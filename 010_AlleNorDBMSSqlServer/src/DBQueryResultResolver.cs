@@ -246,7 +246,7 @@ namespace AlleNor.DBMS.SqlServer
             // plain call with no readable output.
             if(schemaTables.Count == 0 || (schemaTables.Count == 1 && schemaTables[0].Columns.Count == 0))
             {
-                preferredExecutionType = CommandExecutionTypes.RunStoredProcedure;
+                preferredExecutionType = CommandExecutionTypes.ExecuteNonQuery;
             }
 
             return schemaTables;

@@ -96,7 +96,10 @@ namespace BackEnd.Tests
 				Assert.True(session.Execute(true, out results), Failures(results));
 			}
 			Assert.Equal(59, results.Count);
-			Assert.Contains("FROM \"APP\".\"DEPT\"", File.ReadAllText(Path.Combine(config.OutputFolder, "StoredProcedures", "usp_GetDEPT_All.sql")));
+			string getAll = File.ReadAllText(Path.Combine(config.OutputFolder, "StoredProcedures", "usp_GetDEPT_All.sql"));
+			Assert.Contains("FROM \"APP\".\"DEPT\"", getAll);
+			// the provider names the queries that return their rows through a cursor
+			Assert.Contains("RefCursor OUT T_CURSOR", getAll);
 			Assert.True(File.Exists(Path.Combine(config.OutputFolder, "BusinessEntityClasses", "Generated", "APP", "EMP.CodeGen.cs")));
 		}
 
