@@ -16,7 +16,6 @@ namespace AlleNor.DBMS
 	{
 		public enum KnownObjectTypes
 		{
-			TABLE,
 			PROCEDURE,
 			StoredProcedure
 		}

@@ -34,8 +34,6 @@ namespace AlleNor.Modelling
 		Description,
 		TargetNamespace,
 		SQLNamingOption,
-		DefaultSchemaName,
-		DataUINamespace,
-		ApplicationName
+		DefaultSchemaName
 	}
 }

@@ -19,10 +19,6 @@ namespace AlleNor.DBMS.Configuration
 		Unknown,
 		CachedServer,
 		ServerOnly,
-		LocalOnly,
-		none,
-		App,
-		Sibling,
-		SiblingCached
+		LocalOnly
 	}
 }

@@ -61,10 +61,7 @@ namespace AlleNor.DBMS.MetaData
 		None,
 		Start,
 		Middle,
-		End,
-		RangeStart,
-		StartOfRange,
-		EndOfRange
+		End
 	}
 
 	/// <summary>
@@ -77,11 +74,7 @@ namespace AlleNor.DBMS.MetaData
 		One,
 		Zero,
 		OneToMany,
-		ManyToOne,
-		Parent,
-		Child,
-		ParentToChild,
-		ChildToParent
+		ManyToOne
 	}
 
 	/// <summary>
@@ -125,8 +118,6 @@ namespace AlleNor.DBMS.MetaData
 		/// </summary>
 		None = 0,
 		Union,
-		Intersection,
-		MatchAny,
-		MatchAll
+		Intersection
 	}
 }

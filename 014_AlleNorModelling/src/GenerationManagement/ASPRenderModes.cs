@@ -9,7 +9,6 @@ namespace AlleNor.Modelling.GenerationManagement
 		UserControl,
 		Inline,
 		StandAlone,
-		AllInOne,
 		Source,
 		Placeholder
 	}
