@@ -110,7 +110,7 @@ namespace AlleNor.TextMerge.CSharpParsers {
             ReturnType returnType;
             // Ordinal match, so "Void" is treated as an ordinary type name.
             if ( subString.Equals(TEXT_VOID, StringComparison.Ordinal) ) {
-                returnType = new ReturnType(ReturnType.GetVoidReturnType());
+                returnType = ReturnType.GetVoidReturnType();
             }
             else {
                 // Checked on the whole text, so a list fragment anywhere, even inside generic
@@ -227,7 +227,7 @@ namespace AlleNor.TextMerge.CSharpParsers {
                 namespaceName = null;
             }
             else {
-                typeName = ClassParser.GetAllInclusiveSubString(subString, (dotIndex + 1), openingBracket);
+                typeName = ClassParser.GetAllInclusiveSubString(subString, (dotIndex + 1), subString.Length - 1);
                 namespaceName = ClassParser.GetAllInclusiveSubString(subString, 0, dotIndex - 1);
             }
             if ( !String.IsNullOrEmpty(typeName) ) {

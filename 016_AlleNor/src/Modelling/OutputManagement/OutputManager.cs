@@ -1291,9 +1291,9 @@ namespace AlleNor.Modelling.OutputManagement
 			else
 			{
 				// Exclusions are made relative to the source folder so they can be compared with
-				// project Include values.
+				// project Include values (which use backslashes).
 				predeterminedExclusions = additionalExclFiles.ConvertAll<string>(
-					delegate(FileInfo p) { return AlleNor.IO.DirectoryReaderWriter.GetRelativePath(sourceFolderPath, p.FullName); });
+					delegate(FileInfo p) { return AlleNor.IO.DirectoryReaderWriter.GetRelativePath(sourceFolderPath, p.FullName).Replace(Path.DirectorySeparatorChar, '\\'); });
 			}
 
 			FileInfo[] targetProjects = targetFolder.GetFiles("*.csproj", SearchOption.TopDirectoryOnly);
@@ -1495,11 +1495,11 @@ namespace AlleNor.Modelling.OutputManagement
 		{
 			TransferOptions answer = TransferOptions.None;
 			mergeDelegate = null;
-			string[] parts = folderPath.Split(new char[] { '\\' }, StringSplitOptions.RemoveEmptyEntries);
+			string[] parts = folderPath.Split(new char[] { '\\', '/' }, StringSplitOptions.RemoveEmptyEntries);
 			// Walks the path from its deepest segment upward and stops at the first known folder
 			// name, so the nearest one wins. For '...\Generated\Intercepts' the result is
 			// MergeFileMethods; for '...\Intercepts\Generated' it is OverwriteFileWithNewOnly.
-			// Names match exactly and case-sensitively, and splitting is on backslash only.
+			// Names match exactly and case-sensitively; paths split on either slash.
 			for (int i = parts.Length - 1; i >= 0; i--)
 			{
 				string next = parts[i];
@@ -2293,7 +2293,7 @@ namespace AlleNor.Modelling.OutputManagement
 					{
 						//Since the path is relative...we should cache this to avoid appending it to the end
 						//of the root path over and over again (would degrade performance)
-						string tmpTarget = Path.Combine(rootPath, targetPath);
+						string tmpTarget = Path.Combine(rootPath, targetPath).Replace('\\', Path.DirectorySeparatorChar);
 						// Include values are relative, so each is combined with rootPath and
 						// compared to the excluded files' full paths, ignoring case. Example:
 						// rootPath 'C:\Out\DataEntityClasses' with 'Generated\A.cs' matches
