@@ -119,11 +119,11 @@ namespace AlleNor.XMove.ActivityService
                 }
                 //Create persistent queue, doing with start of a session
                 _QueueName = InitializePersistentQueue();
+                // Needs _InboundQueue to exist already, since recovered messages are sent into it.
+                RecoverPreviousSessionData();
                 // The queue must be created first, because its name is saved here and passed to
                 // the providers.
                 SaveCurrentSessionQueueName(_QueueName);
-                // Needs _InboundQueue to exist already, since recovered messages are sent into it.
-                RecoverPreviousSessionData();
                 // Providers are given this session's queue name so remote notices arrive on it.
                 InitializeProvider(new InitialzationInfo(_QueueName, _ServiceContext));
                 // When presence reports online, the provider's up time decides whether Online is

@@ -567,10 +567,10 @@ using AlleNor.Serialization;
 			{
 				throw new ArgumentException("Can't be null", ResourceName);
 			}
-			// Adds the delegate count for ResourceName to the number of activities with queue
-			// lists, across all activities. With 2 delegates and 3 activities the result is 5.
+			// Adds the delegate count for ResourceName to the number of subscriber queues listed
+			// for it.
 			int subscriptions = this._DelegatePool.Count(ResourceName);
-			int publications = this._ActivitiesQueues.Count;
+			int publications = _ActivitiesQueues.Contains(ResourceName) ? ((StringCollection)_ActivitiesQueues[ResourceName]).Count : 0;
 			return (subscriptions + publications);
 		}
 
