@@ -2,9 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
 using System.Threading;
 using System.Xml.Linq;
 using AlleNor.Collections;
+using AlleNor.DBMS.Configuration;
 using AlleNor.Modelling;
 using AlleNor.MetaDataOperations;
 using AlleNor.Modelling.GenerationManagement;
@@ -13,6 +17,7 @@ using AlleNor.Modelling.InputManagement;
 using AlleNor.Modelling.OutputManagement;
 using AlleNor.Modelling.OutputManagement.Publication;
 using AlleNor.XMove.ActivityService;
+using FenveRel.Configuration.Services;
 using Xunit;
 using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 
@@ -77,6 +82,38 @@ namespace BackEnd.Tests
 			Assert.True(File.Exists(Path.Combine(config.OutputFolder, "__Backup", "_backup", "earlier.txt")));
 			Assert.Contains("CREATE PROC [dbo].[usp_GetClient_PK]", File.ReadAllText(Path.Combine(config.OutputFolder, SampleOutputs[0])));
 			Assert.Empty(Directory.GetFiles(Path.Combine(config.OutputFolder, "BuildOutput")));
+		}
+
+		[Fact]
+		public void A_run_keeping_properties_on_the_server_reads_them_from_the_service()
+		{
+			Configuration config;
+			ObjectReaderWriter readerWriter = NewExchangeFolder(out config);
+			TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+			listener.Start();
+			string url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port + "/DbObjectsConfig/";
+			listener.Stop();
+			ServiceHost host = DbObjectsConfig.Open(Path.Combine(Path.GetDirectoryName(config.OutputFolder), "service"), url);
+			try
+			{
+				// what an earlier session saved on the service
+				IPropertyManager earlier = (IPropertyManager)Activator.CreateInstance(Type.GetType(config.ConfigurationPersistanceCachedServerManager), null, url);
+				earlier.SaveObjectProperty("SHOPSRV", "Shop", "dbo.Orders", "Oxy_EntityName", null, "Purchase", null);
+				config.ConfigurationPersistanceMode = PersistanceModes.ServerOnly;
+				config.ConfigurationPersistanceServerStore = url;
+				readerWriter.WriteConfiguration(config);
+				readerWriter.WriteDefaultGenerationOperations(GenerationSession.GetKnownOperations(true, config));
+				List<OperationResult> results;
+				using (GenerationSession session = new GenerationSession(readerWriter))
+				{
+					Assert.True(session.Execute(true, out results), Failures(results));
+				}
+				Assert.True(File.Exists(Path.Combine(config.OutputFolder, "DataEntityClasses", "Generated", "Purchase.cs")));
+			}
+			finally
+			{
+				host.Close();
+			}
 		}
 
 		[Fact]
