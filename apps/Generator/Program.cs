@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using AlleNor.DBMS;
 using AlleNor.MetaDataOperations;
 using AlleNor.Modelling.Generators.Sessions;
 using AlleNor.Modelling.InputManagement;
@@ -22,7 +23,11 @@ namespace Generator
 			ObjectReaderWriter readerWriter = new ObjectReaderWriter(args[0]);
 			if (readerWriter.ReadDefaultGenerationOperations() == null && readerWriter.ReadDefaultBatchedGenerationOperations() == null)
 			{
-				readerWriter.WriteDefaultGenerationOperations(GenerationSession.GetKnownOperations(true, readerWriter.ReadConfiguration()));
+				// Each statement is generated once: by the procedure steps of the configured storage type only.
+				var config = readerWriter.ReadConfiguration();
+				OperationCategoryTypes otherStorage = config.ProcedureStorageType == ProcedureStorageTypes.External
+					? OperationCategoryTypes.DbStatementsPersistanceInDB : OperationCategoryTypes.DbStatementsPersistanceExternal;
+				readerWriter.WriteDefaultGenerationOperations(GenerationSession.GetKnownOperations(true, config, otherStorage.ToString()));
 			}
 
 			bool succeeded;

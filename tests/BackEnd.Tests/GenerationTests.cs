@@ -1,4 +1,5 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -7,6 +8,7 @@ using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
 using System.Xml.Linq;
+using Microsoft.CSharp;
 using AlleNor.Collections;
 using AlleNor.DBMS.Configuration;
 using AlleNor.Modelling;
@@ -58,7 +60,7 @@ namespace BackEnd.Tests
 		/// <summary>Output files of every layer that a run on the sample writes (the Shop database's Customer table is the entity Client).</summary>
 		private static readonly string[] SampleOutputs =
 		{
-			"StoredProcedures/[dbo].[usp_GetClient_PK].sql", "StoredProcedures/Query_Run.cmd", "DataEntityClasses/Generated.VirtualStoredProcedures.resx",
+			"DataEntityClasses/Generated.VirtualStoredProcedures.resx",
 			"DataEntityClasses/Generated/Client.cs", "DataEntityClasses/Generated/DataProvider.cs", "BusinessEntityClasses/Generated/Client.CodeGen.cs",
 			"BusinessEntityClasses/Generated/BusinessService.CodeGen.cs", "BusinessEntityClasses/Generated/Durable/CachingProvider.cs",
 			"ASMX/ServiceInterface.asmx", "WCF/Generated/ServiceInterface.cs", "AspNetUI/UngroupedForms/Client/Client.aspx", "AspNetUI/StartWebServer.cmd",
@@ -70,18 +72,28 @@ namespace BackEnd.Tests
 		{
 			Configuration config;
 			ObjectReaderWriter readerWriter = NewExchangeFolder(out config);
-			readerWriter.WriteDefaultGenerationOperations(GenerationSession.GetKnownOperations(true, config));
+			// as apps/Generator writes them for the sample's External storage: the in-database procedure steps left out
+			readerWriter.WriteDefaultGenerationOperations(GenerationSession.GetKnownOperations(true, config, OperationCategoryTypes.DbStatementsPersistanceInDB.ToString()));
 			File.WriteAllText(Path.Combine(config.OutputFolder, "earlier.txt"), "earlier output");
 			List<OperationResult> results;
 			using (GenerationSession session = new GenerationSession(readerWriter))
 			{
 				Assert.True(session.Execute(true, out results), Failures(results));
 			}
-			Assert.Equal(59, results.Count);
+			Assert.Equal(55, results.Count);
 			Assert.All(SampleOutputs, f => Assert.True(File.Exists(Path.Combine(config.OutputFolder, f)), f));
 			Assert.True(File.Exists(Path.Combine(config.OutputFolder, "__Backup", "_backup", "earlier.txt")));
-			Assert.Contains("CREATE PROC [dbo].[usp_GetClient_PK]", File.ReadAllText(Path.Combine(config.OutputFolder, SampleOutputs[0])));
+			Assert.False(Directory.EnumerateFiles(Path.Combine(config.OutputFolder, "StoredProcedures")).Any());
 			Assert.Empty(Directory.GetFiles(Path.Combine(config.OutputFolder, "BuildOutput")));
+			XElement paged = XDocument.Load(Path.Combine(config.OutputFolder, SampleOutputs[0])).Root.Elements("data").Single(d => (string)d.Attribute("name") == "[dbo].[usp_GetClient_All_Paged]");
+			Assert.StartsWith("SELECT * FROM (SELECT [Customer].[Id], [Customer].[Name], [Customer].[Phone], ROW_NUMBER() OVER (ORDER BY [Customer].[Id] DESC)", paged.Value);
+			Assert.Contains("WHERE row_number BETWEEN @StartingRowNumber AND @EndingRowNumber;", paged.Value);
+			// DataEntityClasses compiles as its Run.cmd asks: every .cs below it, one library
+			string data = Path.Combine(config.OutputFolder, "DataEntityClasses");
+			CompilerParameters parameters = new CompilerParameters(new[] { "System.dll", "System.Data.dll", "System.Xml.dll", "System.Configuration.dll", "System.Transactions.dll" },
+				Path.Combine(data, "Shop.Data.dll")) { CompilerOptions = "-lib:/usr/lib/mono/4.8-api" };
+			CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromFile(parameters, Directory.GetFiles(data, "*.cs", SearchOption.AllDirectories));
+			Assert.Empty(compiled.Errors.Cast<CompilerError>().Where(e => !e.IsWarning));
 		}
 
 		[Fact]
