@@ -52,7 +52,7 @@ namespace AlleNor.DBMS.Oracle
 			{
 				for (int i = 0; i < Items.Count; i++)
 				{
-					Items[i] = new AlleNor.DBMS.MetaData.StoredProcedureInfo(Items[i]);
+					Items[i] = new AlleNor.DBMS.MetaData.StoredProcedureInfo(Items[i]) { Parameters = allDbObjects.StoredProcedures[Items[i].Name].Parameters.ConvertAll(p => (DBParameter)p) };
 				}
 			}
 		}

@@ -127,5 +127,36 @@ INSERT INTO user_arguments VALUES ('ADD_EMP','P_NAME',1,NULL,'VARCHAR2',NULL,NUL
 				System.IO.Directory.Delete(folder, true);
 			}
 		}
+
+		[Fact]
+		public void ResolvesAListedProceduresResultSet()
+		{
+			string cs = SetUpDictionary();
+			// LIB.LIST_BOOKS(P_AUTHOR IN NUMBER), and its function: the stand-in passes arguments by their Oracle names.
+			using (NpgsqlConnection conn = new NpgsqlConnection(cs))
+			{
+				conn.Open();
+				using (NpgsqlCommand cmd = new NpgsqlCommand(@"
+INSERT INTO all_source VALUES ('LIB','LIST_BOOKS','PROCEDURE',1,E'PROCEDURE LIST_BOOKS(P_AUTHOR IN NUMBER) AS BEGIN NULL; END;\n');
+INSERT INTO user_arguments VALUES ('LIST_BOOKS','P_AUTHOR',1,NULL,'NUMBER',NULL,22,'IN');
+DROP SCHEMA IF EXISTS lib CASCADE; CREATE SCHEMA lib; CREATE TABLE lib.books (book_id int, title text, author_id int);
+CREATE FUNCTION lib.list_books(""P_AUTHOR"" numeric) RETURNS TABLE (book_id int, title text)
+ AS 'SELECT book_id, title FROM lib.books WHERE author_id = ""P_AUTHOR""' LANGUAGE sql;", conn))
+					cmd.ExecuteNonQuery();
+			}
+			DatabaseObjectsProvider provider = new DatabaseObjectsProvider(cs, null);
+			try
+			{
+				StoredProcedureInfo sp = new StoredProcedureInfoCollection(new DatabaseObjects(provider), null, DependencyTypes.None)
+					.Items.Cast<StoredProcedureInfo>().Single(i => i.Name.SchemaObject == "LIST_BOOKS");
+				CommandExecutionTypes executionType;
+				DataView<DataColumn> result = Assert.Single(DbQueryResultResolverBase.Create("Oracle.DataAccess.Client", cs).ResolveResultSetSchema(sp, out executionType));
+				Assert.Equal(new[] { "book_id", "title" }, result.Columns.Select(c => c.Name));
+			}
+			finally
+			{
+				provider.End();
+			}
+		}
 	}
 }
