@@ -31,13 +31,13 @@ namespace BackEnd.Tests
 		private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data");
 
 		/// <summary>A data-exchange folder made from the sample in Data/Generation, with its own output folder.</summary>
-		private static ObjectReaderWriter NewExchangeFolder(out Configuration config)
+		private static ObjectReaderWriter NewExchangeFolder(out Configuration config, string sample = "Generation")
 		{
 			string root = Path.Combine(Path.GetTempPath(), "generation-" + Guid.NewGuid().ToString("N"));
 			string exchange = Path.Combine(root, "exchange");
 			Directory.CreateDirectory(exchange);
 			File.Copy(Path.Combine(Data, "Generation", "DynamicConstantsInfo"), Path.Combine(exchange, "DynamicConstantsInfo"));
-			config = new ObjectReaderWriter(Path.Combine(Data, "Generation")).ReadConfiguration();
+			config = new ObjectReaderWriter(Path.Combine(Data, sample)).ReadConfiguration();
 			config.OutputFolder = Directory.CreateDirectory(Path.Combine(root, "output")).FullName;
 			config.PublicationHistoryFolderPath = Path.Combine(root, "history");
 			config.DBConnectionString = "Data Source=" + Path.Combine(Data, "SqlServer") + ";Initial Catalog=Shop;Integrated Security=True";
@@ -94,6 +94,25 @@ namespace BackEnd.Tests
 				Path.Combine(data, "Shop.Data.dll")) { CompilerOptions = "-lib:/usr/lib/mono/4.8-api" };
 			CompilerResults compiled = new CSharpCodeProvider().CompileAssemblyFromFile(parameters, Directory.GetFiles(data, "*.cs", SearchOption.AllDirectories));
 			Assert.Empty(compiled.Errors.Cast<CompilerError>().Where(e => !e.IsWarning));
+		}
+
+		[Fact]
+		public void A_run_with_build_requests_builds_the_data_and_business_layers_through_the_command_interpreter()
+		{
+			Configuration config;
+			ObjectReaderWriter readerWriter = NewExchangeFolder(out config, "GenerationBuild");
+			readerWriter.WriteDefaultGenerationOperations(GenerationSession.GetKnownOperations(true, config, OperationCategoryTypes.DbStatementsPersistanceInDB.ToString()));
+			// cmd.exe: the stand-in, built beside the tests
+			Environment.SetEnvironmentVariable("PATH", AppDomain.CurrentDomain.BaseDirectory + Path.PathSeparator + Environment.GetEnvironmentVariable("PATH"));
+			List<OperationResult> results;
+			using (GenerationSession session = new GenerationSession(readerWriter))
+			{
+				Assert.True(session.Execute(true, out results), Failures(results));
+			}
+			Assert.True(File.Exists(Path.Combine(config.OutputFolder, "DataEntityClasses", "Shop.Data.dll")));
+			Assert.True(File.Exists(Path.Combine(config.OutputFolder, "BusinessEntityClasses", "Shop.Business.dll")));
+			Assert.True(File.Exists(Path.Combine(config.OutputFolder, "WCF", "bin", "Shop.Business.dll")));
+			Assert.Contains("Generated.VirtualStoredProcedures.resx", File.ReadAllText(Path.Combine(config.OutputFolder, "BuildOutput", "CodeBuild.txt")));
 		}
 
 		[Fact]
