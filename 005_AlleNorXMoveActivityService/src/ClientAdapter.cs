@@ -302,6 +302,7 @@ namespace AlleNor.XMove.ActivityService
                         // Opened with shared receive denied, no cache and receive-and-admin
                         // access, so only this adapter reads it while it is open.
                         MessageQueue oldmq = new MessageQueue(oldmqname, true, false, QueueAccessMode.ReceiveAndAdmin);
+                        oldmq.Formatter = _InboundQueue.Formatter;
                         TransferQueueMessageToQueue(oldmq);
                     }
                 }

@@ -167,7 +167,6 @@ namespace AlleNor.XMove.ActivityService
 			}
 			// Add the subscriber if it doesn't exist
 			Hashtable activities = (Hashtable)_Subscribers[sSettings.SubscriberName];
-			lock(_SubscriberExpirations.SyncRoot) _SubscriberExpirations[sSettings.SubscriberName] = DateTime.UtcNow.AddSeconds(_SubscriberExpirySeconds);
 			// A second subscription by the same subscriber to the same activity is ignored, and
 			// its callback is not replaced.
 			if(!activities.Contains(sSettings.ActivityName))

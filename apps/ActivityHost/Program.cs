@@ -22,9 +22,6 @@ namespace ActivityHost
 			stop.WaitOne();
 			host.OnStop();
 			Console.WriteLine("Stopped");
-			// The served broker's queue keeps Mono's RabbitMQ connection threads (foreground) alive, and
-			// they break the runtime's own shutdown when it races their start, so the process ends here.
-			Stdlib._Exit(0);
 		}
 	}
 }

@@ -26,8 +26,10 @@ namespace BackEnd.Tests
   </configSections>
   <SysConfig><Sections><Section Name='AlleNor.XMove.ActivityService'><SubSections>
     <Section Name='AlleNor.XMove.ActivityService.ClientAdapter'>
-      <Info Key='GlobalNotificationUsageOption' Value='MODE'/>
-      <SubSections><Section Name='Services'>SERVICE(GlobalNotificationService,Provider,false)</Section></SubSections>
+      <Info Key='GlobalNotificationUsageOption' Value='MODE'/><Info Key='IsRecoverableService' Value='RECOVERABLE'/>
+      <SubSections><Section Name='Services'>SERVICE(GlobalNotificationService,Provider,false)
+        <Info Key='SessionRecoveryService'><SerializedObject Type='AlleNor.ObjectFactory+InstantiationInfo, AlleNor.Modelling'>
+          <InstantiationInfo TypeName='BackEnd.Tests.ActivityHostTests+Recovery, BackEnd.Tests'/></SerializedObject></Info></Section></SubSections>
     </Section>
     <Section Name='AlleNor.XMove.ActivityService.Provider'>
       <Info Key='GlobalNotificationUsageOption' Value='MODE'/>
@@ -42,56 +44,75 @@ namespace BackEnd.Tests
     <Attributes><Attribute Name='machineName' Value='127.0.0.1'/><Attribute Name='bindTo' Value='127.0.0.1'/></Attributes>
   </InstantiationInfo></SerializedObject></Info>";
 
-		/// <summary>Runs in a configured AppDomain; stands where a ClientAdapter stands when Mono cannot build one.</summary>
+		public enum Events { Started, Progress, Finished }
+
+		sealed class Payload : ObjectSet
+		{
+			private readonly object[] _Data;
+			public Payload(object[] data) { _Data = data; }
+			public override object[] GetObjects() { return _Data; }
+		}
+
+		/// <summary>The session store of a recoverable adapter: it names the queue the test left as the previous session's.</summary>
+		public class Recovery : IRecovery
+		{
+			public byte[] Read(int UniqueHashcode) { return AlleNor.Serialization.BinarySerializer.Serialize(AppDomain.CurrentDomain.GetData("PreviousQueue")); }
+			public void Write(int UniqueHashcode, DateTime ServerTime, byte[] data) { }
+		}
+
+		/// <summary>Runs in a configured AppDomain: a process of the bus, using it through EventConnector and ClientAdapter.Current.</summary>
 		public class Client : MarshalByRefObject
 		{
-			private readonly ServiceContext _Context = new ServiceContext("ActivityHostTests", Guid.NewGuid());
-			private Provider _Provider;
-			private string _Queue;
+			private readonly List<string> _Heard = new List<string>();
+			private bool _UsesAdapter;
 
-			/// <summary>The adapter's configured provider: a local one whose external service is the hosted server.</summary>
-			private static Provider CreateProvider()
+			private ClientAdapter Adapter
 			{
-				return (Provider)ObjectFactory.CreateObject(ObjectFactory.Outputs.GlobalNotificationService, typeof(ClientAdapter));
+				get { _UsesAdapter = true; return ClientAdapter.Current; }
 			}
 
-			/// <summary>The hosted server's health, as the provider's configuration reaches it over remoting; else the provider's.</summary>
-			public long[] Health(bool ofBroker, string activity)
+			/// <summary>The hosted server's health, as the provider's configuration reaches it over remoting.</summary>
+			public long[] Health(string activity)
 			{
-				IHealth health = ofBroker ? (IHealth)ObjectFactory.CreateObject(ObjectFactory.Outputs.GlobalNotificationServiceHealth, typeof(Provider)) : _Provider;
+				IHealth health = (IHealth)ObjectFactory.CreateObject(ObjectFactory.Outputs.GlobalNotificationServiceHealth, typeof(Provider));
 				return new long[] { health.GetUpTime(), health.GetWorkingSet(), health.Enumerate(activity) };
 			}
 
-			/// <summary>What the adapter's constructor does: a callback queue, Initialize, then one subscription per activity.</summary>
-			public void Listen(params string[] activities)
+			public void Subscribe(params Events[] events)
 			{
-				_Provider = CreateProvider();
-				_Queue = @".\Private$\ActivityHostTests_" + _Context.ServiceID.SessionID;
-				MessageQueue.Create(_Queue);
-				_Provider.Initialize(new InitialzationInfo(_Queue, _Context));
-				foreach (string activity in activities)
-					_Provider.SubscribeToActivity(activity, _Context);
+				_UsesAdapter = true;
+				new EventConnector<Events>().SubscribeToEvents((name, data) => { lock (_Heard) _Heard.Add(name + " " + string.Join(" ", data)); }, events);
 			}
 
-			public void Publish(string activity, object[] data)
+			public void Publish(Events e, params object[] data)
 			{
-				CreateProvider().PublishActivity(new ActivityMessage(activity, data), _Context);
+				_UsesAdapter = true;
+				new EventConnector<Events>().PublishEvent(e, new Payload(data));
 			}
 
-			public ActivityMessage Receive()
+			/// <summary>What the subscriptions heard, once there are count or 20 s went by, and a little later.</summary>
+			public string[] Heard(int count)
 			{
-				using (MessageQueue queue = new MessageQueue(_Queue))
+				for (int i = 0; i < 200 && _Heard.Count < count; i++) Thread.Sleep(100);
+				Thread.Sleep(500);
+				lock (_Heard) return _Heard.OrderBy(h => h).ToArray();
+			}
+
+			/// <summary>Whether the adapter raised Online within 20 s; then its up time, working set and count for the activity.</summary>
+			public long[] Online(string activity)
+			{
+				using (ManualResetEventSlim online = new ManualResetEventSlim())
 				{
-					queue.Formatter = new XmlMessageFormatter(new[] { typeof(ActivityMessage) });
-					return (ActivityMessage)queue.Receive(TimeSpan.FromSeconds(20)).Body;
+					Adapter.Online += delegate { online.Set(); };
+					Adapter.SubscribeToActivity(activity, delegate { });
+					return new long[] { online.Wait(20000) ? 1 : 0, Adapter.GetUpTime(), Adapter.GetWorkingSet(), Adapter.Enumerate(activity) };
 				}
 			}
 
-			public long[] AdapterHealth(string activity)
+			public int Recover(string previousQueue)
 			{
-				ClientAdapter.Current.SubscribeToActivity(activity, delegate { });
-				ClientAdapter.Current.SubscribeToActivity(activity, delegate { });
-				return new long[] { ClientAdapter.Current.GetUpTime(), ClientAdapter.Current.GetWorkingSet(), ClientAdapter.Current.Enumerate(activity) };
+				AppDomain.CurrentDomain.SetData("PreviousQueue", previousQueue);
+				return Adapter.RecoveredMessageCount;
 			}
 
 			public long[] PublishAndReceive(int count)
@@ -109,9 +130,10 @@ namespace BackEnd.Tests
 				lock (received) return received.OrderBy(n => n).ToArray();
 			}
 
+			/// <summary>Disposing the adapter deletes its callback queue.</summary>
 			public void Close()
 			{
-				if (_Queue != null) MessageQueue.Delete(_Queue);
+				if (_UsesAdapter) ClientAdapter.Current.Dispose();
 			}
 		}
 
@@ -121,10 +143,10 @@ namespace BackEnd.Tests
 			private readonly string _File = Path.GetTempFileName();
 			public readonly Client Client;
 
-			public Domain(string mode, int port)
+			public Domain(string mode, int port, bool recoverable = false)
 			{
 				string text = System.Text.RegularExpressions.Regex.Replace(Config, @"SERVICE\((\w+),(\w+),(\w+)\)", Service);
-				File.WriteAllText(_File, text.Replace("MODE", mode).Replace("URL", "tcp://127.0.0.1:" + port + "/ActivityServer"));
+				File.WriteAllText(_File, text.Replace("MODE", mode).Replace("RECOVERABLE", recoverable.ToString()).Replace("URL", "tcp://127.0.0.1:" + port + "/ActivityServer"));
 				AppDomainSetup setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = _File };
 				_Domain = AppDomain.CreateDomain("client-" + Guid.NewGuid(), null, setup);
 				Client = (Client)_Domain.CreateInstanceAndUnwrap(typeof(Client).Assembly.FullName, typeof(Client).FullName);
@@ -154,7 +176,8 @@ namespace BackEnd.Tests
 				string bin = AppDomain.CurrentDomain.BaseDirectory;
 				string dir = Directory.CreateDirectory(Path.Combine(bin, "ActivityHost")).FullName;
 				File.Copy(Path.Combine(bin, "ActivityHost.exe"), Path.Combine(dir, "ActivityHost.exe"), true);
-				File.Copy(Path.Combine(bin, "AlleNor.Modelling.dll"), Path.Combine(dir, "AlleNor.Modelling.dll"), true);
+				foreach (string dll in Directory.GetFiles(bin, "*.dll"))
+					File.Copy(dll, Path.Combine(dir, Path.GetFileName(dll)), true);
 				string config = File.ReadAllText(Path.Combine(bin, "ActivityHost.exe.config"));
 				File.WriteAllText(Path.Combine(dir, "ActivityHost.exe.config"), config.Replace("tcp://127.0.0.1:8085/", "tcp://127.0.0.1:" + Port + "/"));
 				_Process = Process.Start(new ProcessStartInfo("mono", "ActivityHost.exe")
@@ -184,59 +207,60 @@ namespace BackEnd.Tests
 			using (Host host = new Host())
 			using (Domain client = new Domain("WhenAvailable", host.Port))
 			{
-				long[] health = client.Client.Health(true, "Act1");
+				long[] health = client.Client.Health("Act1");
 				Assert.True(health[0] != 0 && health[1] > 0);
 				string stopped = host.Stop();
 				Assert.StartsWith("0 ", stopped);
 				Assert.Contains("Stopped", stopped);
-				Assert.ThrowsAny<Exception>(() => client.Client.Health(true, "Act1"));
+				Assert.ThrowsAny<Exception>(() => client.Client.Health("Act1"));
 			}
 		}
 
 		[Fact]
-		public void PublicationInOneProcessIsRelayedByTheHostToASubscribersCallbackQueue()
+		public void EventsPublishedInOneProcessAreHeardBySubscribersInAnotherThroughTheHost()
 		{
 			using (Host host = new Host())
 			using (Domain subscriber = new Domain("WhenAvailable", host.Port))
 			using (Domain publisher = new Domain("WhenAvailable", host.Port))
 			{
-				// A non-InternalOnly ClientAdapter (so every EventConnector) cannot be built on Mono: its
-				// constructor calls RecoverPreviousSessionData, which uses MessageQueue(string, bool, bool,
-				// QueueAccessMode), missing from Mono's System.Messaging (MissingMethodException). The clients
-				// do here what the adapters do with their configured providers: the subscriber's provider
-				// subscribes at the hosted server with a remoted callback, the publisher's forwards to the
-				// server, which calls back into the subscriber's process, whose provider writes to the callback
-				// queue. From there Mono never raises the queue's ReceiveCompleted, so no adapter would hear it.
-				subscriber.Client.Listen("Act1");
-				publisher.Client.Publish("Act1", new object[] { 7L, "seven" });
-				ActivityMessage received = subscriber.Client.Receive();
-				Assert.Equal("Act1", received.ActivityName);
-				Assert.Equal(new object[] { 7L, "seven" }, received.Data);
+				subscriber.Client.Subscribe(Events.Started, Events.Finished);
+				publisher.Client.Publish(Events.Started, 1L, "one");
+				publisher.Client.Publish(Events.Progress, 2L, "two");
+				publisher.Client.Publish(Events.Finished, 3L, "three");
+				Assert.Equal(new[] { "Finished 3 three", "Started 1 one" }, subscriber.Client.Heard(2));
 			}
 		}
 
 		[Fact]
-		public void HealthOfTheHostedBrokerAndOfTheAdapter()
+		public void AdapterGoesOnlineAndReportsItsProvidersHealth()
 		{
 			using (Host host = new Host())
+			using (Domain client = new Domain("WhenAvailable", host.Port))
 			{
-				using (Domain client = new Domain("WhenAvailable", host.Port))
-				{
-					client.Client.Listen("Health1", "Health2");
-					long[] provider = client.Client.Health(false, "Health1");
-					long[] broker = client.Client.Health(true, "Health1");
-					Assert.True(provider[0] != 0 && provider[1] > 0 && broker[0] != 0 && broker[1] > 0);
-					// the provider lists one callback queue for Health1; the server holds its one remoted callback
-					Assert.Equal(1, provider[2]);
-					Assert.Equal(1, broker[2]);
-				}
-				using (Domain local = new Domain("InternalOnly", host.Port))
-				{
-					long[] adapter = local.Client.AdapterHealth("Health1");
-					Assert.True(adapter[0] != -1 && adapter[1] > 0);
-					Assert.Equal(2, adapter[2]);
-				}
+				long[] online = client.Client.Online("Health1");
+				Assert.Equal(1, online[0]);
+				Assert.True(online[1] > 0 && online[2] > 0);
+				// the adapter's callback queue, listed for Health1 at its provider
+				Assert.Equal(1, online[3]);
 			}
+		}
+
+		[Fact]
+		public void RecoverableSessionMovesThePreviousSessionsMessagesIntoItsQueue()
+		{
+			string previous = @".\Private$\ClientAdapter_InBound_Publication_" + Guid.NewGuid();
+			using (MessageQueue queue = MessageQueue.Create(previous))
+			{
+				queue.Send(new ActivityMessage("Started", new object[] { 1L }));
+				queue.Send(new ActivityMessage("Finished", new object[] { 2L }));
+			}
+			using (Domain client = new Domain("WhenAvailable", 1, true))
+			{
+				Assert.Equal(2, client.Client.Recover(previous));
+			}
+			using (MessageQueue queue = new MessageQueue(previous))
+				Assert.False(queue.GetMessageEnumerator2().MoveNext());
+			MessageQueue.Delete(previous);
 		}
 
 		[Fact]
