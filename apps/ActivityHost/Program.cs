@@ -22,6 +22,9 @@ namespace ActivityHost
 			stop.WaitOne();
 			host.OnStop();
 			Console.WriteLine("Stopped");
+			// Mono's shutdown after Main now and then waits forever on a thread that the RabbitMQ client behind the
+			// served broker's queues has left (seen in about one run of a hundred), so the process ends here.
+			Stdlib._Exit(0);
 		}
 	}
 }

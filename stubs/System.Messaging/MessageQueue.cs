@@ -40,10 +40,11 @@ namespace System.Messaging
 		static MessageQueue()
 		{
 			AppDomain.CurrentDomain.DomainUnload += EndBroker;
-			AppDomain.CurrentDomain.ProcessExit += EndBroker;
+			AppDomain.CurrentDomain.ProcessExit += delegate { _Ended = true; };
 		}
 
-		/// <summary>Closes the connection while the AppDomain or process ends, before its threads are stopped; none is opened after.</summary>
+		/// <summary>Closes the connection while the AppDomain is unloaded, before its threads are stopped; none is opened after,
+		/// nor once the process ends (its connection drops with it).</summary>
 		static void EndBroker(object sender, EventArgs e)
 		{
 			lock (BrokerLock)
