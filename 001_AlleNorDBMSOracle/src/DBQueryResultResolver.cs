@@ -324,7 +324,7 @@ namespace AlleNor.DBMS.Oracle
 		{
 			string dbType = null;
 
-			dbType = (string)row ["DataTypeName"];
+			dbType = row ["DataTypeName"] as string;
 			if (String.IsNullOrEmpty (dbType)) {
 				dbType = (string)row ["ProviderSpecificDataType"];
 				if (!String.IsNullOrEmpty (dbType)) {
