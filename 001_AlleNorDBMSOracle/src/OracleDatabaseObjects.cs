@@ -238,7 +238,7 @@ namespace AlleNor.DBMS.Oracle
         }
         /// <summary>
         /// This form opens no connection and leaves _DB null. Only the virtual-view members can be
-        /// used here; tables, views, procedures, server names and End need the connection
+        /// used here; tables, views, procedures and server names need the connection
         /// constructor.
         /// </summary>
         public DatabaseObjectsProvider(NamedGroup<DataView<DataColumn>> virtualViews)
@@ -387,7 +387,7 @@ namespace AlleNor.DBMS.Oracle
         /// </summary>
         public void End()
         {
-            if (conn.State == System.Data.ConnectionState.Open)
+            if (conn != null && conn.State == System.Data.ConnectionState.Open)
             {
                 conn.Close();
             }
