@@ -22,7 +22,7 @@ namespace AlleNor.XMove.ActivityService
         private object _PublishSyncLock;
         /// <summary>
         /// GetDelegates and Count use this lock, InvokeDelegates uses _PublishSyncLock, and Add and
-        /// Remove take neither.
+        /// Remove take both.
         /// </summary>
         private object _GetDelegatesSyncLock;
         #endregion
@@ -65,11 +65,15 @@ namespace AlleNor.XMove.ActivityService
         {
             if (ActivityName == null || ActivityName == String.Empty) { throw new ArgumentException("ActivityName"); }
             if (aod == null) { throw new ArgumentException("aod"); }
-            if (ContainsKey(ActivityName))
+            lock (_PublishSyncLock)
+            lock (_GetDelegatesSyncLock)
             {
-                this[ActivityName].AOD -= aod;
-                if (this.Count(ActivityName) == 0) //Remove key from dict for freeing mem
-                    base.Remove(ActivityName);
+                if (ContainsKey(ActivityName))
+                {
+                    this[ActivityName].AOD -= aod;
+                    if (this.Count(ActivityName) == 0) //Remove key from dict for freeing mem
+                        base.Remove(ActivityName);
+                }
             }
         }
         /// <summary>
@@ -80,10 +84,14 @@ namespace AlleNor.XMove.ActivityService
         {
             if (ActivityName == null || ActivityName == String.Empty) { throw new ArgumentException("ActivityName"); }
             if (aod == null) { throw new ArgumentException("aod"); }
-            if (!ContainsKey(ActivityName))
-                base.Add(ActivityName, new Invocator(ActivityName, aod));
-            else
-                this[ActivityName].AOD += aod;
+            lock (_PublishSyncLock)
+            lock (_GetDelegatesSyncLock)
+            {
+                if (!ContainsKey(ActivityName))
+                    base.Add(ActivityName, new Invocator(ActivityName, aod));
+                else
+                    this[ActivityName].AOD += aod;
+            }
         }
         public void InvokeDelegates(string ActivityName, object[] data)
         {
