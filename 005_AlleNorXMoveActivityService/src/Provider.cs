@@ -242,7 +242,12 @@ using AlleNor.Serialization;
 			{
 				if(_ActivitiesQueues.Contains(activityMessage.ActivityName))
 				{
-					queues = (StringCollection)_ActivitiesQueues[activityMessage.ActivityName];
+					// Take a copy while locked so concurrent subscriptions don't disturb the send loop.
+					queues = new StringCollection();
+					foreach(string id in (StringCollection)_ActivitiesQueues[activityMessage.ActivityName])
+					{
+						queues.Add(id);
+					}
 				}
 			}
 			if(queues != null)
