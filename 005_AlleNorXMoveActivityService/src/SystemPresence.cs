@@ -67,10 +67,11 @@ namespace AlleNor.XMove.ActivityService
 
 		private void OnIsOnline(object state)
 		{
-			if(_Online!=null)
+			EventHandler online = _Online;
+			if(online!=null)
 			{
 				//so that we can take out unresponsive delegates
-				Delegate[] sink = _Online.GetInvocationList();
+				Delegate[] sink = online.GetInvocationList();
 
 				foreach(Delegate del in sink)
 				{
