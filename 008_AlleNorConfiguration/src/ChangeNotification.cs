@@ -116,17 +116,21 @@ namespace AlleNor.Configuration
 		{
 			// Events added during this sleep go out in the same notification.
 			Thread.Sleep(_NotificationDelay);
+			// The next file event after this starts a new timer.
+			IsTriggered = false;
 			if (_events.Count > 0)
 			{
-				object[] temp = new object[_events.Count];
-				_events.CopyTo(temp);
-				_events.Clear();
+				object[] temp;
+				lock (_events.SyncRoot)
+				{
+					temp = new object[_events.Count];
+					_events.CopyTo(temp);
+					_events.Clear();
+				}
 				// The sender is an object[] of handler names in arrival order. For example, two
 				// changes and a rename give three strings.
 				if (ResourceChanged != null) ResourceChanged(temp, new EventArgs());
 			}
-			// The next file event after this starts a new timer.
-			IsTriggered = false;
 		}
 		#region Event Handlers
 		void FSW_Changed(object sender, FileSystemEventArgs e)
