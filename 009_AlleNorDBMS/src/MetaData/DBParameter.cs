@@ -111,9 +111,11 @@ namespace AlleNor.DBMS.MetaData
                    param.Precision, param.Scale, param.ParameterPrefix, param.IsVersionMarker)
         {
             // These members are not constructor arguments and would otherwise be lost from the
-            // clone. TargetFieldName, RangeRole and UseGenericDataTypeForCodeDefinition are not
-            // copied.
+            // clone.
             this.InstanceClassification = param.InstanceClassification;
+            this.TargetFieldName = param.TargetFieldName;
+            this.RangeRole = param.RangeRole;
+            this.UseGenericDataTypeForCodeDefinition = param.UseGenericDataTypeForCodeDefinition;
             this.IsValueCopy = param.IsValueCopy;
             this.IsDbRef = param.IsDbRef;
             this.InsteadOfInsert = param.InsteadOfInsert;
