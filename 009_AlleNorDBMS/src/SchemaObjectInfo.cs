@@ -46,8 +46,8 @@ namespace AlleNor.DBMS
 
 
 		/// <summary>
-		/// Explicit IAttribute name maps to and from the ObjectName text; an unparsable string
-		/// throws instead of leaving the old name.
+		/// Explicit IAttribute name maps to and from the ObjectName text through Name, so once ToString
+		/// has run it throws as Name does; an unparsable string throws instead of leaving the old name.
 		/// </summary>
 		[XmlIgnore]
 		string Modelling.IAttribute.Name
@@ -64,7 +64,7 @@ namespace AlleNor.DBMS
 				ObjectName name;
 				if( ObjectName.TryParse( value, out name ) )
 				{
-					this._Name = name;
+					this.Name = name;
 					return;
 				}
 
@@ -257,19 +257,19 @@ namespace AlleNor.DBMS
 
 		public int GetHashCode( IObjectInfo obj )
 		{
-			return obj.ToString().GetHashCode();
+			return StringComparer.OrdinalIgnoreCase.GetHashCode( obj.ToString() );
 		}
 
 		#endregion
 
 
 		/// <summary>
-		/// Hash comes from the cached ToString text, so it stays stable once computed; it is
-		/// case-sensitive while Equals is not.
+		/// Hash comes from the cached ToString text, so it stays stable once computed; like
+		/// Equals, it ignores case.
 		/// </summary>
 		public override int GetHashCode()
 		{
-			return this.ToString().GetHashCode();
+			return StringComparer.OrdinalIgnoreCase.GetHashCode( this.ToString() );
 		}
 
 
