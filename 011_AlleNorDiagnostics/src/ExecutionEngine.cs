@@ -363,6 +363,7 @@ namespace AlleNor.Diagnostics
 		protected virtual byte[] PostInternalExecute(Stopwatch sw, int CompletedCount, Modes mode, StreamWriter streamWriter)
 		{
 			IncrementActivityCounters(sw, CompletedCount);
+			streamWriter.Flush();
 			byte[] content = new byte[streamWriter.BaseStream.Length];
 			streamWriter.BaseStream.Seek(0L, SeekOrigin.Begin);
 			streamWriter.BaseStream.Read(content, 0, (int)streamWriter.BaseStream.Length);
