@@ -14,6 +14,9 @@ namespace AlleNor.Diagnostics
 
 		private List<ExecutionEngine.Modes> _ExecutionModes;
 
+		[NonSerialized]
+		private int _DefaultModeCount;
+
 		private string _FullTypeName;
 
 		private int _Count;
@@ -62,18 +65,26 @@ namespace AlleNor.Diagnostics
 		public List<ExecutionEngine.Modes> ExecutionModes
 		{
 			// An empty or missing mode list becomes Count entries of Execute. With Count at 0 the
-			// result is empty and the engine rejects it.
+			// result is empty and the engine rejects it. Modes appended to that default list (the
+			// serializer fills the list the getter returned) replace the defaults.
 			get
 			{
 				if (_ExecutionModes == null || _ExecutionModes.Count == 0)
 				{
 					_ExecutionModes = GetDefaultModeCollection();
+					_DefaultModeCount = _ExecutionModes.Count;
+				}
+				else if (_DefaultModeCount > 0 && _ExecutionModes.Count > _DefaultModeCount)
+				{
+					_ExecutionModes.RemoveRange(0, _DefaultModeCount);
+					_DefaultModeCount = 0;
 				}
 				return _ExecutionModes;
 			}
 			set
 			{
 				_ExecutionModes = value;
+				_DefaultModeCount = 0;
 			}
 		}
 
