@@ -318,7 +318,7 @@ namespace AlleNor.Diagnostics
 				List<string> ValidChoicesLocal = new List<string>(_ValidChoices.Count);
 				foreach (string choice in _ValidChoices)
 				{
-					ValidChoicesLocal.Add(choice.Trim().ToUpper());
+					ValidChoicesLocal.Add(choice.Trim().ToUpper(CultureInfo.InvariantCulture));
 				}
 				_ValidChoices = ValidChoicesLocal;
 			}
