@@ -197,7 +197,7 @@ namespace AlleNor.Modelling
             string exceptionName, bool rethrowException )
         {
             // A null or empty name falls back to "exception". This name is also used by the
-            // rethrow line.
+            // rethrow line when useException is set; otherwise a bare "throw;" is written.
             exceptionName = String.IsNullOrEmpty( exceptionName ) ? 
                 "exception" : exceptionName;
             string exceptionDefinition = String.Format( "(Exception {0})",
@@ -238,8 +238,8 @@ namespace AlleNor.Modelling
             if ( rethrowException )
             {
                 //throw exception;
-                methodBody.AppendFormat( "{0}{1}throw {2};",
-                    initialSpacing, SPACING_TAB, exceptionName ).AppendLine();
+                methodBody.AppendFormat( "{0}{1}throw{2};",
+                    initialSpacing, SPACING_TAB, useException ? " " + exceptionName : "" ).AppendLine();
             }
 
             //close catch braces.
@@ -537,7 +537,7 @@ namespace AlleNor.Modelling
                 }
                 else
                 {
-                    lastIndexOfPeriod = itemDefinition.LastIndexOf( '.' );
+                    lastIndexOfPeriod = -1;
                 }
             }
             else
@@ -586,10 +586,17 @@ namespace AlleNor.Modelling
                 GenericListParser parsedType = new GenericListParser( typeDefinition );
                 string itemTypeWithNamespace = parsedType.ItemTypeName;
 
-                //+1 removes the "."
-                returnTypeDefinition = parsedType.ReconstructionWithNewItemType(
-                    itemTypeWithNamespace.Substring( rootNamespace.Length
-                    + 1 ) );
+                if ( itemTypeWithNamespace.StartsWith( rootNamespace + ".", StringComparison.Ordinal ) )
+                {
+                    //+1 removes the "."
+                    returnTypeDefinition = parsedType.ReconstructionWithNewItemType(
+                        itemTypeWithNamespace.Substring( rootNamespace.Length
+                        + 1 ) );
+                }
+                else
+                {
+                    returnTypeDefinition = typeDefinition;
+                }
             }
             else
             {
@@ -738,9 +745,12 @@ namespace AlleNor.Modelling
 
                     if ( containsList )
                     {
-                        // Every angle bracket is removed, not only the outer pair, and the result
+                        // Only the outer pair of angle brackets is removed, and the result
                         // is trimmed.
-                        zReturnValue = sb.Replace( "<", "" ).Replace( ">", "" ).ToString().Trim();
+                        string itemText = sb.ToString().Trim();
+                        zReturnValue = itemText.StartsWith( "<" )
+                            ? itemText.Substring( 1, itemText.Length - 2 ).Trim()
+                            : sb.Replace( "<", "" ).Replace( ">", "" ).ToString().Trim();
                     }
                 }
 
