@@ -93,12 +93,16 @@ namespace AlleNor.Modelling
                 {
                     output.Append('[').Append(this._Database).Append("].");
                 }
+                else if (this._HasServer && (this._HasSchema || this._HasSchemaObject || this._HasSchemaObjectChild))
+                {
+                    output.Append('.');
+                }
 
                 if (this._HasSchema)
                 {
                     output.Append('[').Append(this._Schema).Append("].");
                 }
-                else if (this._HasDatabase)
+                else if (this._HasDatabase || (this._HasServer && (this._HasSchemaObject || this._HasSchemaObjectChild)))
                 {
                     output.Append('.');
                 }
