@@ -298,9 +298,9 @@ namespace AlleNor.Modelling.Generators
                 }
 
                 #region Page Generation
-                // These lists are created once per entity and shared across all of its
-                // PrimaryModel classes. The duplicate check on RootQueryId therefore spans the
-                // whole entity.
+                // These lists are created once per entity. msList is cleared for each PrimaryModel
+                // class, while idList is shared across all of them. The duplicate check on
+                // RootQueryId therefore spans the whole entity.
                 List<MethodSignature> msList = new List<MethodSignature>();
                 List<string> idList = new List<string>();
 
@@ -310,6 +310,7 @@ namespace AlleNor.Modelling.Generators
                     {
                         continue;
                     }
+                    msList.Clear();
 
                     foreach (MethodSignature ms in rc.MethodSignatures)
                     {
