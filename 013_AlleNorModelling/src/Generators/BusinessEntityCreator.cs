@@ -451,19 +451,11 @@ namespace AlleNor.Modelling.Generators
             #region GetCustomQueries
 
             // A query descriptor named "CustomQueryNaming" can rename the generated custom method.
-            // When the descriptor gives a description, it takes priority over the output value as
-            // the name, because that assignment comes second.
+            // When the descriptor gives a description, it is used as the method's description.
             foreach (MethodSignature iMs in this._DataProviderCustomQueryMethod)
             {
                 ClassMainLine.AppendLine();
-                MethodSignature bizMethod = null;
-                StringBuilder businessMethodStatement = this.GetDataProviderCall(ref bizMethod, iMs, 
-                    KEYWORD_PUBLIC, true, false, MethodSignature.ParameterInputTypes.Parameter);
-
-                if (_DataProviderPagedCustomQueryMethod.Count == 0)
-                {
-                    bizMethod.UsageType = Flags.Set(bizMethod.UsageType, ModelUsageTypes.ServicePublication);
-                }
+                MethodSignature bizMethod = this.GetBusinessMethodSignatureFromDataProviderSignature(iMs, null);
 
                 //This handles method renaming
 
@@ -491,9 +483,17 @@ namespace AlleNor.Modelling.Generators
 
                         if (targetDescription!=null)
                         {
-                            bizMethod.Name = targetDescription;
+                            bizMethod.Description = targetDescription;
                         }
                     }
+                }
+
+                StringBuilder businessMethodStatement = this.GetDataProviderCall(ref bizMethod, iMs, 
+                    KEYWORD_PUBLIC, true, false, MethodSignature.ParameterInputTypes.Parameter);
+
+                if (_DataProviderPagedCustomQueryMethod.Count == 0)
+                {
+                    bizMethod.UsageType = Flags.Set(bizMethod.UsageType, ModelUsageTypes.ServicePublication);
                 }
 
                 if (bizMethod != null)
@@ -629,7 +629,7 @@ namespace AlleNor.Modelling.Generators
             {
                 foreach (MethodSignature mSign in _OutputClass.MethodSignatures)
                 {
-                    Flags.Set(mSign.UsageType, ModelUsageTypes.UIPublication);
+                    mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.UIPublication);
                 }    
             }
             
