@@ -816,9 +816,9 @@ namespace AlleNor.Modelling.Generators
 			bool sourceWhereExists = ((sourceWhereText != null) && (sourceWhereText.Length > 0));
 			if (whereExists && (sourceWhereExists != false))
 			{
-				// This appends to the builder stored for the source table, so every time this runs
-				// the stored constraint text gets longer.
-				whereText = sourceWhereText.Append(' ').Append(" AND ").Append(' ').Append(whereText);
+				// A copy of the builder stored for the source table is used, so the stored
+				// constraint text stays as it was.
+				whereText = new StringBuilder(sourceWhereText.ToString()).Append(' ').Append(" AND ").Append(' ').Append(whereText);
 			}
 			else if (sourceWhereExists)
 			{
@@ -1188,19 +1188,16 @@ namespace AlleNor.Modelling.Generators
 										pagingSQL, queryName2, metaTable, DataCentricOperationTypes.CustomSearchQueryPaged,
 										combiParams, queryName2, VirtualLocation, CommandExecutionTypes.ExecuteReader, search.Name);
 									tsp.UseCursor = OperationsThatRequireRefCursor.Contains(tsp.QueryType);
-									// Unlike the other paged statements, no additional parameters
-									// are added here, so a cursor-based paged search gets no
-									// cursor output parameter.
+									this.AddAdditionalParameters(tsp);
 									tableStatements.Add(tsp);
 
 									if (!this.DbmsSupportsMultipleStatementsPerCall)
 									{
 										StringBuilder pagingQueryName = CreateCountQueryName(queryName2.ToString());
-										// The count query is built with no where clause, so it
-										// counts every row in the table rather than only the rows
-										// that match the search.
+										// The count query uses the search where clause, so it
+										// counts only the rows that match the search.
 										TableStatement paginCountTS = new TableStatement(
-												CreateCountQuery(metaTable, null), pagingQueryName, metaTable,
+												CreateCountQuery(metaTable, whereClause.ToString()), pagingQueryName, metaTable,
 												DataCentricOperationTypes.EntityCount, DataPaging.ExcludeRowNumberParameters(combiParams),
 												pagingQueryName, VirtualLocation, CommandExecutionTypes.ExecuteScalar, null, tsp.RootQueryId);
 										paginCountTS.UseCursor = OperationsThatRequireRefCursor.Contains(paginCountTS.QueryType);
