@@ -1229,7 +1229,7 @@ namespace AlleNor.Modelling.Generators
 
 		public static StringBuilder GetColumnList(DBMS.DBStatementClassifications statementClassification, TableView tv, out List<KeyValuePair<DataColumn, string>> binaryProjections)
 		{
-			return GetColumnList<DataColumn>(tv.IdentifierQuoteOpen, tv.IdentifierQuoteClose, tv.Columns, tv.Name, null, null, out binaryProjections);
+			return GetColumnList<DataColumn>(statementClassification, tv.IdentifierQuoteOpen, tv.IdentifierQuoteClose, tv.Columns, tv.Name, null, null, out binaryProjections);
 		}
 
 		public static StringBuilder GetTwoPartColumnNameList(TableView tv, Dictionary<string, int> nameOccuranceCount, out List<KeyValuePair<DataColumn, string>> binaryProjections)
