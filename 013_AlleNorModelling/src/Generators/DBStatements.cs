@@ -647,7 +647,7 @@ namespace AlleNor.Modelling.Generators
         }
         /// <summary>
         /// Only the first group whose members match the table by schema and name, ignoring case, is
-        /// used. A table in no group leaves matchedGroup null and the Name access throws.
+        /// used. A table in no group leaves matchedGroup null and gets no group name.
         /// </summary>
         private void AssignGroupName(Table t, Entity entity)
         {
@@ -683,8 +683,11 @@ namespace AlleNor.Modelling.Generators
                             break;
                         }
                     }
-                    entity.GroupName = matchedGroup.Name;
-                    _EntityGroups.CreateGroup(matchedGroup.Name).Items.Add(entity);
+                    if (matchedGroup != null)
+                    {
+                        entity.GroupName = matchedGroup.Name;
+                        _EntityGroups.CreateGroup(matchedGroup.Name).Items.Add(entity);
+                    }
                 }
             }
         }
