@@ -367,14 +367,18 @@ namespace AlleNor.Modelling.Generators
                             mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.Select);
                             break;
                         case DataCentricOperationTypes.PrimaryKeysBinaryColumn:    //ColumnSelect
-                            // A binary column query with no input parameters leaves rt null, and
-                            // the Description check below would then throw.
+                            // A binary column query with no input parameters is skipped, so no
+                            // method is generated for it.
                             if (sp.InputParameters.Count > 0)
                             {
                                 rt = new ReturnType(MetaType.GetByteArray());
                                 methodName = this.DeriveQueryMethodName(_ConstantsProvider[ConstantsProvider.GET_ENTITY_METHODNAME_TEXT_PREFIX], e, sp, msm, sp.QueryType, sp.FunctionName, "{0}" + CLRNamingManager.GetIdentifierAsProperty(sp.CellAliasName));
                                 mSign.Name = methodName.ToString();
                                 mSign.UsageType = Flags.Set(mSign.UsageType, ModelUsageTypes.BinaryColumn);
+                            }
+                            else
+                            {
+                                mSign = null;
                             }
                             break;
                         case DataCentricOperationTypes.PrimaryKeys:    //Individual Load
@@ -1646,7 +1650,7 @@ namespace AlleNor.Modelling.Generators
             {
                 // The reader's outer XML fragments are concatenated. When nothing is read,
                 // "xmlString" keeps its default initialization.
-                target.Append(indent).AppendLine("xr.MoveToContent();")
+                target.Append(indent).AppendLine("if (xr != null) xr.MoveToContent();")
                     .Append(indent).AppendLine("StringBuilder tmpTextBuilder = new StringBuilder(100);")
                     .AppendLine();
                 CodeCreator.StartWHILE(indent, " (xr != null) && (! xr.EOF) ", target);
