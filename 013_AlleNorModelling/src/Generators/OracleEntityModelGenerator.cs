@@ -893,11 +893,13 @@ namespace AlleNor.Modelling.Generators
 
                         if (returnTypes != null && returnTypes.Count > 0)
                         {
-                            // The first result type supplies the primary return name and the
-                            // caching flag. All result types are still listed, after renaming, in
-                            // ReturnedEntityNames.
-                            metaSp = new StoredProcedure(udSpName.ToString(), null, statementType, null, returnTypes[0].TwoPartName.ToString(), returnTypes[0].EnableCaching, spSchemaInfo.ExecutionType);
-                            metaSp.ReturnedEntityNames = ProcessResultSetNames(returnTypes);
+                            // The first result type, after renaming, supplies the primary return
+                            // name; the caching flag comes from the first result type. All result
+                            // types are listed, after renaming, in ReturnedEntityNames.
+                            List<ObjectName> resultSetNames = ProcessResultSetNames(returnTypes);
+                            TableView primaryReturnType = FindTableView(metaTables, resultSetNames[0].Schema, resultSetNames[0].SchemaObject) ?? returnTypes[0];
+                            metaSp = new StoredProcedure(udSpName.ToString(), null, statementType, null, primaryReturnType.TwoPartName.ToString(), returnTypes[0].EnableCaching, spSchemaInfo.ExecutionType);
+                            metaSp.ReturnedEntityNames = resultSetNames;
                         }
                         else
                         {
@@ -1414,11 +1416,11 @@ namespace AlleNor.Modelling.Generators
             }
 
             //This we do outside the loop, cos the semantic here is not that no props can update, but that at least a field would've been left out.
-            if (canUpdate)
+            if (!canUpdate)
             {
                 metaTable.UpdateDisabled = canUpdate;
             }
-            if (canInsert)
+            if (!canInsert)
             {
                 metaTable.InsertDisabled = canInsert;
             }
