@@ -109,10 +109,10 @@ namespace AlleNor.Modelling.Generators
             {
                 foreach (ClassField crossField in expCtx.CrossInterceptFields) //create cross-intercept-field copies, if any
                 {
-                    // Stops at the first cross field that is already an intercept parameter, so no
-                    // cross field after it is declared.
+                    // Skips any cross field that is already an intercept parameter; the rest are
+                    // still declared.
                     if (appendedInterceptParams && interceptParams.Contains(crossField))
-                        break;
+                        continue;
 
                     string crossFieldParam = expCtx.ProccessParameterDefinition(crossField.GetFullTypeDefinitionName(false));
                     this._PreStatment.AppendFormat("{0}{1} {2} = {3};", methodIndent, crossFieldParam, crossField.NameAsParam, AlleNor.Modelling.MetaType.GetDefaultAsString(crossField.TypeName, crossField.IsNullable, crossField.IsValueType == true)).AppendLine();
