@@ -839,10 +839,12 @@ namespace AlleNor.Modelling.Generators
 
                             bool isCachable = IsSPCachable(returnedViews);
 
-                            // The first result set supplies the return table name. The full list,
-                            // with virtualized tables renamed, goes into ReturnedEntityNames.
-                            mSP = new StoredProcedure(tbl1.ToString(), null, type, null, firstView.TwoPartName.ToString(), isCachable, objSP.ExecutionType);
-                            mSP.ReturnedEntityNames = ProcessResultSetNames(returnedViews);
+                            // The first result set, with virtualized tables renamed, supplies the return
+                            // table name. The full list, renamed alike, goes into ReturnedEntityNames.
+                            List<ObjectName> resultSetNames = ProcessResultSetNames(returnedViews);
+                            TableView primaryView = FindTableView(metaTables, resultSetNames[0].Schema, resultSetNames[0].SchemaObject) ?? firstView;
+                            mSP = new StoredProcedure(tbl1.ToString(), null, type, null, primaryView.TwoPartName.ToString(), isCachable, objSP.ExecutionType);
+                            mSP.ReturnedEntityNames = resultSetNames;
                         }
                         else
                         {
@@ -990,8 +992,10 @@ namespace AlleNor.Modelling.Generators
 
                             bool isCachable = IsSPCachable(returnedViews);
 
-                            mSP = new StoredProcedure(tbl1.ToString(), null, type, null, firstView.TwoPartName.ToString(), isCachable, objSP.ExecutionType);
-                            mSP.ReturnedEntityNames = ProcessResultSetNames(returnedViews);
+                            List<ObjectName> resultSetNames = ProcessResultSetNames(returnedViews);
+                            TableView primaryView = FindTableView(metaTables, resultSetNames[0].Schema, resultSetNames[0].SchemaObject) ?? firstView;
+                            mSP = new StoredProcedure(tbl1.ToString(), null, type, null, primaryView.TwoPartName.ToString(), isCachable, objSP.ExecutionType);
+                            mSP.ReturnedEntityNames = resultSetNames;
                         }
                         else
                         {
@@ -1083,6 +1087,7 @@ namespace AlleNor.Modelling.Generators
             string str1 = containingEntity == null ? null : containingEntity.Name;
             // The id has the form "SP.<container entity name>.<procedure name>". A null container
             // leaves an empty middle part, as in "SP..name".
+            textBuilder.Length = 0;
             return textBuilder.Append("SP").Append('.').Append(str1).Append('.').Append(metaSp.Name).ToString();
         }
 
@@ -1475,12 +1480,12 @@ namespace AlleNor.Modelling.Generators
                 }
             }
 
-            if (updateDis)
+            if (!updateDis)
             {
                 metaTable.UpdateDisabled = updateDis;
             }
 
-            if (insretDis)
+            if (!insretDis)
             {
                 metaTable.InsertDisabled = insretDis;
             }
