@@ -398,7 +398,7 @@ namespace AlleNor.Modelling.Generators
 			{
 				case SimpleSearchabilityTypes.FullTextSearchDoesNotContain:
 					{
-						result.Append(SQLSearchWHEREClauses.CONTAINS);
+						result.Append("NOT ").Append(SQLSearchWHEREClauses.CONTAINS);
 						break;
 					}
 				case SimpleSearchabilityTypes.IndexableFreeTextSearch:
@@ -479,17 +479,17 @@ namespace AlleNor.Modelling.Generators
 		void CreateRangeParameters(DataColumn column, DBParameter param, out DBParameter param2)
 		{
 			param.TargetFieldName = param.Alias;
-			// The prefix is swapped for a literal "@Start", so the range start parameter keeps its
+			// The prefix is swapped for the prefix plus "Start", so the range start parameter keeps its
 			// column alias, and TargetFieldName keeps the original alias so both ends still map to
 			// the same field.
-			param.ParameterName = param.ParameterName.Replace(ParameterPrefix, "@Start");
+			param.ParameterName = param.ParameterName.Replace(ParameterPrefix, ParameterPrefix + "Start");
 			param.Alias = "Start" + param.Alias;
 			param.RangeRole = RangeRoles.Start;
 			// The end parameter is built fresh from the column rather than copied from the start
 			// one, which has already been renamed.
 			param2 = new DBParameter(column, this.ParameterPrefix);
 			param2.TargetFieldName = param2.Alias;
-			param2.ParameterName = param2.ParameterName.Replace(ParameterPrefix, "@End");
+			param2.ParameterName = param2.ParameterName.Replace(ParameterPrefix, ParameterPrefix + "End");
 			param2.Alias = "End" + param2.Alias;
 			param2.RangeRole = RangeRoles.End;
 		}
