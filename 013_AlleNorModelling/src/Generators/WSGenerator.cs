@@ -2338,9 +2338,10 @@ namespace AlleNor.Modelling.Generators
                         cf.Name = string.Format("Item{0}", i + 1);
                     }
 
-                    // Example: a business method "Save" gives a class named "SaveRequestData", and
-                    // later the file "SaveRequestData.cs".
-                    dataTransferClassName = new StringBuilder().AppendFormat("{0}RequestData", bizMethod.Name);
+                    // Example: the request class "SaveRequest" gives a class named "SaveRequestData",
+                    // and later the file "SaveRequestData.cs"; a second "Save" operation has the
+                    // request class "Save1Request" and so "Save1RequestData".
+                    dataTransferClassName = new StringBuilder().AppendFormat("{0}Data", requestClass.Name);
                     dataTransferClassText = BaseClassCreator.GetClassFromFieldsList(fieldsCloned, dataTransferClassName.ToString(), null, siClass, this, true, true, out dataTransferClass);
                     
                     returnType = new ReturnType(dataTransferClass.Name, dataTransferClass.Namespace, false );
