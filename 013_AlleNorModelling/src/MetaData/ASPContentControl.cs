@@ -118,8 +118,8 @@ namespace AlleNor.Modelling.MetaData
                     string nullCheckStatement_DefaultAssignment = GetDefaultAssignmentStatementsForNullableTypeInputs(bizClass).ToString();
 
                     // Only the nullable case statements decide whether a server script block is
-                    // created; upload retrieval and default-assignment text alone do not create
-                    // one.
+                    // created here; when code is kept in the ascx, a block for the remaining upload
+                    // and export text is created further down.
                     hasScriptTags = (!string.IsNullOrEmpty(nullCheckStatement_case));
                     if (hasScriptTags)
                     {
@@ -145,6 +145,14 @@ namespace AlleNor.Modelling.MetaData
                     scriptFragment.AppendLine().AppendLine(
                         MarkupResources.MethodTemplate_ExportDataBasedOnResultSetInfo.Replace(
                             TEXT_PLACEHOLDER_ENTITYFULLNAME, bizClass.GetFullName()));
+                }
+
+                if (_KeepCodeInAscx && scrCodeBehind == null && scriptFragment.Length > 0)
+                {
+                    scrCodeBehind = new ASPScript(null);
+                    scrCodeBehind.type = "text/C#";
+                    scrCodeBehind.runat = "server";
+                    markUpPlaceHolder.Children.Add(scrCodeBehind);
                 }
                 
                 string ns = ASPUserControlBridge.GetUINamespace();
@@ -454,7 +462,7 @@ PrimaryModelUpdateMethodNotDefined, PrimaryModelDeleteMethodNotDefined, PrimaryM
             {
                 // Dropping the leading newline as well makes the result an empty string when no
                 // property qualifies; the constructor treats an empty string as "no nullable
-                // inputs" and then creates no server script block.
+                // inputs" and then adds no nullability checks.
                 statements.Length = 0;
             }
 
