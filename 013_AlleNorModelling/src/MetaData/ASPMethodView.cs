@@ -445,6 +445,7 @@ public class ASPMethodView : MarkUpPlaceHolder {
         } else {
     		string resultName = (String.IsNullOrEmpty(rt.Name))? "Result":rt.Name;
           grd = new ASPGridView(ASPGridView.DeriveID("grid"), resultName, "The operation yielded no results.");
+          outputGridCaptions.Add(String.Format("Result 1, {0} list", resultName));
         }
 
         grdList.Add(grd);
