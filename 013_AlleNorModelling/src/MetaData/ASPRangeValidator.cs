@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
@@ -189,8 +190,8 @@ namespace AlleNor.Modelling.MetaData
             switch (cf.TypeName)
             {
                 case "DateTime":
-                    min = DateTime.MinValue.ToString();
-                    max = DateTime.MaxValue.ToString();
+                    min = DateTime.MinValue.ToString("yyyy'/'MM'/'dd", CultureInfo.InvariantCulture);
+                    max = DateTime.MaxValue.ToString("yyyy'/'MM'/'dd", CultureInfo.InvariantCulture);
                     break;
 
                 // A null bound here stops GetRangeValidator from making a validator for this type.
