@@ -387,9 +387,10 @@ namespace AlleNor.Modelling.MetaData
 					fields.Children.Add(templateField);
 				}
 			}
-			// Raw literal, so the command buttons always appear, even when the data source lacks
-			// the matching method.
-			fields.Children.Add(new TEXTLiteral("<asp:CommandField ShowDeleteButton=\"True\" ShowEditButton=\"True\" ShowInsertButton=\"True\" />"));
+			// Raw literal; each command button appears only when the data source has the
+			// matching method.
+			fields.Children.Add(new TEXTLiteral(string.Format("<asp:CommandField ShowDeleteButton=\"{0}\" ShowEditButton=\"{1}\" ShowInsertButton=\"{2}\" />",
+				hasDeleteMethod ? "True" : "False", hasUpdateMethod ? "True" : "False", hasInsertMethod ? "True" : "False")));
 			//--end of fields creating
 
 			Children.Add(fields);
