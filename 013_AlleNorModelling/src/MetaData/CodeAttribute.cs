@@ -127,7 +127,7 @@ namespace AlleNor.Modelling.MetaData
 				// Also accepts "Serializable()": length is the name plus 2, and the candidate ends
 				// in "()".
 				if (Serializable._AttributeName.Length + 2 == candidateAttribute.Length
-					&& Serializable._AttributeName.StartsWith(candidateAttribute, StringComparison.Ordinal)
+					&& candidateAttribute.StartsWith(Serializable._AttributeName, StringComparison.Ordinal)
 					&& candidateAttribute.EndsWith("()", StringComparison.Ordinal))
 				{
 					isSerializable = true;
