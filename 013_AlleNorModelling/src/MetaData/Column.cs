@@ -262,6 +262,8 @@ namespace AlleNor.Modelling.MetaData
 			this._SimpleSearchability = col.SimpleSearchability;
 			this._TableSchema = col.TableSchema;
 			this._ParentTable = col.ParentTable;
+			this._IsNameField = col._IsNameField;
+			this._IsIDField = col._IsIDField;
 		}
 		#endregion
 
