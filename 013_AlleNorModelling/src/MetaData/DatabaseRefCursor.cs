@@ -104,9 +104,14 @@ namespace AlleNor.Modelling.MetaData
 		/// <param name="cursorName">The cursor to open.</param>
 		internal static StringBuilder FormatSelectStatementForCursor(StringBuilder statement, string cursorName)
 		{
-			// Every "SELECT " in the text is rewritten, including any in subqueries, and only the
-			// upper-case form with a trailing space matches.
-			return statement.Replace("SELECT ", String.Format("OPEN {0} FOR SELECT ", cursorName));
+			// Only the first "SELECT " in the text is rewritten, so subqueries are left alone, and
+			// only the upper-case form with a trailing space matches.
+			int index = statement.ToString().IndexOf("SELECT ", StringComparison.Ordinal);
+			if (index < 0)
+			{
+				return statement;
+			}
+			return statement.Replace("SELECT ", String.Format("OPEN {0} FOR SELECT ", cursorName), index, "SELECT ".Length);
 		}
 	}
 }
