@@ -32,6 +32,13 @@ namespace AlleNor.Modelling.MetaData
         }
 
         /// <summary>
+        /// Creates an empty summary for XML serialization
+        /// </summary>
+        public MetaDataSummary()
+        {
+        }
+
+        /// <summary>
         /// Creates a new summary
         /// </summary>
         /// <param name="name"></param>
