@@ -42,6 +42,12 @@ namespace AlleNor.Modelling.MetaData
 		private static DBMS.MetaData.DBParameter _PageNrDbParameter;
 		private static DBMS.MetaData.DBParameter _TotalCountDbParameter;
 
+		private static string _PageSizeDbPrefix;
+		private static string _StartingRowDbPrefix;
+		private static string _EndingRowDbPrefix;
+		private static string _PageNrDbPrefix;
+		private static string _TotalCountDbPrefix;
+
 		#endregion
 
 		#region StaticProperties
@@ -110,8 +116,8 @@ namespace AlleNor.Modelling.MetaData
 		}
 
 		/// <summary>
-		/// This class-field form builds its cached parameter with a null prefix. If it runs before
-		/// any prefixed call, the shared parameter cached for all later callers has no prefix.
+		/// This class-field form builds its cached parameter with a null prefix, so the class field
+		/// always uses the unprefixed parameter name.
 		/// </summary>
 		public static ClassField GetTotalCountClassParameter()
 		{
@@ -214,14 +220,14 @@ namespace AlleNor.Modelling.MetaData
 		}
 
 		/// <summary>
-		/// Each of these getters caches one shared instance on the first call. The prefix passed on
-		/// that first call is the one baked into the parameter name, and every later prefix is
-		/// ignored. For example, a first call with prefix "@" fixes the name for every caller.
+		/// Each of these getters caches one shared instance together with the prefix it was built
+		/// with. A call with a different prefix rebuilds the instance using that prefix.
 		/// </summary>
 		internal static DBMS.MetaData.DBParameter GetPageSizeDbParam( string ParameterPrefix )
 		{
-			if ( _PageSizeDbParameter == null )
+			if ( _PageSizeDbParameter == null || _PageSizeDbPrefix != ParameterPrefix )
 			{
+				_PageSizeDbPrefix = ParameterPrefix;
 				_PageSizeDbParameter = GetParam( NAME_PAGESIZE_PARAM, 4, TYPE_PAGESIZE_PARAM, ParameterPrefix, false );
 			}
 
@@ -230,8 +236,9 @@ namespace AlleNor.Modelling.MetaData
 
 		internal static DBMS.MetaData.DBParameter GetStartingRowNumberDbParam( string ParameterPrefix )
 		{
-			if ( _StartingRowDbParameter == null )
+			if ( _StartingRowDbParameter == null || _StartingRowDbPrefix != ParameterPrefix )
 			{
+				_StartingRowDbPrefix = ParameterPrefix;
 				_StartingRowDbParameter = GetParam( NAME_STARTINGROWNUMBER_PARAM, 8, TYPE_STARTINGROWNUMBER_PARAM, ParameterPrefix, false );
 			}
 
@@ -240,8 +247,9 @@ namespace AlleNor.Modelling.MetaData
 
 		internal static DBMS.MetaData.DBParameter GetEndingRowNumberDbParam( string ParameterPrefix )
 		{
-			if ( _EndingRowDbParameter == null )
+			if ( _EndingRowDbParameter == null || _EndingRowDbPrefix != ParameterPrefix )
 			{
+				_EndingRowDbPrefix = ParameterPrefix;
 				_EndingRowDbParameter = GetParam( NAME_ENDINGROWNUMBER_PARAM, 8, TYPE_ENDINGROWNUMBER_PARAM, ParameterPrefix, false );
 			}
 
@@ -250,8 +258,9 @@ namespace AlleNor.Modelling.MetaData
 
 		internal static DBMS.MetaData.DBParameter GetPageNrDbParam( string ParameterPrefix )
 		{
-			if ( _PageNrDbParameter == null )
+			if ( _PageNrDbParameter == null || _PageNrDbPrefix != ParameterPrefix )
 			{
+				_PageNrDbPrefix = ParameterPrefix;
 				_PageNrDbParameter = GetParam( NAME_PAGENR_PARAM, 4, TYPE_PAGENR_PARAM, ParameterPrefix, false );
 			}
 
@@ -260,8 +269,9 @@ namespace AlleNor.Modelling.MetaData
 
 		internal static DBMS.MetaData.DBParameter GetTotalCountDbParam( string ParameterPrefix )
 		{
-			if ( _TotalCountDbParameter == null )
+			if ( _TotalCountDbParameter == null || _TotalCountDbPrefix != ParameterPrefix )
 			{
+				_TotalCountDbPrefix = ParameterPrefix;
 				// TotalCount is the only output parameter here and the only one typed Int64. Its
 				// generic-type flag is set once, when the shared instance is created.
 				_TotalCountDbParameter = GetParam( NAME_TOTALCOUNT_PARAM, 8, TYPE_TOTALCOUNT_PARAM, ParameterPrefix, true );
