@@ -138,9 +138,8 @@ namespace AlleNor.Modelling.MetaData
 			{
 				if (queryDescriptors != null)
 				{
-          // No null check on qd.Name, so a descriptor without a name throws here and the catch
-          // below turns every lookup in the list into a null result.
-          match = queryDescriptors.Find(delegate (QueryDescriptor qd) { return qd.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && qd.Type == type; });
+          // A descriptor without a name is skipped, so it cannot match any lookup.
+          match = queryDescriptors.Find(delegate (QueryDescriptor qd) { return qd.Name != null && qd.Name.Equals(name, StringComparison.OrdinalIgnoreCase) && qd.Type == type; });
 
 					// A descriptor that matches by name and type but has no Targeting entries
 					// counts as not found, so callers can always index ActionTargeting on a
