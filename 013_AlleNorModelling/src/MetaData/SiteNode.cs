@@ -117,7 +117,7 @@ namespace AlleNor.Modelling.MetaData
                 case ASPViewTypes.DeveloperTool:
                     return "Tools/Developers";
                 case ASPViewTypes.BusinessTool:
-                    return "Tools/Developers";
+                    return "Tools/Business";
                 case ASPViewTypes.EntitySpecificTool:
                     return "{0}/{1}/Tools";
                 default:
