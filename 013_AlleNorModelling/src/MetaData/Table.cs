@@ -271,6 +271,9 @@ namespace AlleNor.Modelling.MetaData
 		/// <returns>DBRelationship object represeting the relationship name or null, if the relationship was not found.</returns>
 		public DBRelationship	FindChildRelationship( string relationshipName )
 		{
+			if ( this._ChildRelationships == null )
+				return null;
+
 			return this._ChildRelationships.Find( 
 				delegate( DBRelationship dbr)
 				{
