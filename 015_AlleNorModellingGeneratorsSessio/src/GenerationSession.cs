@@ -308,11 +308,12 @@ namespace AlleNor.Modelling.Generators.Sessions
                 }
                 // The stop flag is checked only after the current operation has run and its event
                 // has been published. A request made mid-operation therefore lets that operation
-                // finish. A stop leaves the return value true; only a Fail or Error under
-                // stopOnError makes it false. Nothing in this class sets the flag back to false,
-                // so after a request each later run executes one operation and then breaks.
+                // finish. A stop makes the return value false and sets the flag back to false,
+                // so a later run is not cut short by an earlier request.
                 if (this.StopRequested)
                 {
+                    this.StopRequested = false;
+                    executionSuccessful = false;
                     break;
                 }
             }
@@ -376,13 +377,13 @@ namespace AlleNor.Modelling.Generators.Sessions
             executedBatch = null;
             bool executionSuccessful;
             List<Operation> batch;
-            if (_BatchedOperations == null)
+            if ((_BatchedOperations == null) || (_BatchedOperations.AllOperations == null) || (_BatchedOperations.AllOperations.Count == 0))
             {
                 _BatchedOperations = new BatchableOperations() { AllOperations = _Operations };
             }
             // Returns false with an empty results list when the batch set is already concluded or
             // GetNextBatch hands out nothing. When a batch did run, the return value is Execute's,
-            // so false can also mean a Fail or Error stop under stopOnError.
+            // so false can also mean a Fail or Error stop under stopOnError, or a stop request.
             if ((!_BatchedOperations.IsConcluded)
                 && (_BatchedOperations.GetNextBatch(out batch, out executedBatch)))
             {
