@@ -134,7 +134,7 @@ namespace AlleNor.IO.Publication
         }
 
         /// <summary>
-        /// Folders are visited shortest path first, so a parent comes before its children; it is
+        /// Folders are visited longest path first, so children come before their parent; it is
         /// removed only if it already holds no subfolders and no files at that moment.
         /// </summary>
         private void DeleteSelfCreatedEmptySubFolders(DirectoryInfo folder, ActivityTypes activityType)
@@ -142,6 +142,7 @@ namespace AlleNor.IO.Publication
             if (folder.Exists)
             {
                 List<string> subFolderNames = GetDirectoryState(folder);
+                subFolderNames.Reverse();
 
                 // Removal looks for the matching creation type: RS removes CS folders and RD
                 // removes CD folders.
