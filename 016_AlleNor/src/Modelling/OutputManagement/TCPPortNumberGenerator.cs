@@ -98,9 +98,10 @@ namespace AlleNor.Modelling.OutputManagement
                 _RecentlyGeneratedPorts.Add(Candidate);  
             }
 
-            // The range holds 48127 values (49151 - 1024), so the history is cleared once that
-            // many distinct ports have been handed out, and repeats become possible again.
-            if(_RecentlyGeneratedPorts.Count == (TCPPortNumberGenerator.PORT_BOUNDARY_UPPER - TCPPortNumberGenerator.PORT_BOUNDARY_LOWER))
+            // The range holds 48127 values (49151 - 1024), so the history is cleared once every
+            // port in it is either assigned or handed out, and repeats become possible again.
+            int assignedInRange = System.Linq.Enumerable.Count(System.Linq.Enumerable.Distinct(_AssignedPorts), p => p >= TCPPortNumberGenerator.PORT_BOUNDARY_LOWER && p < TCPPortNumberGenerator.PORT_BOUNDARY_UPPER);
+            if(_RecentlyGeneratedPorts.Count + assignedInRange >= (TCPPortNumberGenerator.PORT_BOUNDARY_UPPER - TCPPortNumberGenerator.PORT_BOUNDARY_LOWER))
             {
                 _RecentlyGeneratedPorts.Clear();
             }
