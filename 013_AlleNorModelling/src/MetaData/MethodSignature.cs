@@ -1286,9 +1286,7 @@ namespace AlleNor.Modelling.MetaData
 			ReturnType returnType = output.ReturnType;
 			
 
-			// The result of Flags.Set is not assigned, so output.UsageType keeps the value copied
-			// from this signature.
-			Flags.Set(output.UsageType, ModelUsageTypes.StructuredIntercept);
+			output.UsageType = Flags.Set(output.UsageType, ModelUsageTypes.StructuredIntercept);
 
 			output.Description = String.Format(Comments.Method_Intercept_Descrption, GetMethodCallStatement(null).ToString());
 
@@ -1345,9 +1343,7 @@ namespace AlleNor.Modelling.MetaData
 		internal MethodSignature CreateStubMethodIntercept(string returnVariableName, StringBuilder textBuilder)
 		{
 			MethodSignature output = new MethodSignature(this, GetInterceptName(this));
-			// The result of Flags.Set is not assigned here either, so the stub keeps this
-			// signature's UsageType.
-			Flags.Set(output.UsageType, ModelUsageTypes.StructuredIntercept);
+			output.UsageType = Flags.Set(output.UsageType, ModelUsageTypes.StructuredIntercept);
 
 			output.Description = String.Format(Comments.Method_Intercept_Descrption, GetMethodCallStatement(null).ToString());
 
