@@ -116,16 +116,20 @@ namespace AlleNor.DBMS
 
 		/// <summary>
 		/// Joins the parts that are set with '.', e.g. "dbo.Orders"; a database without a schema
-		/// keeps the empty schema slot, e.g. "Sales..Orders".
+		/// keeps the empty schema slot, e.g. "Sales..Orders", and a server without a database keeps
+		/// the empty database slot, e.g. "S..dbo.Orders".
 		/// </summary>
 		public override string ToString()
 		{
 			var sb = new StringBuilder(50);
 			AppendPart(sb, _Server);
-			AppendPart(sb, _Database);
+			if (!string.IsNullOrEmpty(_Database))
+				AppendPart(sb, _Database);
+			else if (!string.IsNullOrEmpty(_Server))
+				sb.Append('.');
 			if (!string.IsNullOrEmpty(_Schema))
 				AppendPart(sb, _Schema);
-			else if (!string.IsNullOrEmpty(_Database))
+			else if (!string.IsNullOrEmpty(_Database) || !string.IsNullOrEmpty(_Server))
 				sb.Append('.');
 			AppendPart(sb, _SchemaObject);
 			AppendPart(sb, _SchemaObjectChild);
