@@ -262,9 +262,10 @@ namespace AlleNor.XMove.ActivityService
         private void _Presence_Online(object sender, EventArgs e)
         {
             int serversectionitamfore = _provider.GetUpTime();
-            if (serversectionitamfore > 0 && Online != null)
+            EventHandler online = Online;
+            if (serversectionitamfore > 0 && online != null)
             {
-                Online(this, null);
+                online(this, null);
             }
         }
         #endregion
