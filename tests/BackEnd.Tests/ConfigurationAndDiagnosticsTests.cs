@@ -130,6 +130,18 @@ namespace BackEnd.Tests
 		}
 
 		[Fact]
+		public void ConfiguredExecutionModesReplaceTheDefaultModes()
+		{
+			var serializer = new System.Xml.Serialization.XmlSerializer(typeof(ExecutionInfo), new System.Xml.Serialization.XmlRootAttribute("ActivitySet"));
+			var modesAfterCount = (ExecutionInfo)serializer.Deserialize(new StringReader(
+				"<ActivitySet><Count>2</Count><ExecutionModes><ExecutionMode>Read</ExecutionMode></ExecutionModes></ActivitySet>"));
+			Assert.Equal(new[] { ExecutionEngine.Modes.Read }, modesAfterCount.ExecutionModes.ToArray());
+			var modesBeforeCount = (ExecutionInfo)serializer.Deserialize(new StringReader(
+				"<ActivitySet><ExecutionModes><ExecutionMode>Read</ExecutionMode><ExecutionMode>Write</ExecutionMode></ExecutionModes><Count>1</Count></ActivitySet>"));
+			Assert.Equal(new[] { ExecutionEngine.Modes.Read, ExecutionEngine.Modes.Write }, modesBeforeCount.ExecutionModes.ToArray());
+		}
+
+		[Fact]
 		public void ExceptionWriterWritesTheChainOutermostFirst()
 		{
 			Exception chain = new InvalidOperationException("outer", new ArgumentException("inner"));

@@ -278,6 +278,23 @@ namespace BackEnd.Tests
 		}
 
 		[Fact]
+		public void A_stop_request_ends_the_run_with_false_and_the_next_run_goes_whole()
+		{
+			Configuration config;
+			ObjectReaderWriter readerWriter = NewExchangeFolder(out config);
+			WriteKnownOperations(readerWriter, config, "ElapsedMilliseconds", "Conclude");
+			using (GenerationSession session = new GenerationSession(readerWriter))
+			{
+				List<OperationResult> results;
+				session.RequestStop();
+				Assert.False(session.Execute(true, out results));
+				Assert.Single(results);
+				Assert.True(session.Execute(true, out results), Failures(results));
+				Assert.Equal(2, results.Count);
+			}
+		}
+
+		[Fact]
 		public void Publishing_output_keeps_a_history_that_tells_a_file_changed_at_the_destination()
 		{
 			Configuration config;

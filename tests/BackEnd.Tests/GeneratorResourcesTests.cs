@@ -171,6 +171,21 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void PagingParametersTakeThePrefixOfEachCall()
+        {
+            Assert.Equal(":StartingRowNumber", DataPaging.GetDirectPagingParameters(":")[0].ParameterName);
+            Assert.Equal("@StartingRowNumber", DataPaging.GetDirectPagingParameters("@")[0].ParameterName);
+        }
+
+        [Fact]
+        public void TheCursorOpensOnTheOuterSelectOnly()
+        {
+            var select = new System.Text.StringBuilder("SELECT \"Id\" FROM (SELECT \"Id\" FROM \"Order\") o");
+            Assert.Equal("OPEN :RefCursor FOR SELECT \"Id\" FROM (SELECT \"Id\" FROM \"Order\") o",
+                DatabaseRefCursor.FormatSelectStatementForCursor(select, ":RefCursor").ToString());
+        }
+
+        [Fact]
         public void VirtualStoredProceduresGoToOneResxAndTheProviderReadsThem()
         {
             Configuration c = Start(DataStoreTypes.DbmsSQLServer);

@@ -88,6 +88,28 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void SearchStatementsExcludeDoesNotContainMatchesKeepTheRangePrefixAndCountOnlyMatchingRows()
+        {
+            Configuration config = StartRun();
+            config.GeneratePagingStatements = true;
+            EntityModel model = CreateCustomerModel();
+            model.SetAttributeValue(WellKnownAttributes.DbStatementParameterPrefix, ":");
+            model.SetAttributeValue(WellKnownAttributes.DbmsSupportsMultipleStatementsPerCall, "false");
+            TableView customer = model.Entities[0].Tables[0];
+            customer.Columns[0].SimpleSearchability = SimpleSearchabilityTypes.Range;
+            customer.Columns[1].SimpleSearchability = SimpleSearchabilityTypes.FullTextSearchDoesNotContain;
+            customer.SearchDefinitions = new List<SearchInfo> { new SearchInfo(SearchAlgorithms.Intersection, null) };
+
+            List<TableStatement> selects = new DBSelectStatements(null, model, config).GetStatements();
+
+            string search = selects.Single(s => s.QueryType == DataCentricOperationTypes.CustomSearchQuery).Statement.ToString();
+            Assert.Contains("NOT CONTAINS", search);
+            Assert.Contains(":StartCustomerId", search);
+            string count = selects.Single(s => s.Name.ToString() == "Select_dbo.Customer_S_PagedCnt").Statement.ToString();
+            Assert.Contains(":StartCustomerId", count);
+        }
+
+        [Fact]
         public void MapsDatabaseTypesToClrTypes()
         {
             StringTypesMapper<SQLServerDBTypes, SystemValueTypes> mapper = new StringTypesMapper<SQLServerDBTypes, SystemValueTypes>();

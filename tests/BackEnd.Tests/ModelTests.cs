@@ -139,6 +139,12 @@ namespace BackEnd.Tests
 		}
 
 		[Fact]
+		public void SerializableWrittenWithParenthesesIsTheSerializableAttribute()
+		{
+			Assert.Same(CodeAttribute.Serializable, CodeAttribute.Convert(new[] { "Serializable()" })[0]);
+		}
+
+		[Fact]
 		public void NamingHelpersMakeIdentifiers()
 		{
 			CreateManager();
