@@ -268,7 +268,7 @@ namespace AlleNor.Modelling
 
 		private static MetaType GetSystemMetaType(Type t)
 		{
-			MetaType mt = new MetaType(t.Name, t.Namespace);
+			MetaType mt = new MetaType(t.Name, t.Namespace, t.Name, t.Namespace);
 			mt.IsValueType = t.IsValueType;
 			return mt;
 		}
