@@ -261,9 +261,9 @@ namespace AlleNor.XMove.ActivityService
         /// </summary>
         private void _Presence_Online(object sender, EventArgs e)
         {
-            int serversectionitamfore = _provider.GetUpTime();
+            int upTime = _provider.GetUpTime();
             EventHandler online = Online;
-            if (serversectionitamfore > 0 && online != null)
+            if (upTime > 0 && online != null)
             {
                 online(this, null);
             }

@@ -541,7 +541,7 @@ namespace AlleNor.Modelling.Generators.Sessions
             // Constructor arguments in order: statement classification choice, entity model,
             // runtime config. The step carries an Id so it can be specialized for Oracle and
             // overridden.
-            cmdCreate_VirtualDBStoredProcedures = GetCreateGeneratorOperation2("AlleNor.Modelling.Generators.SqlSrvVirtualDbSPGenerator, AlleNor.Modelling",
+            cmdCreate_VirtualDBStoredProcedures = GetCreateGeneratorOperationWithParameters("AlleNor.Modelling.Generators.SqlSrvVirtualDbSPGenerator, AlleNor.Modelling",
                 "VirtualDBStoredProcedures_REG_KEY",
                 DBSTATEMENTCLASSIFICATIONCHOICE_REG_KEY, ENTITYMODEL_REG_KEY, RUNTIMECONFIG_REG_KEY);
             cmdCreate_VirtualDBStoredProcedures.Id = NAME_WKO_CTOR_VSPGENERATOR;
@@ -595,24 +595,24 @@ namespace AlleNor.Modelling.Generators.Sessions
             result.Add(cmdGenerate_DataEntity_InterfaceDerivedClassIdentities);
 
             // NULLVALUE_REG_KEY supplies null as the first constructor argument.
-            cmdCreate_ClassInterfaceGenerator = GetCreateGeneratorOperation2("AlleNor.Modelling.Generators.ClassInterfaceGenerator, AlleNor.Modelling",
+            cmdCreate_ClassInterfaceGenerator = GetCreateGeneratorOperationWithParameters("AlleNor.Modelling.Generators.ClassInterfaceGenerator, AlleNor.Modelling",
                 "ClassInterfaceGenerator_DP1_REG_KEY", NULLVALUE_REG_KEY, ENTITYMODEL_REG_KEY, "InterfaceGeneratorTargetClasses_REG_KEY", RUNTIMECONFIG_REG_KEY);
             result.Add(cmdCreate_ClassInterfaceGenerator);
             cmdCreate_ClassInterfaceGenerator.Description = string.Format("Creates an instance of the {0}. ", "ClassInterfaceGenerator");
             cmdCreate_ClassInterfaceGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerDAL, OperationCategoryTypes.DataADODirect);
 
-            cmdGenerateFiles_ClassInterfaceGenerator = GetGenerateFilesOperation2("ClassInterfaceGenerator_DP1_REG_KEY", DATA_ENTITIES_FW_REG_KEY, string.Empty, null);
+            cmdGenerateFiles_ClassInterfaceGenerator = GetGenerateFilesOperationKeepingModel("ClassInterfaceGenerator_DP1_REG_KEY", DATA_ENTITIES_FW_REG_KEY, string.Empty, null);
             cmdGenerateFiles_ClassInterfaceGenerator.Description = string.Format("Executes the {0} generator and writes the output. ", "ClassInterfaceGenerator");
             cmdGenerateFiles_ClassInterfaceGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerDAL, OperationCategoryTypes.DataADODirect);
             result.Add(cmdGenerateFiles_ClassInterfaceGenerator);
 
-            cmdCreate_DataLayerFilesGenerator = GetCreateGeneratorOperation2("AlleNor.Modelling.Generators.DataLayerFilesGenerator, AlleNor.Modelling",
+            cmdCreate_DataLayerFilesGenerator = GetCreateGeneratorOperationWithParameters("AlleNor.Modelling.Generators.DataLayerFilesGenerator, AlleNor.Modelling",
                 "DataLayerFilesGenerator_REG_KEY", RUNTIMECONFIG_REG_KEY);
             cmdCreate_DataLayerFilesGenerator.Description = string.Format("Creates an instance of the {0}. ", "DataLayerFilesGenerator");
             cmdCreate_DataLayerFilesGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerDAL, OperationCategoryTypes.DataADODirect);
             result.Add(cmdCreate_DataLayerFilesGenerator);
 
-            cmdGenerateFiles_DataLayerFilesGenerator = GetGenerateFilesOperation2("DataLayerFilesGenerator_REG_KEY", DATA_ENTITIES_FW_REG_KEY, string.Empty, null);
+            cmdGenerateFiles_DataLayerFilesGenerator = GetGenerateFilesOperationKeepingModel("DataLayerFilesGenerator_REG_KEY", DATA_ENTITIES_FW_REG_KEY, string.Empty, null);
             cmdGenerateFiles_DataLayerFilesGenerator.Description = string.Format("Executes the {0} generator and writes the output. ", "DataLayerFilesGenerator");
             cmdGenerateFiles_DataLayerFilesGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerDAL, OperationCategoryTypes.DataADODirect);
             result.Add(cmdGenerateFiles_DataLayerFilesGenerator);
@@ -652,13 +652,13 @@ namespace AlleNor.Modelling.Generators.Sessions
             cmdPrepareBusinessLayerCommandFiles.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdPrepareBusinessLayerCommandFiles);
 
-            cmdCreate_CacheManagementFilesGenerator = GetCreateGeneratorOperation2("AlleNor.Modelling.Generators.CacheManagementFilesGenerator, AlleNor.Modelling",
+            cmdCreate_CacheManagementFilesGenerator = GetCreateGeneratorOperationWithParameters("AlleNor.Modelling.Generators.CacheManagementFilesGenerator, AlleNor.Modelling",
                 "CacheManagementFilesGenerator_REG_KEY", RUNTIMECONFIG_REG_KEY);
             cmdCreate_CacheManagementFilesGenerator.Description = string.Format("Creates an instance of the {0}. ", "CacheManagementFilesGenerator");
             cmdCreate_CacheManagementFilesGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdCreate_CacheManagementFilesGenerator);
 
-            cmdGenerateFiles_CacheManagementFilesGenerator = GetGenerateFilesOperation2("CacheManagementFilesGenerator_REG_KEY", BUSINESS_ENTITIES_FW_REG_KEY, string.Empty, null);
+            cmdGenerateFiles_CacheManagementFilesGenerator = GetGenerateFilesOperationKeepingModel("CacheManagementFilesGenerator_REG_KEY", BUSINESS_ENTITIES_FW_REG_KEY, string.Empty, null);
             cmdGenerateFiles_CacheManagementFilesGenerator.Description = string.Format("Executes the {0} generator and writes the output. ", "CacheManagementFilesGenerator");
             cmdGenerateFiles_CacheManagementFilesGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdGenerateFiles_CacheManagementFilesGenerator);
@@ -669,29 +669,29 @@ namespace AlleNor.Modelling.Generators.Sessions
             cmdCreate_ChangeNotificationWatchGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdCreate_ChangeNotificationWatchGenerator);
 
-            cmdGenerateFiles_ChangeNotificationWatchGenerator = GetGenerateFilesOperation2("ChangeNotificationWatchGenerator_REG_KEY", BUSINESS_ENTITIES_FW_REG_KEY, string.Empty, null);
+            cmdGenerateFiles_ChangeNotificationWatchGenerator = GetGenerateFilesOperationKeepingModel("ChangeNotificationWatchGenerator_REG_KEY", BUSINESS_ENTITIES_FW_REG_KEY, string.Empty, null);
             cmdGenerateFiles_ChangeNotificationWatchGenerator.Description = string.Format("Executes the {0} generator and writes the output. ", "ChangeNotificationWatchGenerator");
             cmdGenerateFiles_ChangeNotificationWatchGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdGenerateFiles_ChangeNotificationWatchGenerator);
 
-            cmdCreate_CachingProviderFileGenerator = GetCreateGeneratorOperation2("AlleNor.Modelling.Generators.CachingProviderFileGenerator, AlleNor.Modelling",
+            cmdCreate_CachingProviderFileGenerator = GetCreateGeneratorOperationWithParameters("AlleNor.Modelling.Generators.CachingProviderFileGenerator, AlleNor.Modelling",
                 "CachingProviderFileGenerator_REG_KEY", RUNTIMECONFIG_REG_KEY);
             cmdCreate_CachingProviderFileGenerator.Description = string.Format("Creates an instance of the {0}. ", "CachingProviderFileGenerator");
             cmdCreate_CachingProviderFileGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdCreate_CachingProviderFileGenerator);
 
-            cmdGenerateFiles_CachingProviderFileGenerator = GetGenerateFilesOperation2("CachingProviderFileGenerator_REG_KEY", BUSINESS_ENTITIES_FW_REG_KEY, string.Empty, null);
+            cmdGenerateFiles_CachingProviderFileGenerator = GetGenerateFilesOperationKeepingModel("CachingProviderFileGenerator_REG_KEY", BUSINESS_ENTITIES_FW_REG_KEY, string.Empty, null);
             cmdGenerateFiles_CachingProviderFileGenerator.Description = string.Format("Executes the {0} generator and writes the output. ", "CachingProviderFileGenerator");
             cmdGenerateFiles_CachingProviderFileGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdGenerateFiles_CachingProviderFileGenerator);
 
-            cmdCreate_BusinessLayerFilesGenerator = GetCreateGeneratorOperation2("AlleNor.Modelling.Generators.BusinessLayerFilesGenerator, AlleNor.Modelling",
+            cmdCreate_BusinessLayerFilesGenerator = GetCreateGeneratorOperationWithParameters("AlleNor.Modelling.Generators.BusinessLayerFilesGenerator, AlleNor.Modelling",
                 "BusinessLayerFilesGenerator_REG_KEY", RUNTIMECONFIG_REG_KEY);
             cmdCreate_BusinessLayerFilesGenerator.Description = string.Format("Creates an instance of the {0}. ", "BusinessLayerFilesGenerator");
             cmdCreate_BusinessLayerFilesGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdCreate_BusinessLayerFilesGenerator);
 
-            cmdGenerateFiles_BusinessLayerFilesGenerator = GetGenerateFilesOperation2("BusinessLayerFilesGenerator_REG_KEY", BUSINESS_ENTITIES_FW_REG_KEY, string.Empty, null);
+            cmdGenerateFiles_BusinessLayerFilesGenerator = GetGenerateFilesOperationKeepingModel("BusinessLayerFilesGenerator_REG_KEY", BUSINESS_ENTITIES_FW_REG_KEY, string.Empty, null);
             cmdGenerateFiles_BusinessLayerFilesGenerator.Description = string.Format("Executes the {0} generator and writes the output. ", "BusinessLayerFilesGenerator");
             cmdGenerateFiles_BusinessLayerFilesGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerBusiness);
             result.Add(cmdGenerateFiles_BusinessLayerFilesGenerator);
@@ -720,7 +720,7 @@ namespace AlleNor.Modelling.Generators.Sessions
             cmdCreate_WriteWebsiteCommands_ASMX.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.LayerWebService, OperationCategoryTypes.WsAsmx);
             result.Add(cmdCreate_WriteWebsiteCommands_ASMX);
 
-            cmdCreate_AsmxWSFilesGenerator = GetCreateGeneratorOperation2("AlleNor.Modelling.Generators.WSFilesGenerator, AlleNor.Modelling",
+            cmdCreate_AsmxWSFilesGenerator = GetCreateGeneratorOperationWithParameters("AlleNor.Modelling.Generators.WSFilesGenerator, AlleNor.Modelling",
                 "AsmxWSFilesGenerator_REG_KEY", RUNTIMECONFIG_REG_KEY, USEWEBAPPPROJECT_ASMX_REG_KEY);
             // The ASMX and WCF file steps create the same WSFilesGenerator type under different
             // keys, differing only in the web-app-project flag they pass.
@@ -728,7 +728,7 @@ namespace AlleNor.Modelling.Generators.Sessions
             cmdCreate_AsmxWSFilesGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator,OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerWebService, OperationCategoryTypes.WsAsmx);
             result.Add(cmdCreate_AsmxWSFilesGenerator);
 
-            cmdGenerateFiles_AsmxWSFilesGenerator = GetGenerateFilesOperation2("AsmxWSFilesGenerator_REG_KEY", ASMX_FW_REG_KEY, string.Empty, null);
+            cmdGenerateFiles_AsmxWSFilesGenerator = GetGenerateFilesOperationKeepingModel("AsmxWSFilesGenerator_REG_KEY", ASMX_FW_REG_KEY, string.Empty, null);
             cmdGenerateFiles_AsmxWSFilesGenerator.Description = string.Format("Executes the {0} generator and writes the output. ", "WSFilesGenerator");
             cmdGenerateFiles_AsmxWSFilesGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerWebService, OperationCategoryTypes.WsAsmx);
             result.Add(cmdGenerateFiles_AsmxWSFilesGenerator);
@@ -751,13 +751,13 @@ namespace AlleNor.Modelling.Generators.Sessions
             cmdCreate_Write_WCF_ServiceHostCommands.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.LayerWebService, OperationCategoryTypes.WsWCF);
             result.Add(cmdCreate_Write_WCF_ServiceHostCommands);
 
-            cmdCreate_WcfWsFilesGenerator = GetCreateGeneratorOperation2("AlleNor.Modelling.Generators.WSFilesGenerator, AlleNor.Modelling",
+            cmdCreate_WcfWsFilesGenerator = GetCreateGeneratorOperationWithParameters("AlleNor.Modelling.Generators.WSFilesGenerator, AlleNor.Modelling",
                 "WcfWsFilesGenerator_REG_KEY", RUNTIMECONFIG_REG_KEY, USEWEBAPPPROJECT_WCF_REG_KEY);
             cmdCreate_WcfWsFilesGenerator.Description = string.Format("Creates an instance of the {0}. ", "WSFilesGenerator");
             cmdCreate_WcfWsFilesGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.CreateGenerator, OperationCategoryTypes.LayerWebService, OperationCategoryTypes.WsWCF);
             result.Add(cmdCreate_WcfWsFilesGenerator);
 
-            cmdGenerateFiles_WcfWsFilesGenerator = GetGenerateFilesOperation2("WcfWsFilesGenerator_REG_KEY", WCF_FW_REG_KEY, null, FILENAME_METADATA);
+            cmdGenerateFiles_WcfWsFilesGenerator = GetGenerateFilesOperationKeepingModel("WcfWsFilesGenerator_REG_KEY", WCF_FW_REG_KEY, null, FILENAME_METADATA);
             cmdGenerateFiles_WcfWsFilesGenerator.Description = string.Format("Executes the {0} generator and writes the output. ", "WSFilesGenerator");
             cmdGenerateFiles_WcfWsFilesGenerator.CategoryHierarchy = GetSampleCategoryHierarchy(OperationCategoryTypes.ExecuteGenerator, OperationCategoryTypes.GenerateFiles, OperationCategoryTypes.LayerWebService, OperationCategoryTypes.WsWCF);
             result.Add(cmdGenerateFiles_WcfWsFilesGenerator);
@@ -1210,7 +1210,7 @@ namespace AlleNor.Modelling.Generators.Sessions
             return result;
         }
 
-        private static Operation GetCreateGeneratorOperation2(string typeInfo, string returnKeyValue, params string[] parameterInputKeys)
+        private static Operation GetCreateGeneratorOperationWithParameters(string typeInfo, string returnKeyValue, params string[] parameterInputKeys)
         {
             // Starts from an empty parameter array, so the constructor arguments are exactly the
             // listed keys in the listed order. For example, keys (A, B) produce new T(value of A,
@@ -1239,7 +1239,7 @@ namespace AlleNor.Modelling.Generators.Sessions
             return result;
         }
 
-        private static Operation GetGenerateFilesOperation2(string keyTargetGenerator, string keyDirectoryWriter, string fileExtension, string metaDataFile)
+        private static Operation GetGenerateFilesOperationKeepingModel(string keyTargetGenerator, string keyDirectoryWriter, string fileExtension, string metaDataFile)
         {
             // Same call as GetGenerateFilesOperation, but the return value is discarded and the
             // entity model entry is left as it was.

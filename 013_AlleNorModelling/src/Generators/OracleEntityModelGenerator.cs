@@ -59,7 +59,7 @@ namespace AlleNor.Modelling.Generators
 
         private ActivityMessages<string> _ActivityMessages;
 
-        private static StringBuilder _NameBuilder2;
+        private static StringBuilder _FullNameBuilder;
         private StringBuilder _NameBuilder = new StringBuilder(100);
 
         private Dictionary<string, List<ProcessingRequest>> _TableProcessingRequestMap;
@@ -113,7 +113,7 @@ namespace AlleNor.Modelling.Generators
 
         static OracleEntityModelGenerator()
         {
-            _NameBuilder2 = new StringBuilder(100);
+            _FullNameBuilder = new StringBuilder(100);
         }
 
         /// <summary>
@@ -716,8 +716,8 @@ namespace AlleNor.Modelling.Generators
             // builder is static, so concurrent calls from any instance would interleave their
             // text; all callers must run on one thread. The key must match the one built in
             // PrepareTableAndColumnsProcessingRequests, for example "HR.EMP.ID".
-            string fullName = _NameBuilder2.Append(schema).Append('.').Append(tableName).Append('.').Append(columnName).ToString();
-            _NameBuilder2.Length = 0;
+            string fullName = _FullNameBuilder.Append(schema).Append('.').Append(tableName).Append('.').Append(columnName).ToString();
+            _FullNameBuilder.Length = 0;
             return fullName;
         }
 
@@ -1739,8 +1739,8 @@ namespace AlleNor.Modelling.Generators
             // example "HR.EMP". Note the parameter order is name first and schema second, while
             // GetEntityName and GetFullColumnName take schema first. Swapping them produces keys
             // that never match.
-            string fullName = _NameBuilder2.Append(schema).Append('.').Append(Name).ToString();
-            _NameBuilder2.Length = 0;
+            string fullName = _FullNameBuilder.Append(schema).Append('.').Append(Name).ToString();
+            _FullNameBuilder.Length = 0;
             return fullName;
         }
 

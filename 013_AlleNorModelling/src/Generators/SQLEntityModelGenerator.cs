@@ -33,7 +33,7 @@ namespace AlleNor.Modelling.Generators
     {
         public const string TEXT_DBO = "dbo";
 
-        private static StringBuilder _NameBuilder2 = new StringBuilder(100);
+        private static StringBuilder _FullNameBuilder = new StringBuilder(100);
         private StringBuilder _NameBuilder = new StringBuilder(100);
 
         private DatabaseObjects _DBEngine;
@@ -694,9 +694,9 @@ namespace AlleNor.Modelling.Generators
         {
             // The static builder is emptied after every use, so the next call starts clean. For
             // example, ("dbo", "Orders", "Id") gives "dbo.Orders.Id".
-            string fullName = _NameBuilder2.Append(schema).Append('.').Append(tableName).Append('.').Append(columnName).ToString();
+            string fullName = _FullNameBuilder.Append(schema).Append('.').Append(tableName).Append('.').Append(columnName).ToString();
 
-            _NameBuilder2.Length = 0;
+            _FullNameBuilder.Length = 0;
 
             return fullName;
         }
@@ -1752,9 +1752,9 @@ namespace AlleNor.Modelling.Generators
             // This shares the static builder with GetFullColumnName and resets it the same way.
             // For example, ("Orders", "dbo") gives "dbo.Orders". The name comes before the schema
             // in the arguments.
-            string fullName = _NameBuilder2.Append(schema).Append('.').Append(Name).ToString();
+            string fullName = _FullNameBuilder.Append(schema).Append('.').Append(Name).ToString();
 
-            _NameBuilder2.Length = 0;
+            _FullNameBuilder.Length = 0;
 
             return fullName;
         }

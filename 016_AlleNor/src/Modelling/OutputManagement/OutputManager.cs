@@ -566,10 +566,10 @@ namespace AlleNor.Modelling.OutputManagement
 		/// </summary>
 		public List<string> TransferFolders(string source, string destination, string inclusionFilters, string exclusionFilters, bool recursive)
 		{
-			Dictionary<string, List<string>> rubbish0;
+			Dictionary<string, List<string>> removedFilesMappings;
 			// Publishes without synchronizing, so no history folder is passed and the removed-file
 			// map is discarded.
-			return PublishFolders(source, destination, inclusionFilters, exclusionFilters, recursive, null, false, out rubbish0);
+			return PublishFolders(source, destination, inclusionFilters, exclusionFilters, recursive, null, false, out removedFilesMappings);
 		}
 
 
