@@ -2383,12 +2383,12 @@ namespace AlleNor.Modelling.Generators
                     mainLine.Append(SPACING_SUB_SUBMETHODSTATEMENT).Append(subTypeInResultSet.GetDeclaration(additionalResultDataCollection, false)).Append(" = ").Append(NAME_DATA_COLLECTION).Append(".GetAdditionalResultset<").Append(subTypeInResultSet.GetFullItemTypeName()).Append(">(").Append(i).Append(");");
                     mainLine.AppendLine();
 
-                    string additionalBusinessEntityItemNamespace;
-                    string additionalResultsetItemFullClassname = _EntityGroups.GetNamespaceAndFullTypeName(subTypeInResultSet.ItemTypeName, out additionalBusinessEntityItemNamespace);
+                    string additionalResultsetItemFullClassname;
+                    string additionalBusinessEntityItemNamespace = _EntityGroups.GetNamespaceAndFullTypeName(subTypeInResultSet.ItemTypeName, out additionalResultsetItemFullClassname);
                     
                     mainLine.Append(SPACING_SUB_SUBMETHODSTATEMENT);
-                    CodeCreator.WriteGenericListOfItemTypeText(mainLine, subTypeInResultSet.ItemTypeName, additionalResultsetItemFullClassname).Append(" ").Append(additionalResultltCollection).Append(";").AppendLine();
-                    mainLine.Append(GetCollectionPopulationStatement(subTypeInResultSet.GetFullItemTypeName(), additionalBusinessEntityItemNamespace, SPACING_TAB, additionalResultltCollection, additionalResultDataCollection, NAME_COLLECTIONITEM));
+                    CodeCreator.WriteGenericListOfItemTypeText(mainLine, subTypeInResultSet.ItemTypeName, additionalBusinessEntityItemNamespace).Append(" ").Append(additionalResultltCollection).Append(";").AppendLine();
+                    mainLine.Append(GetCollectionPopulationStatement(subTypeInResultSet.GetFullItemTypeName(), additionalResultsetItemFullClassname, SPACING_TAB, additionalResultltCollection, additionalResultDataCollection, NAME_COLLECTIONITEM));
                     mainLine.AppendLine();
 
                     mainLine.Append(SPACING_SUB_SUBMETHODSTATEMENT).Append("additionalResultsets.Add(").Append(additionalResultltCollection).AppendLine(");");

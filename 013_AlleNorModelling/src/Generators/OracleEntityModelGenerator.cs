@@ -1346,10 +1346,9 @@ namespace AlleNor.Modelling.Generators
 
             }
 
-            // Despite their names, these hold the Disabled flags: true means insert or update is
-            // off for the table.
-            bool canInsert = metaTable.InsertDisabled.Value;
-            bool canUpdate = metaTable.UpdateDisabled.Value;
+            // True means insert or update is off for the table.
+            bool insertDisabled = metaTable.InsertDisabled.Value;
+            bool updateDisabled = metaTable.UpdateDisabled.Value;
             
 
             foreach (DataColumn dc in metaTable.Columns)
@@ -1378,33 +1377,33 @@ namespace AlleNor.Modelling.Generators
 
                 if (!dc.UpdateDisabled.HasValue)
                 {
-                    dc.UpdateDisabled = canUpdate;
+                    dc.UpdateDisabled = updateDisabled;
                 }
 
                 if (!dc.InsertDisabled.HasValue)
                 {
-                    dc.InsertDisabled = canInsert;
+                    dc.InsertDisabled = insertDisabled;
                 }
             }
 
             //check if the updateability of the table can be lopped off
             foreach (DataColumn dc in metaTable.Columns)
             {
-                if (canInsert)
+                if (insertDisabled)
                 {
                     if (!dc.InsertDisabled.Value)
                     {
                         //Oh now something can update, but the prior state was that couldn't update, so make creatable yes.
-                        canInsert = false;
+                        insertDisabled = false;
                     }
                 }
-                if (canUpdate)
+                if (updateDisabled)
                 {
                     if (!dc.UpdateDisabled.Value)
                     {
                         //Oh now something can update, but the prior state was that couldn't update, so make updatable yes.
-                        canUpdate = false;
-                        if(!canInsert)
+                        updateDisabled = false;
+                        if(!insertDisabled)
                         {
                             // Exits early only once both flags are cleared; otherwise every column
                             // is scanned.
@@ -1416,13 +1415,13 @@ namespace AlleNor.Modelling.Generators
             }
 
             //This we do outside the loop, cos the semantic here is not that no props can update, but that at least a field would've been left out.
-            if (!canUpdate)
+            if (!updateDisabled)
             {
-                metaTable.UpdateDisabled = canUpdate;
+                metaTable.UpdateDisabled = updateDisabled;
             }
-            if (!canInsert)
+            if (!insertDisabled)
             {
-                metaTable.InsertDisabled = canInsert;
+                metaTable.InsertDisabled = insertDisabled;
             }
 
             metaTable.IdentifierQuoteOpen = DbIdentifierQuoteOpenChar[0];
