@@ -1,4 +1,4 @@
-# PostgreSQL for the Oracle stand-in tests (issue 9): install if missing, start a cluster on 127.0.0.1,
+# PostgreSQL for the Oracle stand-in tests: install if missing, start a cluster on 127.0.0.1,
 # create the test role and database, export the connection string the tests read.
 if ! ls /usr/lib/postgresql/*/bin/postgres >/dev/null 2>&1; then
   apt-get update && DEBIAN_FRONTEND=noninteractive apt-get install -y postgresql

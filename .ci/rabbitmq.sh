@@ -1,4 +1,4 @@
-# RabbitMQ for System.Messaging on Mono (issue 11, 005 activity service): install if missing, start as root
+# RabbitMQ for System.Messaging on Mono (the activity service): install if missing, start as root
 # with its data and log folders in a writable scratch place, wait until it accepts connections.
 if [ ! -x /usr/lib/rabbitmq/bin/rabbitmq-server ]; then
   apt-get update -q && DEBIAN_FRONTEND=noninteractive apt-get install -y -q rabbitmq-server
