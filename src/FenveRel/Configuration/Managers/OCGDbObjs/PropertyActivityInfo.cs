@@ -2,7 +2,7 @@ namespace FenveRel.Configuration.Managers.OCGDbObjs {
     
     
     /// <summary>
-    /// The service's activity record under the name the generated client gives it: 009's
+    /// The service's activity record under the name the generated client gives it: AlleNor.DBMS.Configuration's
     /// PropertyActivityInfo itself.
     /// </summary>
     [System.Runtime.Serialization.DataContractAttribute(Name="PropertyActivityInfo", Namespace="FenveRel.Configuration.Services")]

@@ -17,7 +17,7 @@ namespace AlleNor.Modelling
 	public class MetaType : Attribute
 	{
 		/// <summary>
-		/// The kinds of value an operation parameter carries (012 OperationManager).
+		/// The kinds of value an operation parameter carries (AlleNor.MetaDataOperations.OperationManager).
 		/// </summary>
 		public enum TypeCodes
 		{
