@@ -1,6 +1,6 @@
 // Stands in for the configuration service (contract namespace FenveRel.Configuration.Services) that
-// 017's generated DbObjectsConfigClient talks to: it implements the client's own IDbObjectsConfig,
-// keeping each owner's properties in a folder through 009's XmlPropertyManager (no owner id: the
+// FenveRel.Configuration.Managers' generated DbObjectsConfigClient talks to: it implements the client's own IDbObjectsConfig,
+// keeping each owner's properties in a folder through AlleNor.DBMS.Configuration.Managers' XmlPropertyManager (no owner id: the
 // folder itself; an owner id from CreateOwner: its subfolder). Every change is flushed at once.
 using System;
 using System.Collections.Generic;

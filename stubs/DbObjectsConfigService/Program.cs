@@ -1,4 +1,4 @@
-// Stands in for the host of the configuration service that 017's DbObjectsConfigClient talks to:
+// Stands in for the host of the configuration service that FenveRel.Configuration.Managers' DbObjectsConfigClient talks to:
 // serves DbObjectsConfig over basic HTTP until Enter is pressed.
 // Usage: mono DbObjectsConfigService.exe <folder> [url]
 using System;

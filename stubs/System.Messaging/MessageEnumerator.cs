@@ -1,4 +1,4 @@
-// Stands in for System.Messaging.MessageEnumerator: a forward cursor over a queue's messages, as 005's session
+// Stands in for System.Messaging.MessageEnumerator: a forward cursor over a queue's messages, as the activity service's session
 // recovery walks it (MoveNext, RemoveCurrent).
 namespace System.Messaging
 {

@@ -1,6 +1,6 @@
 // Stands in for System.Messaging.MessageQueue, the MSMQ client's queue: a queue of the RabbitMQ broker on
 // this machine (localhost) instead. A path such as ".\Private$\Name" names the queue "private$\name" (the
-// machine part dropped, the case too, as MSMQ paths ignore it). Only the members that 005 calls.
+// machine part dropped, the case too, as MSMQ paths ignore it). Only the members that the activity service calls.
 using System.Threading;
 using System.Threading.Tasks;
 using RabbitMQ.Client;

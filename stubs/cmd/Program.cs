@@ -1,4 +1,4 @@
-// Stands in for Windows' command interpreter (cmd.exe), which 016's OutputManager.ExecuteProcess starts as
+// Stands in for Windows' command interpreter (cmd.exe), which OutputManager.ExecuteProcess starts as
 // cmd.exe /C "<chain>" to run the command files and command lines it wrote, joined by "&&". It understands just
 // the lines the generator writes: cd /d "folder", blank lines, copy or xcopy "file" "folder", and a program with
 // its arguments. Windows separators in paths and options become what Mono's tools read (/opt: -> -opt:, \ -> /),

@@ -13,7 +13,7 @@ using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 namespace BackEnd.Tests
 {
 	/// <summary>
-	/// The model (013 MetaData) on the generation manager the program creates; the tests share the
+	/// The model (AlleNor.Modelling.MetaData) on the generation manager the program creates; the tests share the
 	/// manager and the template state, so they run one after another.
 	/// </summary>
 	[Collection("GenerationManager")]

@@ -16,7 +16,7 @@ using DataColumn = AlleNor.DBMS.MetaData.DataColumn;
 namespace BackEnd.Tests
 {
     /// <summary>
-    /// 010 and 003 on the small database Data/SqlServer/server.xml, read through the SMO stand-in.
+    /// The SQL Server schema reader and the processing-instructions export on the small database Data/SqlServer/server.xml, read through the SMO stand-in.
     /// </summary>
     [Collection("GenerationManager")]
     public class SqlServerSchemaTests

@@ -15,7 +15,7 @@ using Configuration = AlleNor.Modelling.GenerationManagement.Configuration;
 namespace BackEnd.Tests
 {
     /// <summary>
-    /// The template editor (018) on a templates file of a data-exchange folder. Mono's Windows Forms
+    /// The template editor on a templates file of a data-exchange folder. Mono's Windows Forms
     /// needs a display: run under xvfb-run.
     /// </summary>
     [Collection("GenerationManager")]
