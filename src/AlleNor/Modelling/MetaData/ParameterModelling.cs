@@ -42,12 +42,6 @@ namespace AlleNor.Modelling.MetaData
 		private static DBMS.MetaData.DBParameter _PageNrDbParameter;
 		private static DBMS.MetaData.DBParameter _TotalCountDbParameter;
 
-		private static string _PageSizeDbPrefix;
-		private static string _StartingRowDbPrefix;
-		private static string _EndingRowDbPrefix;
-		private static string _PageNrDbPrefix;
-		private static string _TotalCountDbPrefix;
-
 		#endregion
 
 		#region StaticProperties
@@ -220,14 +214,13 @@ namespace AlleNor.Modelling.MetaData
 		}
 
 		/// <summary>
-		/// Each of these getters caches one shared instance together with the prefix it was built
+		/// Each of these getters caches one shared instance, which records the prefix it was built
 		/// with. A call with a different prefix rebuilds the instance using that prefix.
 		/// </summary>
 		internal static DBMS.MetaData.DBParameter GetPageSizeDbParam( string ParameterPrefix )
 		{
-			if ( _PageSizeDbParameter == null || _PageSizeDbPrefix != ParameterPrefix )
+			if ( _PageSizeDbParameter == null || _PageSizeDbParameter.ParameterPrefix != ParameterPrefix )
 			{
-				_PageSizeDbPrefix = ParameterPrefix;
 				_PageSizeDbParameter = GetParam( NAME_PAGESIZE_PARAM, 4, TYPE_PAGESIZE_PARAM, ParameterPrefix, false );
 			}
 
@@ -236,9 +229,8 @@ namespace AlleNor.Modelling.MetaData
 
 		internal static DBMS.MetaData.DBParameter GetStartingRowNumberDbParam( string ParameterPrefix )
 		{
-			if ( _StartingRowDbParameter == null || _StartingRowDbPrefix != ParameterPrefix )
+			if ( _StartingRowDbParameter == null || _StartingRowDbParameter.ParameterPrefix != ParameterPrefix )
 			{
-				_StartingRowDbPrefix = ParameterPrefix;
 				_StartingRowDbParameter = GetParam( NAME_STARTINGROWNUMBER_PARAM, 8, TYPE_STARTINGROWNUMBER_PARAM, ParameterPrefix, false );
 			}
 
@@ -247,9 +239,8 @@ namespace AlleNor.Modelling.MetaData
 
 		internal static DBMS.MetaData.DBParameter GetEndingRowNumberDbParam( string ParameterPrefix )
 		{
-			if ( _EndingRowDbParameter == null || _EndingRowDbPrefix != ParameterPrefix )
+			if ( _EndingRowDbParameter == null || _EndingRowDbParameter.ParameterPrefix != ParameterPrefix )
 			{
-				_EndingRowDbPrefix = ParameterPrefix;
 				_EndingRowDbParameter = GetParam( NAME_ENDINGROWNUMBER_PARAM, 8, TYPE_ENDINGROWNUMBER_PARAM, ParameterPrefix, false );
 			}
 
@@ -258,9 +249,8 @@ namespace AlleNor.Modelling.MetaData
 
 		internal static DBMS.MetaData.DBParameter GetPageNrDbParam( string ParameterPrefix )
 		{
-			if ( _PageNrDbParameter == null || _PageNrDbPrefix != ParameterPrefix )
+			if ( _PageNrDbParameter == null || _PageNrDbParameter.ParameterPrefix != ParameterPrefix )
 			{
-				_PageNrDbPrefix = ParameterPrefix;
 				_PageNrDbParameter = GetParam( NAME_PAGENR_PARAM, 4, TYPE_PAGENR_PARAM, ParameterPrefix, false );
 			}
 
@@ -269,9 +259,8 @@ namespace AlleNor.Modelling.MetaData
 
 		internal static DBMS.MetaData.DBParameter GetTotalCountDbParam( string ParameterPrefix )
 		{
-			if ( _TotalCountDbParameter == null || _TotalCountDbPrefix != ParameterPrefix )
+			if ( _TotalCountDbParameter == null || _TotalCountDbParameter.ParameterPrefix != ParameterPrefix )
 			{
-				_TotalCountDbPrefix = ParameterPrefix;
 				// TotalCount is the only output parameter here and the only one typed Int64. Its
 				// generic-type flag is set once, when the shared instance is created.
 				_TotalCountDbParameter = GetParam( NAME_TOTALCOUNT_PARAM, 8, TYPE_TOTALCOUNT_PARAM, ParameterPrefix, true );
