@@ -33,7 +33,9 @@ namespace BackEnd.Tests
     </Section>
     <Section Name='AlleNor.XMove.ActivityService.Provider'>
       <Info Key='GlobalNotificationUsageOption' Value='MODE'/>
-      <SubSections><Section Name='Services'>SERVICE(FaultPersistanceService,FaultDefault,false) SERVICE(DataPersistanceService,DataProviderDefault,false)
+      <SubSections><Section Name='Services'>SERVICE(DataPersistanceService,DataProviderDefault,false)
+        <Info Key='FaultPersistanceService'><SerializedObject Type='AlleNor.ObjectFactory+InstantiationInfo, AlleNor.Modelling'>
+          <InstantiationInfo TypeName='BackEnd.Tests.ActivityHostTests+Faults, BackEnd.Tests'/></SerializedObject></Info>
         SERVICE(GlobalNotificationService,Server,true) SERVICE(GlobalNotificationServiceHealth,Server,true)</Section></SubSections>
     </Section>
   </SubSections></Section></Sections></SysConfig>
@@ -60,6 +62,14 @@ namespace BackEnd.Tests
 			public void Write(int UniqueHashcode, DateTime ServerTime, byte[] data) { }
 		}
 
+		/// <summary>The providers' fault sink: the faults published in this AppDomain.</summary>
+		public class Faults : IFault
+		{
+			public static readonly List<string> Published = new List<string>();
+			public void Publish(FaultTypes faulttype, string[] Message, object data, Exception ex) { }
+			public void Publish(FaultTypes faulttype, string[] Message) { lock (Published) Published.Add(faulttype + " " + string.Join(" ", Message)); }
+		}
+
 		/// <summary>Runs in a configured AppDomain: a process of the bus, using it through EventConnector and ClientAdapter.Current.</summary>
 		public class Client : MarshalByRefObject
 		{
@@ -78,10 +88,31 @@ namespace BackEnd.Tests
 				return new long[] { health.GetUpTime(), health.GetWorkingSet(), health.Enumerate(activity) };
 			}
 
+			private void Hear(string name, object[] data)
+			{
+				lock (_Heard) _Heard.Add(name + " " + string.Join(" ", data));
+			}
+
 			public void Subscribe(params Events[] events)
 			{
 				_UsesAdapter = true;
-				new EventConnector<Events>().SubscribeToEvents((name, data) => { lock (_Heard) _Heard.Add(name + " " + string.Join(" ", data)); }, events);
+				new EventConnector<Events>().SubscribeToEvents(Hear, events);
+			}
+
+			/// <summary>Subscribes a second handler beside Hear, then removes it.</summary>
+			public void SubscribeTwiceAndRemoveOne(Events e)
+			{
+				ActivityOccuredDelegate other = delegate { };
+				Adapter.SubscribeToActivity(e.ToString(), Hear);
+				Adapter.SubscribeToActivity(e.ToString(), other);
+				Adapter.RemoveSubscription(e.ToString(), other);
+			}
+
+			/// <summary>Removes the last handler of the event, then subscribes Hear again.</summary>
+			public void RemoveAndSubscribeAgain(Events e)
+			{
+				Adapter.RemoveSubscription(e.ToString(), Hear);
+				Adapter.SubscribeToActivity(e.ToString(), Hear);
 			}
 
 			public void Publish(Events e, params object[] data)
@@ -121,13 +152,28 @@ namespace BackEnd.Tests
 				using (CountdownEvent done = new CountdownEvent(count))
 				using (Subscriber subscriber = new Subscriber())
 				{
+					_UsesAdapter = true;
 					subscriber.NotificationEvent += (sender, e) => { lock (received) received.Add((long)e.Message.Data[3]); done.Signal(); };
 					subscriber.Subscribe();
+					// a client that ends leaves the adapter to the others in the domain
+					new Publisher().Dispose();
 					new Publisher().Execute(count);
 					done.Wait(TimeSpan.FromSeconds(20));
 					Thread.Sleep(300);
 				}
 				lock (received) return received.OrderBy(n => n).ToArray();
+			}
+
+			/// <summary>Sends the broker in this AppDomain a body that is no activity; returns the faults it published.</summary>
+			public string ServerFaults()
+			{
+				using (new Server())
+				{
+					using (MessageQueue queue = new MessageQueue(Constants.QUEUENAME_NOTIFICATIONSERVER_INBOUND + "_" + AppDomain.CurrentDomain.SetupInformation.ApplicationBase.GetHashCode()))
+						queue.Send("no activity");
+					for (int i = 0; i < 200 && Faults.Published.Count == 0; i++) Thread.Sleep(100);
+					lock (Faults.Published) return string.Join("\n", Faults.Published);
+				}
 			}
 
 			/// <summary>Disposing the adapter deletes its callback queue.</summary>
@@ -228,6 +274,31 @@ namespace BackEnd.Tests
 				publisher.Client.Publish(Events.Progress, 2L, "two");
 				publisher.Client.Publish(Events.Finished, 3L, "three");
 				Assert.Equal(new[] { "Finished 3 three", "Started 1 one" }, subscriber.Client.Heard(2));
+			}
+		}
+
+		[Fact]
+		public void ASubscriberThatDropsOneHandlerOrAllAndSubscribesAgainStillHearsThroughTheHost()
+		{
+			using (Host host = new Host())
+			using (Domain subscriber = new Domain("WhenAvailable", host.Port))
+			using (Domain publisher = new Domain("WhenAvailable", host.Port))
+			{
+				subscriber.Client.SubscribeTwiceAndRemoveOne(Events.Started);
+				publisher.Client.Publish(Events.Started, 1L, "one");
+				Assert.Equal(new[] { "Started 1 one" }, subscriber.Client.Heard(1));
+				subscriber.Client.RemoveAndSubscribeAgain(Events.Started);
+				publisher.Client.Publish(Events.Started, 2L, "two");
+				Assert.Equal(new[] { "Started 1 one", "Started 2 two" }, subscriber.Client.Heard(2));
+			}
+		}
+
+		[Fact]
+		public void TheBrokerReportsAMessageItCannotRead()
+		{
+			using (Domain domain = new Domain("InternalOnly", 1))
+			{
+				Assert.Contains("Error Error Location: AlleNor.XMove.ActivityService.Server._InboundQueue_ReceiveCompleted", domain.Client.ServerFaults());
 			}
 		}
 

@@ -215,8 +215,8 @@ namespace AlleNor.XMove.ActivityService
             }
         }
         /// <summary>
-        /// Each name is subscribed with the providers at most once per adapter. Later local
-        /// subscriptions to the same name only add a delegate.
+        /// Each name is subscribed with the providers once while it has local delegates. Later
+        /// local subscriptions to the same name only add a delegate.
         /// </summary>
         private void SubscribeToProvider(string ActivityName)
         {
@@ -403,7 +403,8 @@ namespace AlleNor.XMove.ActivityService
             MessageQueue queue = (MessageQueue)sender;
             Message msg = null;
             try { msg = queue.EndReceive(e.AsyncResult); }
-            catch (Exception ex) { throw new ApplicationException("Error in ReceiveCompleted event of queue", ex); }
+            // A failed receive is passed over, and the queue is read on.
+            catch { queue.BeginReceive(); return; }
             // Errors reading the body or delivering locally are swallowed, so the next receive is
             // still started.
             try
@@ -457,14 +458,16 @@ namespace AlleNor.XMove.ActivityService
         }
         /// <summary>
         /// The delegate pool throws on a null or empty name or a null delegate before anything
-        /// reaches the providers.
+        /// reaches the providers. The providers are left only with the name's last delegate, and
+        /// the name is then subscribed with them again on the next local subscription.
         /// </summary>
         public void RemoveSubscription(string ActivityName, ActivityOccuredDelegate aod)
         {
             _LocalDelegatePool.Remove(ActivityName, aod);
-            if (_AdapterScope != GlobalNotificationUsageOptions.InternalOnly)
+            if (_AdapterScope != GlobalNotificationUsageOptions.InternalOnly && _LocalDelegatePool.Count(ActivityName) == 0)
             {
                 UnSubscribeActivityFromProvider(ActivityName);
+                _SubscribedActivities.Remove(ActivityName);
             }
         }
         #endregion

@@ -111,8 +111,8 @@ namespace AlleNor.XMove.ActivityService
             GC.SuppressFinalize(this);
         }
         /// <summary>
-        /// ClientAdapter.Current is shared by every connector, so disposing one connector disposes
-        /// the adapter for all users in the domain.
+        /// ClientAdapter.Current is shared by every connector in the domain, so a connector lets go
+        /// of it without disposing it; the other connectors go on using it.
         /// </summary>
         private void Dispose(bool disposing)
         {
@@ -120,7 +120,7 @@ namespace AlleNor.XMove.ActivityService
             {
                 if (disposing && _Adapter != null)
                 {
-                    _Adapter.Dispose();
+                    _Adapter = null;
                 }
                 _Disposed = true;
             }

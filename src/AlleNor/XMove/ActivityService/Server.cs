@@ -161,26 +161,31 @@ namespace AlleNor.XMove.ActivityService
 			{
 				throw new ArgumentNullException("sSettings", "SubscriptionSettings: sSettings can't be null");
 			}
-			if(!_Subscribers.Contains(sSettings.SubscriberName))
+			// Remote callers subscribe and unsubscribe on threads of their own, and expired
+			// subscribers are removed on the thread pool, so the table is changed under its lock.
+			lock(_Subscribers.SyncRoot)
 			{
-				_Subscribers.Add(sSettings.SubscriberName, new Hashtable(100));
-			}
-			// Add the subscriber if it doesn't exist
-			Hashtable activities = (Hashtable)_Subscribers[sSettings.SubscriberName];
-			// A second subscription by the same subscriber to the same activity is ignored, and
-			// its callback is not replaced.
-			if(!activities.Contains(sSettings.ActivityName))
-			{
-				activities.Add(sSettings.ActivityName, sSettings);
-				try
+				if(!_Subscribers.Contains(sSettings.SubscriberName))
 				{
-					// The entry is recorded before the provider-level subscription; if that fails,
-					// the failure is only reported and the entry stays.
-					base.Subscribe(sSettings.ActivityName, sSettings.AOD);
+					_Subscribers.Add(sSettings.SubscriberName, new Hashtable(100));
 				}
-				catch
+				// Add the subscriber if it doesn't exist
+				Hashtable activities = (Hashtable)_Subscribers[sSettings.SubscriberName];
+				// A second subscription by the same subscriber to the same activity is ignored, and
+				// its callback is not replaced.
+				if(!activities.Contains(sSettings.ActivityName))
 				{
-					base.PublishFault(FaultTypes.Error, "Provider level subscription failed", "Activity name:", sSettings.ActivityName, "Subscriber name:", sSettings.SubscriberName, "Method name:", "Server.AddSubscription(SubscriptionSettings sSettings)");
+					activities.Add(sSettings.ActivityName, sSettings);
+					try
+					{
+						// The entry is recorded before the provider-level subscription; if that fails,
+						// the failure is only reported and the entry stays.
+						base.Subscribe(sSettings.ActivityName, sSettings.AOD);
+					}
+					catch
+					{
+						base.PublishFault(FaultTypes.Error, "Provider level subscription failed", "Activity name:", sSettings.ActivityName, "Subscriber name:", sSettings.SubscriberName, "Method name:", "Server.AddSubscription(SubscriptionSettings sSettings)");
+					}
 				}
 			}
 		}
@@ -195,22 +200,25 @@ namespace AlleNor.XMove.ActivityService
 			{
 				throw new ArgumentNullException("sSettings", "SubscriptionSettings: sSettings can't be null");
 			}
-			Hashtable activities = (Hashtable)_Subscribers[sSettings.SubscriberName];
-			if(activities != null)
+			lock(_Subscribers.SyncRoot)
 			{
-				activities.Remove(sSettings.ActivityName);
-				try
+				Hashtable activities = (Hashtable)_Subscribers[sSettings.SubscriberName];
+				if(activities != null)
 				{
-					UnSubscribe(sSettings.ActivityName, sSettings.AOD);
-				}
-				catch
-				{
-					base.PublishFault(FaultTypes.Error, "Provider level subscription removal failed", "Activity name:", sSettings.ActivityName, "Subscriber name:", sSettings.SubscriberName, "Method name:", "Server.RemoveSubscription(SubscriptionSettings sSettings)");
-				}
-				// The subscriber is dropped once it has no activities left.
-				if(activities.Count == 0)
-				{
-					_Subscribers.Remove(sSettings.SubscriberName);
+					activities.Remove(sSettings.ActivityName);
+					try
+					{
+						UnSubscribe(sSettings.ActivityName, sSettings.AOD);
+					}
+					catch
+					{
+						base.PublishFault(FaultTypes.Error, "Provider level subscription removal failed", "Activity name:", sSettings.ActivityName, "Subscriber name:", sSettings.SubscriberName, "Method name:", "Server.RemoveSubscription(SubscriptionSettings sSettings)");
+					}
+					// The subscriber is dropped once it has no activities left.
+					if(activities.Count == 0)
+					{
+						_Subscribers.Remove(sSettings.SubscriberName);
+					}
 				}
 			}
 		}
@@ -222,21 +230,24 @@ namespace AlleNor.XMove.ActivityService
 		{
 			if(SubscriberName != null)
 			{
-				Hashtable activities = (Hashtable)_Subscribers[SubscriberName];
-				if(activities != null)
+				lock(_Subscribers.SyncRoot)
 				{
-					foreach(SubscriptionSettings subscription in activities.Values)
+					Hashtable activities = (Hashtable)_Subscribers[SubscriberName];
+					if(activities != null)
 					{
-						try
+						foreach(SubscriptionSettings subscription in activities.Values)
 						{
-							UnSubscribe(subscription.ActivityName, subscription.AOD);
+							try
+							{
+								UnSubscribe(subscription.ActivityName, subscription.AOD);
+							}
+							catch
+							{
+								PublishFault(FaultTypes.Error, MethodBase.GetCurrentMethod());
+							}
 						}
-						catch
-						{
-							PublishFault(FaultTypes.Error, MethodBase.GetCurrentMethod());
-						}
+						_Subscribers.Remove(SubscriberName);
 					}
-					_Subscribers.Remove(SubscriberName);
 				}
 				lock(_SubscriberExpirations.SyncRoot) _SubscriberExpirations.Remove(SubscriberName);
 			}
@@ -294,7 +305,10 @@ namespace AlleNor.XMove.ActivityService
 			}
 			catch(Exception mqexc)
 			{
-				throw new ApplicationException("Error in ReceiveCompleted event of queue", mqexc);
+				// A failed receive is reported, and the queue is read on.
+				PublishFault(FaultTypes.Error, MethodBase.GetCurrentMethod(), mqexc);
+				mq.BeginReceive();
+				return;
 			}
 			try
 			{
@@ -302,9 +316,11 @@ namespace AlleNor.XMove.ActivityService
 				// true keeps the message local; the server is forced to InternalOnly anyway.
 				Publish(amessage, true);
 			}
-			catch
+			catch(Exception ex)
 			{
-				// Nothing here so it works
+				// A body that can't be read, or a failed publication, is reported; the next
+				// message is still read.
+				PublishFault(FaultTypes.Error, MethodBase.GetCurrentMethod(), ex);
 			}
 			// BeginReceive handles one message at a time, so it has to be called again after every
 			// completion to keep the queue being read.
