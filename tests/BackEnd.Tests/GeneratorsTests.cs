@@ -88,6 +88,22 @@ namespace BackEnd.Tests
         }
 
         [Fact]
+        public void AnUpdateConstraintOnAColumnTheTableLacksIsDroppedWithAnError()
+        {
+            Configuration config = StartRun();
+            EntityModel model = CreateCustomerModel();
+            model.Entities[0].Tables[0].ProcessingRequests = new List<ProcessingRequest> { new ProcessingRequest("CrudConstraint", null,
+                "Update~Region::'North'", ProcessingRequest.Targets.Table, ProcessingRequest.Types.CrudConstraint) };
+            DBUpdateStatements generator = new DBUpdateStatements(null, model, config);
+
+            string update = generator.GetStatements().First(s => s.QueryType == DataCentricOperationTypes.Update).Statement.ToString();
+
+            Assert.Contains("[CustomerId] = @CustomerId", update);
+            Assert.DoesNotContain("North", update);
+            Assert.Contains(generator.ActivityMessages.Messages, m => m.Text.Contains("Customer.Region"));
+        }
+
+        [Fact]
         public void SearchStatementsExcludeDoesNotContainMatchesKeepTheRangePrefixAndCountOnlyMatchingRows()
         {
             Configuration config = StartRun();

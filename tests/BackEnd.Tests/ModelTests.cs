@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 
 using AlleNor;
+using AlleNor.DBMS.MetaData;
 using AlleNor.Modelling;
 using AlleNor.Modelling.GenerationManagement;
 using AlleNor.Modelling.MetaData;
@@ -142,6 +143,25 @@ namespace BackEnd.Tests
 		public void SerializableWrittenWithParenthesesIsTheSerializableAttribute()
 		{
 			Assert.Same(CodeAttribute.Serializable, CodeAttribute.Convert(new[] { "Serializable()" })[0]);
+		}
+
+		[Fact]
+		public void ACodeContextStripsItsRootNamespaceAndOneWithoutARootKeepsTheType()
+		{
+			Assert.Equal("Business.Customer", new CodeExpressionContext("Shop", null).ProccessReturnType("Shop.Business.Customer"));
+			Assert.Equal("Boolean", new CodeExpressionContext("Shop", "Shop.Data").ProccessReturnType("System.Boolean"));
+			Assert.Equal("Shop.Business.Customer", new CodeExpressionContext(null, null).ProccessReturnType("Shop.Business.Customer"));
+		}
+
+		[Fact]
+		public void ATableWithoutASchemaGetsNoGroupName()
+		{
+			CreateManager();
+			EntityGroupsManager groups = new EntityGroupsManager(new TableGroupInfo { CreateLogicalGroups = true, UseDBSchemaToCreateLogicalGroups = true },
+				new ActivityMessages<string>(), "dbo", KnownGenerators.SqlEntityModelGenerator.ToString());
+			Entity entity = new Entity("Customer") { GroupName = "Old" };
+			groups.AssignGroupName(new TableView("Customer", null), entity);
+			Assert.Null(entity.GroupName);
 		}
 
 		[Fact]

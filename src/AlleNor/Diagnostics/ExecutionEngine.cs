@@ -504,9 +504,8 @@ namespace AlleNor.Diagnostics
 			}
 			else
 			{
-				// When MaxExecutionTime is 0, HasTimedOut is always true, so the count-based mode
-				// stops after a single pass.
-				result = currentIteration >= _ExecutionCount || HasTimedOut();
+				// A MaxExecutionTime of 0 sets no time limit, so only the count ends the passes.
+				result = currentIteration >= _ExecutionCount || (_MaxExecutionTime > 0 && HasTimedOut());
 			}
 			return result;
 		}

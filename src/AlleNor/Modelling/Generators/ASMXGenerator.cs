@@ -186,24 +186,24 @@ namespace AlleNor.Modelling.Generators
 
         protected override List<CodeAttribute> GetPagingInfoClassClassAttributes()
         {
-           // These four methods all reuse the paging info class attributes, and each returns null
-           // when none are configured.
+           // These four methods each read their own configured attributes, and return null when
+           // none are configured.
            return this.ClassAttributePagingInfoClass != null ?  CodeAttribute.Convert(this.ClassAttributePagingInfoClass) : null;
         }
 
         protected override List<CodeAttribute> GetPagingInfoClassMemberAttributes()
         {
-             return this.ClassAttributePagingInfoClass != null ?  CodeAttribute.Convert(this.ClassAttributePagingInfoClass) : null;
+             return this.MemberAttributePagingInfoClass != null ?  CodeAttribute.Convert(this.MemberAttributePagingInfoClass) : null;
         }
 
         protected override List<CodeAttribute> GetServiceMapperClassClassAttributes()
         {
-             return this.ClassAttributePagingInfoClass != null ? CodeAttribute.Convert(this.ClassAttributePagingInfoClass) : null;
+             return this.ClassAttributeServiceMapperClass != null ? CodeAttribute.Convert(this.ClassAttributeServiceMapperClass) : null;
         }
 
         protected override List<CodeAttribute> GetServiceMapperClassMethodAttributes()
         {
-             return this.ClassAttributePagingInfoClass != null ? CodeAttribute.Convert(this.ClassAttributePagingInfoClass) : null;
+             return this.MethodAttributeServiceMapperClass != null ? CodeAttribute.Convert(this.MethodAttributeServiceMapperClass) : null;
         }
 
         protected override List<ClassMemberCodeAttributes> GetMessagingClassMemberCodeAttributes(bool isMessageClass)

@@ -1677,6 +1677,12 @@ namespace AlleNor.Modelling.Generators
 					}
 					List<DataColumn> matches; List<char> equalities;
 					List<FilterColumn> filterColumns = colsFromPRDelegate(ea, table, out matches, out equalities);
+					// A column the table lacks has been logged as an error; as with a malformed
+					// constraint, the whole constraint is then dropped.
+					if (filterColumns == null)
+					{
+						return null;
+					}
 					// Each section was already split on the combiners during parsing, so the LHS
 					// names one column and only the first filter column is used.
 					FilterColumn filterColumn = filterColumns[0];

@@ -134,8 +134,8 @@ namespace AlleNor.Modelling.Generators
                     if (UseStructuredIntercepts)
                     {
                         // The context class is used only for the intercept name. An entity with
-                        // classes but no PrimaryData class would leave it null and fail at the
-                        // GetDataProviderInterceptName call.
+                        // classes but no PrimaryData class leaves it null, and the entity's name,
+                        // which a PrimaryData class takes, stands in for it.
                         contextClass = e.Classes.Find(delegate(RuntimeClass rc) { return rc.Type == ClassTypes.PrimaryData; });
                         dataClass = new RuntimeClass(dataProviderClass.Name, null, dataProviderClass.Namespace, dataProviderClass.Type, dataProviderClass.AccessibilityLevel, dataProviderClass.Description, dataProviderClass.ShortName);
                     }
@@ -198,7 +198,7 @@ namespace AlleNor.Modelling.Generators
                     if (UseStructuredIntercepts)
                     {
                         ClassStatement<RuntimeClass> cs;
-                        if (_Generator.GetInterceptPartialClass(dataClass, out cs, dataClass, _EntityGroup.GetContainerPath("Generated\\Intercepts"), null, NAME_ACCESSIBILITYLEVEL_INTERNAL, this.GetDataProviderInterceptName(contextClass.Name, dataClass.Name)))
+                        if (_Generator.GetInterceptPartialClass(dataClass, out cs, dataClass, _EntityGroup.GetContainerPath("Generated\\Intercepts"), null, NAME_ACCESSIBILITYLEVEL_INTERNAL, this.GetDataProviderInterceptName(contextClass != null ? contextClass.Name : e.Name, dataClass.Name)))
                         {
                             intercepts.Add(cs);
                         }

@@ -517,8 +517,8 @@ namespace AlleNor.Modelling.Generators
         }
 
         /// <summary>
-        /// The next four overrides all read ClassAttributePagingInfoClass, including the member and
-        /// method variants.
+        /// The next four overrides each read their own configured attributes, and return null when
+        /// none are configured.
         /// </summary>
         protected override List<CodeAttribute> GetPagingInfoClassClassAttributes()
         {
@@ -537,9 +537,9 @@ namespace AlleNor.Modelling.Generators
         protected override List<CodeAttribute> GetPagingInfoClassMemberAttributes()
         {
             List<CodeAttribute> attributes;
-            if (ClassAttributePagingInfoClass != null)
+            if (MemberAttributePagingInfoClass != null)
             {
-                attributes = CodeAttribute.Convert(ClassAttributePagingInfoClass);
+                attributes = CodeAttribute.Convert(MemberAttributePagingInfoClass);
             }
             else
             {
@@ -551,9 +551,9 @@ namespace AlleNor.Modelling.Generators
         protected override List<CodeAttribute> GetServiceMapperClassClassAttributes()
         {
             List<CodeAttribute> attributes;
-            if (ClassAttributePagingInfoClass != null)
+            if (ClassAttributeServiceMapperClass != null)
             {
-                attributes = CodeAttribute.Convert(ClassAttributePagingInfoClass);
+                attributes = CodeAttribute.Convert(ClassAttributeServiceMapperClass);
             }
             else
             {
@@ -565,9 +565,9 @@ namespace AlleNor.Modelling.Generators
         protected override List<CodeAttribute> GetServiceMapperClassMethodAttributes()
         {
             List<CodeAttribute> attributes;
-            if (ClassAttributePagingInfoClass != null)
+            if (MethodAttributeServiceMapperClass != null)
             {
-                attributes = CodeAttribute.Convert(ClassAttributePagingInfoClass);
+                attributes = CodeAttribute.Convert(MethodAttributeServiceMapperClass);
             }
             else
             {

@@ -153,7 +153,7 @@ namespace AlleNor.Modelling.MetaData
             _RootNamespace = rootNamespace;
             _ClassDefinitionNamespace = classDefinitionNamespace;
 
-            _ReturnTypeNamespaceExpressionMode = string.IsNullOrEmpty(rootNamespace) ? NamespaceExpressionModes.ExcludeRoot : NamespaceExpressionModes.Full;
+            _ReturnTypeNamespaceExpressionMode = string.IsNullOrEmpty(rootNamespace) ? NamespaceExpressionModes.Full : NamespaceExpressionModes.ExcludeRoot;
             _ParameterNamespaceExpressionMode = _ReturnTypeNamespaceExpressionMode;
             _MemberNamespaceExpressionMode = _ReturnTypeNamespaceExpressionMode;
             _AlwaysExcludeSystemNamespaces = true;
@@ -233,6 +233,8 @@ namespace AlleNor.Modelling.MetaData
                             // removal. If _RootNamespace is null, Contains throws.
                             if (typeDefinition.Contains(_RootNamespace))
                                 processOutputSoFar = CodeCreator.RemoveNamespaceFromTypeDefinition(typeDefinition, _RootNamespace);
+                            else
+                                processOutputSoFar = typeDefinition;
                             break;
                         default:
                             processOutputSoFar = typeDefinition;
@@ -241,8 +243,8 @@ namespace AlleNor.Modelling.MetaData
                 }
             }
 
-            // Under ExcludeRoot with no root match, processOutputSoFar stays null and the
-            // System-stripped definition is returned.
+            // Under ExcludeRoot with no root match, as in the other modes, the System-stripped
+            // definition is returned; an undefined context returns the input unchanged.
             return processOutputSoFar ?? typeDefinition;
         }
 

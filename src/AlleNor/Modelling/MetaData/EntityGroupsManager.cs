@@ -172,8 +172,8 @@ namespace AlleNor.Modelling.MetaData
                     }
                 }
             }
-            // A null schemaName reaches this comparison unchanged and would throw here.
-            return !schemaAlias.Equals(_DbmsDefaultSchemaName, StringComparison.Ordinal) ? schemaAlias : null;
+            // A null schemaName reaches this comparison unchanged and gives no group name.
+            return !string.Equals(schemaAlias, _DbmsDefaultSchemaName, StringComparison.Ordinal) ? schemaAlias : null;
         }
 
         internal void AssignGroupName(TableView t, Entity entity)
